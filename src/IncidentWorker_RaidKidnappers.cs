@@ -1,0 +1,23 @@
+using Verse;
+using RimWorld;
+
+
+namespace DalbeVo
+{
+    /// <summary>
+    /// Only places a Kidnapcounter thing on a random standable, revealed cell.
+    /// </summary>
+    public class IncidentWorker_RaidKidnappers : IncidentWorker
+    {
+
+        public override bool TryExecute(IncidentParms parms)
+        {
+            IntVec3 loc = GenCellFinder.RandomCellWith(sq => sq.Standable() && !sq.Fogged());
+            Thing devia = ThingMaker.MakeThing(ThingDef.Named("Kidnapcounter"));
+            GenSpawn.Spawn(devia, loc);
+            return true;
+        }
+    }
+
+
+}

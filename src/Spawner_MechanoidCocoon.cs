@@ -1,0 +1,170 @@
+using RimWorld;
+using RimWorld.Planet;
+using RimWorld.SquadAI;
+using UnityEngine;
+using Verse;
+using Verse.AI;
+using System;
+using System.Linq;
+
+namespace DalbeVo
+{
+    /// <summary>
+    /// Follows the same nest rules as the buzzant hill, but spawns Mechanoid Centipedes and calls
+    /// raids.
+    /// </summary>
+    public class Spawner_MechanoidCocoon : Building
+    {
+        private bool justspawned = true;
+        //下次增兵的时间计时
+        private int sec = 360;
+        private bool less15 = false;
+        private bool less10 = false;
+        private bool less2 = false;
+        public override void SpawnSetup()
+        {
+            base.SpawnSetup();
+
+            bool flag = justspawned;
+            if (flag)
+            {
+                // The opening Centipede appears on the cocoon's own cell and gets its Steal duty
+                // only after spawning.
+                Faction mechanoid = Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Mechanoid"));
+                Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Centipede"), mechanoid);
+                pawn1.GetSquadBrain();
+                IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
+                GenSpawn.Spawn(pawn1, base.Position);
+                pawn1.MindState.duty = new PawnDuty(DutyType.Steal);
+                justspawned = false;
+            }
+        }
+        private void removeDesignation()
+        {
+            //移除标记
+            Designation designation = getDesignationOnSelf();
+            bool flag = designation != null;
+            if (flag) Find.DesignationManager.RemoveDesignation(designation);
+
+        }
+
+        private Designation getDesignationOnSelf()
+        {
+            return Find.DesignationManager.DesignationOn(this, DefDatabase<DesignationDef>.GetNamed("Deconstruct", true));
+        }
+        public override void Tick()
+        {
+            // As on the hill, the faction and the Deconstruct designation are cleared every tick.
+            base.Tick();
+            //反适用强制去掉敌对
+            SetFactionDirect(null);
+            removeDesignation();
+
+
+            
+            //供刷新敌人增量的计时
+            if (sec > 0)
+            {
+                sec--;
+            }
+            //每过设置秒数，刷新敌人增量，>
+            if (sec == 0)
+            {
+                // Uses the same roll as the hill, so about 4 in 333 cycles call a raid.
+                int random = UnityEngine.Random.Range(0, 333);
+                bool flag = random == 26 || random == 256 || random == 333 || random == 1 || random == 111;
+                if (flag)
+                {
+
+                    bool flag5 = random == 7;
+                    if (flag5)
+                    {
+                        String log = "机甲们执意要摧毁殖民地,一只机甲部队直奔殖民地而来.                                                                                      ";
+                        Find.History.AddGameEvent(log, GameEventType.Birthday, true);
+                        IncidentParms Mechs = new IncidentParms();
+                        Mechs.points = 9999;
+                        Mechs.faction = Verse.GenLinq.RandomElement(from fac in Find.FactionManager.AllFactions
+                                                                    where fac.IsHostileToward(Faction.OfColony) && fac.def.defName == "Mechanoid" select fac);
+                        Mechs.raidStyle = RaidStyle.Siege;
+                        Mechs.raidArrivalMode = PawnsArriveMode.EdgeWalkIn;
+                        IncidentDef.Named("RaidEnemy").Worker.TryExecute(Mechs);
+                    }
+                    else
+                    {
+                        // Siege raid walking in from the map edge, with 100 to 999 points, by a
+                        // randomly chosen hostile faction whose defName is Mechanoid.
+                        IncidentParms Mechs = new IncidentParms();
+                        Mechs.points = UnityEngine.Random.Range(100, 1000);
+                        Mechs.faction = Verse.GenLinq.RandomElement(from fac in Find.FactionManager.AllFactions
+                                                                    where fac.IsHostileToward(Faction.OfColony) && fac.def.defName == "Mechanoid"
+                                                                    select fac);
+                        Mechs.raidStyle = RaidStyle.Siege;
+                        Mechs.raidArrivalMode = PawnsArriveMode.EdgeWalkIn;
+                        IncidentDef.Named("RaidEnemy").Worker.TryExecute(Mechs);
+                    }
+                }
+
+                // Thresholds of 2600, 1800 and 700 health add 1, 2 and 3 Centipedes. They are
+                // checked in order, each fires once, and only one fires per cycle.
+                if (less15 == false)
+                {
+                    lessthan2600();
+                }
+                else if (less10 == false)
+                {
+                    lessthan1800();
+                }
+                else if (less2 == false)
+                {
+                    lessthan700();
+                }
+                // The cycle restarts whether or not a raid or wave came.
+                sec = 360;
+            }
+        }
+        public void lessthan2600()
+        {
+            if (this.health < 2600)
+            {
+                // Centipedes join the first Mechanoid faction, while raids pick any hostile
+                // faction of that def.
+                Faction mechanoid = Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Mechanoid"));
+                Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Centipede"), mechanoid);
+                pawn1.GetSquadBrain();
+                IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
+                GenSpawn.Spawn(pawn1, near);
+                less15 = true;
+            }
+        }
+        public void lessthan1800()
+        {
+            if (this.health < 1800 )
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    Faction mechanoid = Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Mechanoid"));
+                    Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Centipede"), mechanoid);
+                    pawn1.GetSquadBrain();
+                    IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
+                    GenSpawn.Spawn(pawn1, near);
+                }
+                less10 = true;
+            }
+        }
+        public void lessthan700()
+        {
+            if (this.health < 700)
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    Faction mechanoid = Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Mechanoid"));
+                    Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Centipede"), mechanoid);
+                    pawn1.GetSquadBrain();
+                    IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
+                    GenSpawn.Spawn(pawn1, near);
+                }
+                less2 = true;
+            }
+        }
+    }
+}
