@@ -22,7 +22,7 @@ namespace DalbeVo
                     // Only primary weapons that traders carry and that are worth at least 100 are
                     // eligible. Every weight is equal, so the pick is uniform.
                     ThingDef def2 = (from def in DefDatabase<ThingDef>.AllDefs
-                                     where def.category == EntityCategory.ThingPawnWeapon && def.tradersCarry && def.equipmentType == EquipmentType.Primary && def.BaseMarketValue >= 100f
+                                     where def.category == EntityCategory.Item && def.tradersCarry && def.equipmentType == EquipmentType.Primary && def.BaseMarketValue >= 100f
                                      select def).RandomElementByWeight((ThingDef def) => 100f);
                     Thing thing = ThingMaker.MakeThing(def2, null);
                     // The donated item is forbidden, so colonists won't haul it until the player

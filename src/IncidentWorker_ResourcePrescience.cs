@@ -9,7 +9,7 @@ using Verse.Sound;
 namespace DalbeVo
 {
     /// <summary>
-    /// A colonist sends into lunacy and drop pods of one random valuable item type land near them.
+    /// A colonist breaks into a dazed wander and drop pods of one random valuable item type land near them.
     /// </summary>
     public class IncidentWorker_ResourcePrescience : IncidentWorker
     {
@@ -30,13 +30,13 @@ namespace DalbeVo
                 // Both branches break the same way; only the pronouns in the letter differ.
                 if (p.gender == Gender.Male)
                 {
-                    PsychologyUtility.TryDoMentalBreak(p, SanityState.Lunacy);
+                    PsychologyUtility.TryDoMentalBreak(p, SanityState.DazedWander);
                     string letter2 = p.Name.nick + "好像预见到什么,说坠落舱有个昂贵的东西,随后他变得茫然和困惑的转圈.                                                                                                              \n\n他似乎想打自己,除非想挨揍你应该离他远点,直到他清醒过来.                                                                                                ";
                     Find.History.AddGameEvent(letter2, GameEventType.PositiveEvent, true, p);
                 }
                 else
                 {
-                    PsychologyUtility.TryDoMentalBreak(p, SanityState.Lunacy);
+                    PsychologyUtility.TryDoMentalBreak(p, SanityState.DazedWander);
                     string letter2 = p.Name.nick + "好像预见到什么,说坠落舱有个昂贵的东西,随后她变得茫然和困惑的转圈.                                                                                                               \n\n她似乎想打自己,除非想挨揍你应该离她远点,直到她清醒过来.                                                                                                  ";
                     Find.History.AddGameEvent(letter2, GameEventType.PositiveEvent, true, p);
                 }

@@ -4,7 +4,6 @@ using System.Linq;
 using Verse;
 using Verse.AI;
 using RimWorld;
-using RimWorld.Planet;
 using RimWorld.SquadAI;
 
 namespace DalbeVo

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RimWorld;
-using RimWorld.Planet;
 using RimWorld.SquadAI;
 using UnityEngine;
 using Verse;

@@ -4,7 +4,6 @@ using Verse;
 using Verse.AI;
 using RimWorld;
 using UnityEngine;
-using UnityEngine.Rendering;
 using RimWorld.SquadAI;
 
 namespace DalbeVo

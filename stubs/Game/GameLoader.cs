@@ -1,0 +1,143 @@
+// Stands in for the game's start-up: it loads the game's and the mod's defs and makes a map from a map file.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using RimWorld;
+
+namespace Verse
+{
+    public static class GameLoader
+    {
+        private static bool loaded;
+
+        /// <summary>The folder that holds Defs/ and stubs/, found upwards from here.</summary>
+        public static string FindRoot()
+        {
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            {
+                for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+                {
+                    if (Directory.Exists(Path.Combine(d.FullName, "Defs")) && Directory.Exists(Path.Combine(d.FullName, "stubs")))
+                    {
+                        return d.FullName;
+                    }
+                }
+            }
+            throw new DirectoryNotFoundException("No folder with Defs/ and stubs/ above " + Directory.GetCurrentDirectory());
+        }
+
+        /// <summary>The mod's assembly, then the game's defs, then the mod's, once a process.</summary>
+        public static void LoadDefs(string modAssembly)
+        {
+            if (loaded)
+            {
+                return;
+            }
+            Assembly.LoadFrom(modAssembly);
+            string root = FindRoot();
+            DefLoader.LoadFolder(Path.Combine(root, "stubs", "Game", "Data"));
+            DefLoader.LoadFolder(Path.Combine(root, "Defs"));
+            DefLoader.ResolveAll();
+            Translator.Load(Path.Combine(root, "stubs", "Game", "Keyed.xml"));
+            VerseBase.MaterialPool.modRoot = root;
+            loaded = true;
+        }
+
+        private static int Int(XElement el, string name, int fallback)
+        {
+            XAttribute a = el.Attribute(name);
+            return a != null ? int.Parse(a.Value, CultureInfo.InvariantCulture) : fallback;
+        }
+
+        /// <summary>Makes the map that a map file describes, then runs every map-generation step.</summary>
+        public static Map NewMap(string file) => NewMap(XDocument.Load(file).Root);
+
+        public static Map NewMap(XElement root)
+        {
+            Map map = new Map(Int(root, "width", 50), Int(root, "height", 50));
+            Map.Current = map;
+            map.Biome = DefDatabase<BiomeDef>.GetNamed((string)root.Attribute("biome") ?? "TemperateForest");
+            foreach (FactionDef def in DefDatabase<FactionDef>.AllDefs)
+            {
+                map.factionManager.AllFactions.Add(new Faction { def = def, name = def.label, loadID = map.factionManager.AllFactions.Count });
+            }
+            map.weatherManager.TransitionTo(WeatherDef.Named((string)root.Attribute("weather") ?? "Clear"));
+            map.activeMods.AddRange(root.Elements("mod").Select(e => e.Value));
+            map.mapConditionManager.active.AddRange(root.Elements("condition").Select(e => MapConditionDef.Named(e.Value)));
+            foreach (XElement area in root.Elements().Where(e => e.Name == "roof" || e.Name == "fog"))
+            {
+                bool[] cells = area.Name == "roof" ? map.roofed : map.fogged;
+                foreach (IntVec3 c in Area(area))
+                {
+                    cells[map.IndexOf(c)] = true;
+                }
+            }
+            foreach (XElement el in root.Elements("thing"))
+            {
+                foreach (IntVec3 c in Area(el))
+                {
+                    PlaceThing(el, c);
+                }
+            }
+            foreach (GenstepDef step in DefDatabase<GenstepDef>.AllDefs)
+            {
+                step.genstep.Generate();
+            }
+            return map;
+        }
+
+        private static IntVec3[] Area(XElement el)
+        {
+            int x = Int(el, "x", 0), z = Int(el, "z", 0);
+            return Enumerable.Range(x, Int(el, "w", 1)).SelectMany(cx => Enumerable.Range(z, Int(el, "h", 1)).Select(cz => new IntVec3(cx, 0, cz))).Where(c => c.InBounds()).ToArray();
+        }
+
+        /// <summary>A thing of a map file: def, position, faction, stack and health; pawns also name, gender, age, prisoner and more.</summary>
+        private static void PlaceThing(XElement el, IntVec3 c)
+        {
+            ThingDef def = ThingDef.Named((string)el.Attribute("def"));
+            string factionName = (string)el.Attribute("faction");
+            Faction faction = factionName != null ? Find.FactionManager.FirstFactionOfDef(FactionDef.Named(factionName)) : null;
+            Thing t;
+            if (def.race != null)
+            {
+                PawnKindDef kind = el.Attribute("kind") != null ? PawnKindDef.Named((string)el.Attribute("kind")) : DefDatabase<PawnKindDef>.AllDefs.First(k => k.race == def);
+                Pawn p = PawnGenerator.GeneratePawn(kind, faction);
+                p.name.nick = (string)el.Attribute("name") ?? p.name.nick;
+                p.gender = el.Attribute("gender") != null ? (Gender)Enum.Parse(typeof(Gender), (string)el.Attribute("gender")) : p.gender;
+                p.ageTracker.age = Int(el, "age", p.ageTracker.age);
+                p.food.Food.CurLevel = Int(el, "food", (int)p.food.Food.CurLevel);
+                p.rest.Rest.CurLevel = Int(el, "rest", (int)p.rest.Rest.CurLevel);
+                if ((bool?)el.Attribute("prisoner") == true)
+                {
+                    p.jailerFactionInt = Faction.OfColony;
+                }
+                foreach (XElement injury in el.Elements("injury"))
+                {
+                    p.healthTracker.bodyModel.injuries.Add(new Injury { damage = Int(injury, "damage", 10), isOld = (bool?)injury.Attribute("old") == true });
+                }
+                t = p;
+            }
+            else
+            {
+                t = ThingMaker.MakeThing(def);
+                t.SetFactionDirect(faction);
+            }
+            t.stackCount = Int(el, "stack", 1);
+            t.health = Int(el, "health", t.health);
+            t.forbidden = (bool?)el.Attribute("forbidden") == true;
+            GenSpawn.Spawn(t, c);
+            if ((bool?)el.Attribute("downed") == true)
+            {
+                ((Pawn)t).healthTracker.ForceDowned();
+            }
+            if (el.Attribute("designation") != null)
+            {
+                Find.DesignationManager.designations.Add(new Designation { target = t, def = DefDatabase<DesignationDef>.GetNamed((string)el.Attribute("designation")) });
+            }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using RimWorld;
+using Verse;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DalbeVo.Tests
+{
+    /// <summary>Makes a seeded map from map-file XML through the start's own loader, and fires and ticks as the start does.</summary>
+    public static class Game
+    {
+        public static Map Map(string content, string attributes = "", int seed = 1)
+        {
+            Rand.Seed = seed;
+            GameLoader.LoadDefs(Path.Combine(AppContext.BaseDirectory, "DalbeVo.dll"));
+            return GameLoader.NewMap(XElement.Parse("<map width=\"40\" height=\"40\" " + attributes + ">" + content + "</map>"));
+        }
+
+        public static bool Fire(string incident, IncidentParms parms = null) => IncidentDef.Named(incident).Worker.TryExecute(parms ?? new IncidentParms());
+
+        public static void Tick(int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                Find.Map.DoTick();
+            }
+        }
+
+        public static Pawn Pawn(string nick) => Find.ListerPawns.AllPawns.Single(p => p.Name.nick == nick);
+
+        public static bool Letter(string part) => Find.History.events.Any(e => e.text.Contains(part));
+
+        public const string Colonists = "<thing def=\"Human\" x=\"20\" z=\"20\" faction=\"Colony\" name=\"Ann\" gender=\"Female\" age=\"45\" /><thing def=\"Human\" x=\"22\" z=\"20\" faction=\"Colony\" name=\"Bo\" gender=\"Male\" age=\"25\" />";
+    }
+}
