@@ -185,15 +185,16 @@ namespace Verse
     {
         public Thing thing;
         public IntVec3 cell;
-        public TargetPack(IntVec3 c) { thing = null; cell = c; }
-        public TargetPack(Thing t) { thing = t; cell = IntVec3.Invalid; }
+        private bool hasCell;
+        public TargetPack(IntVec3 c) { thing = null; cell = c; hasCell = c.IsValid; }
+        public TargetPack(Thing t) { thing = t; cell = IntVec3.Invalid; hasCell = false; }
         public static readonly TargetPack Invalid = new TargetPack(IntVec3.Invalid);
         public Thing Thing => thing;
         public IntVec3 Loc => thing != null ? thing.Position : cell;
-        public bool IsValid => thing != null || cell.IsValid;
+        public bool IsValid => thing != null || hasCell;
         public static implicit operator TargetPack(Thing t) => new TargetPack(t);
         public static implicit operator TargetPack(IntVec3 c) => new TargetPack(c);
-        public override string ToString() => thing != null ? thing.Label + " at " + thing.Position : cell.IsValid ? cell.ToString() : "";
+        public override string ToString() => thing != null ? thing.Label + " at " + thing.Position : cell.ToString();
     }
 
     /// <summary>Flies to its target cell, a few ticks a cell, then calls Impact there.</summary>
