@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using RimWorld;
 using Verse;
@@ -32,7 +33,10 @@ namespace DalbeVo.Tests
 
         public static Pawn Pawn(string nick) => Find.ListerPawns.AllPawns.Single(p => p.Name.nick == nick);
 
-        public static bool Letter(string part) => Find.History.events.Any(e => e.text.Contains(part));
+        /// <summary>How many letters hold the text, with runs of spaces read as one, as the start prints them.</summary>
+        public static int Letters(string part) => Find.History.events.Count(e => Regex.Replace(e.text, " {2,}", " ").Contains(part));
+
+        public static bool Letter(string part) => Letters(part) > 0;
 
         public const string Colonists = "<thing def=\"Human\" x=\"20\" z=\"20\" faction=\"Colony\" name=\"Ann\" gender=\"Female\" age=\"45\" /><thing def=\"Human\" x=\"22\" z=\"20\" faction=\"Colony\" name=\"Bo\" gender=\"Male\" age=\"25\" />";
     }

@@ -12,7 +12,7 @@ public static class Program
     {
         if (args.Length < 1)
         {
-            Console.WriteLine("usage: MAPFILE [incident DEFNAME | tick N | choose K]...");
+            Console.WriteLine("usage: MAPFILE [incident DEFNAME | tick N | choose K | down FACTIONDEF]...");
             return 2;
         }
         GameLoader.LoadDefs(Path.Combine(AppContext.BaseDirectory, "DalbeVo.dll"));
@@ -33,6 +33,13 @@ public static class Program
                     break;
                 case "choose":
                     Find.UIMapRoot.layers.Choose(int.Parse(args[i + 1]));
+                    break;
+                case "down":
+                    // Stands in for the colonists' fight: every standing pawn of that faction goes down.
+                    foreach (Pawn p in Find.ListerPawns.AllPawns.Where(p => p.Faction != null && p.Faction.def.defName == args[i + 1] && !p.Downed))
+                    {
+                        p.healthTracker.ForceDowned();
+                    }
                     break;
                 default:
                     Console.WriteLine("unknown command " + args[i]);
