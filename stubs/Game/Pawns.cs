@@ -106,7 +106,7 @@ namespace Verse
         }
     }
 
-    /// <summary>Walks its pawn one cell every two ticks toward a destination.</summary>
+    /// <summary>Walks its pawn one cell every six ticks toward a destination.</summary>
     public class Pawn_PathFollower : PawnTracker
     {
         public IntVec3 destination = IntVec3.Invalid;
@@ -120,7 +120,7 @@ namespace Verse
             {
                 return;
             }
-            cooldown = 2;
+            cooldown = 6;
             IntVec3 d = destination - pawn.Position;
             pawn.Position = pawn.Position + new IntVec3(Math.Sign(d.x), 0, Math.Sign(d.z));
             if (pawn.Position == destination)
