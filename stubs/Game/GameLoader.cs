@@ -55,9 +55,13 @@ namespace Verse
         /// <summary>Makes the map that a map file describes, then runs every map-generation step.</summary>
         public static Map NewMap(string file) => NewMap(XDocument.Load(file).Root);
 
-        public static Map NewMap(XElement root)
+        /// <summary>A saved game is a map file whose things hold their saved fields: the same reader, without map generation.</summary>
+        public static Map LoadGame(string file) => NewMap(XDocument.Load(file).Root, false);
+
+        public static Map NewMap(XElement root, bool generate = true)
         {
             Map map = new Map(Int(root, "width", 50), Int(root, "height", 50));
+            map.ticksGame = Int(root, "ticks", 0);
             Map.Current = map;
             map.Biome = DefDatabase<BiomeDef>.GetNamed((string)root.Attribute("biome") ?? "TemperateForest");
             foreach (FactionDef def in DefDatabase<FactionDef>.AllDefs)
@@ -65,6 +69,7 @@ namespace Verse
                 map.factionManager.AllFactions.Add(new Faction { def = def, name = def.label, loadID = map.factionManager.AllFactions.Count });
             }
             map.weatherManager.TransitionTo(WeatherDef.Named((string)root.Attribute("weather") ?? "Clear"));
+            map.weatherManager.ticksLeft = Int(root, "weatherTicksLeft", map.weatherManager.ticksLeft);
             map.activeMods.AddRange(root.Elements("mod").Select(e => e.Value));
             map.mapConditionManager.active.AddRange(root.Elements("condition").Select(e => MapConditionDef.Named(e.Value)));
             foreach (XElement area in root.Elements().Where(e => e.Name == "roof" || e.Name == "fog"))
@@ -77,16 +82,47 @@ namespace Verse
             }
             foreach (XElement el in root.Elements("thing"))
             {
+                if (el.Attribute("Class") != null)
+                {
+                    Thing t = (Thing)Activator.CreateInstance(DefLoader.FindType((string)el.Attribute("Class")));
+                    Scribe.Load(el, t);
+                    t.PostMake();
+                    Spawn(el, t, t.Position);
+                    continue;
+                }
                 foreach (IntVec3 c in Area(el))
                 {
                     PlaceThing(el, c);
                 }
             }
-            foreach (GenstepDef step in DefDatabase<GenstepDef>.AllDefs)
+            foreach (GenstepDef step in DefDatabase<GenstepDef>.AllDefs.Where(s => generate))
             {
                 step.genstep.Generate();
             }
             return map;
+        }
+
+        /// <summary>Writes the map and every spawned thing, through its ExposeData, as a map file that LoadGame reads back.</summary>
+        public static void SaveGame(string file)
+        {
+            Map map = Find.Map;
+            XElement root = new XElement("map", new XAttribute("width", map.Size.x), new XAttribute("height", map.Size.z), new XAttribute("biome", map.Biome.defName),
+                new XAttribute("weather", map.weatherManager.curWeather.defName), new XAttribute("weatherTicksLeft", map.weatherManager.ticksLeft), new XAttribute("ticks", map.ticksGame));
+            root.Add(map.activeMods.Select(m => new XElement("mod", m)));
+            root.Add(map.mapConditionManager.active.Select(c => new XElement("condition", c.defName)));
+            root.Add(map.AllCells.Where(c => map.roofed[map.IndexOf(c)]).Select(c => new XElement("roof", new XAttribute("x", c.x), new XAttribute("z", c.z))));
+            root.Add(map.AllCells.Where(c => map.fogged[map.IndexOf(c)]).Select(c => new XElement("fog", new XAttribute("x", c.x), new XAttribute("z", c.z))));
+            foreach (Thing t in map.things)
+            {
+                XElement el = Scribe.Save("thing", t);
+                Designation d = map.designationManager.designations.FirstOrDefault(x => x.target == t);
+                if (d != null)
+                {
+                    el.Add(new XAttribute("designation", d.def.defName));
+                }
+                root.Add(el);
+            }
+            root.Save(file);
         }
 
         private static IntVec3[] Area(XElement el)
@@ -129,11 +165,16 @@ namespace Verse
             t.stackCount = Int(el, "stack", 1);
             t.health = Int(el, "health", t.health);
             t.forbidden = (bool?)el.Attribute("forbidden") == true;
-            GenSpawn.Spawn(t, c);
+            Spawn(el, t, c);
             if ((bool?)el.Attribute("downed") == true)
             {
                 ((Pawn)t).healthTracker.ForceDowned();
             }
+        }
+
+        private static void Spawn(XElement el, Thing t, IntVec3 c)
+        {
+            GenSpawn.Spawn(t, c);
             if (el.Attribute("designation") != null)
             {
                 Find.DesignationManager.designations.Add(new Designation { target = t, def = DefDatabase<DesignationDef>.GetNamed((string)el.Attribute("designation")) });

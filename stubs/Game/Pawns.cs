@@ -302,9 +302,10 @@ namespace Verse
         public bool IsPrisonerOfColony => jailerFactionInt != null && jailerFactionInt == Faction.OfColony;
         public bool IsColonist => Faction != null && Faction == Faction.OfColony && RaceProps.humanoid && !IsPrisonerOfColony;
 
-        /// <summary>Makes every tracker that the class's own constructor has not made.</summary>
-        public void InitTrackers()
+        /// <summary>Makes every tracker that the class's own constructor, or a loaded game, has not made.</summary>
+        public override void PostMake()
         {
+            base.PostMake();
             pather = pather ?? new Pawn_PathFollower(this);
             drawer = drawer ?? new Pawn_DrawTracker(this);
             stances = stances ?? new Pawn_StanceTracker(this);
@@ -380,7 +381,6 @@ namespace Verse
             Pawn p = (Pawn)ThingMaker.MakeThing(kind.race);
             p.kindDef = kind;
             p.SetFactionDirect(faction);
-            p.InitTrackers();
             p.gender = Rand.Value < 0.5f ? Gender.Male : Gender.Female;
             p.ageTracker.age = kind.ageRange.RandomInRange;
             p.name = new PawnName { nick = kind.race.race.humanoid ? Nicks[made % Nicks.Length] + (made / Nicks.Length > 0 ? (made / Nicks.Length).ToString() : "") : kind.label };

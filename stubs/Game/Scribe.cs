@@ -131,6 +131,7 @@ namespace Verse
                 }
                 target = (T)Activator.CreateInstance(DefLoader.FindType(el.Attribute("Class").Value), ctorArgs);
                 Scribe.Load(el, target);
+                (target as Thing)?.PostMake();
             }
         }
     }

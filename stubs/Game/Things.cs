@@ -335,18 +335,40 @@ namespace RimWorld
         public static bool IsBurning(Thing t) => t.burning;
     }
 
-    public class DropPodInfo
+    public class DropPodInfo : IExposable
     {
         public List<Thing> containedThings = new List<Thing>();
         public int openDelay = 110;
         public bool leaveSlag;
         public Thing SingleContainedThing { set { containedThings.Add(value); } }
+
+        public void ExposeData()
+        {
+            Scribe_Values.LookValue(ref openDelay, "openDelay");
+            int count = containedThings.Count;
+            Scribe_Values.LookValue(ref count, "count");
+            for (int i = 0; i < count; i++)
+            {
+                Thing t = i < containedThings.Count ? containedThings[i] : null;
+                Scribe_Deep.LookDeep(ref t, "contained" + i);
+                if (i >= containedThings.Count)
+                {
+                    containedThings.Add(t);
+                }
+            }
+        }
     }
 
     /// <summary>Lands holding its things, and after its open delay puts them on the map.</summary>
     public class DropPod : Thing
     {
         public DropPodInfo info;
+
+        public override void ExposeData()
+        {
+            base.ExposeData();
+            Scribe_Deep.LookDeep(ref info, "info");
+        }
 
         public override void Tick()
         {

@@ -12,7 +12,7 @@ public static class Program
     {
         if (args.Length < 1)
         {
-            Console.WriteLine("usage: MAPFILE [incident DEFNAME | tick N | choose K | down FACTIONDEF]...");
+            Console.WriteLine("usage: MAPFILE [incident DEFNAME | tick N | choose K | down FACTIONDEF | save FILE | load FILE]...");
             return 2;
         }
         GameLoader.LoadDefs(Path.Combine(AppContext.BaseDirectory, "DalbeVo.dll"));
@@ -33,6 +33,13 @@ public static class Program
                     break;
                 case "choose":
                     Find.UIMapRoot.layers.Choose(int.Parse(args[i + 1]));
+                    break;
+                case "save":
+                    GameLoader.SaveGame(args[i + 1]);
+                    Console.WriteLine("saved " + args[i + 1]);
+                    break;
+                case "load":
+                    GameLoader.LoadGame(args[i + 1]);
                     break;
                 case "down":
                     // Stands in for the colonists' fight: every standing pawn of that faction goes down.
