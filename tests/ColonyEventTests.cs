@@ -12,8 +12,6 @@ namespace DalbeVo.Tests
 
         private static string[] Thoughts(Pawn p) => p.psychology.thoughts.thoughts.Select(t => t.def.defName).ToArray();
 
-        private static Thing[] Things(string def) => Find.ListerThings.ThingsOfDef(ThingDef.Named(def)).ToArray();
-
         [Fact]
         public void AnimalGenocideKillsAnimalsButSparesHumansAndTheTwoMechanoids()
         {
@@ -27,8 +25,8 @@ namespace DalbeVo.Tests
         {
             Game.Map("<thing def=\"GeothermalGenerator\" x=\"10\" z=\"10\" faction=\"Colony\" /><thing def=\"Wall\" x=\"13\" z=\"10\" faction=\"Colony\" />");
             Assert.True(Game.Fire("BrokenBuildingGeothermal"));
-            Assert.Empty(Things("GeothermalGenerator"));
-            Assert.Equal(300 - 10, Things("Wall").Single().health);
+            Assert.Empty(Game.Things("GeothermalGenerator"));
+            Assert.Equal(300 - 10, Game.Things("Wall").Single().health);
             Assert.Single(Find.History.events);
             Game.Map("<thing def=\"GeothermalGenerator\" x=\"10\" z=\"10\" />");
             Assert.False(Game.Fire("BrokenBuildingGeothermal"));
@@ -90,7 +88,7 @@ namespace DalbeVo.Tests
             Assert.False(Game.Fire("EclipseSubEventB"));
             Game.Map(Eclipse + Game.Colonists);
             Assert.True(Game.Fire("EclipseSubEventB"));
-            Thing metal = Things("Metal").Single();
+            Thing metal = Game.Things("Metal").Single();
             Assert.InRange(metal.stackCount, 225, 674);
             Assert.True(metal.forbidden);
             Assert.Contains("EclipseSubEventBMeteor", Thoughts(Game.Pawn("Ann")));
@@ -101,7 +99,7 @@ namespace DalbeVo.Tests
         {
             Game.Map(Game.Colonists);
             Assert.True(Game.Fire("MeteorShower"));
-            Thing[] metal = Things("Metal");
+            Thing[] metal = Game.Things("Metal");
             Assert.InRange(metal.Length, 4, 8);
             Assert.All(metal, m => Assert.True(m.forbidden && m.stackCount >= 35 && m.stackCount <= 224));
             Assert.Contains("MeteorShower", Thoughts(Game.Pawn("Bo")));
@@ -128,8 +126,8 @@ namespace DalbeVo.Tests
             Assert.True(Game.Fire("Nausea"));
             Pawn sick = Find.ListerPawns.FreeColonists.Single(p => Thoughts(p).Contains("Nauseated"));
             Assert.Equal(10f, sick.rest.Rest.CurLevel);
-            Assert.Equal(10, Things("FilthVomit").Sum(v => v.stackCount));
-            Assert.All(Things("FilthVomit"), v => Assert.True((v.Position - sick.Position).LengthHorizontalSquared <= 9));
+            Assert.Equal(10, Game.Things("FilthVomit").Sum(v => v.stackCount));
+            Assert.All(Game.Things("FilthVomit"), v => Assert.True((v.Position - sick.Position).LengthHorizontalSquared <= 9));
         }
 
         [Fact]

@@ -12,8 +12,6 @@ namespace DalbeVo.Tests
     {
         private const string Wealth = "<thing def=\"Silver\" x=\"10\" z=\"10\" stack=\"40000\" />";
 
-        private static Thing[] Things(string def) => Find.ListerThings.ThingsOfDef(ThingDef.Named(def)).ToArray();
-
         [Fact]
         public void BlackVoidCountsDownDarkensTakesTheDownedAndLeavesWithTheDark()
         {
@@ -30,7 +28,7 @@ namespace DalbeVo.Tests
             Pawn[] voids = Find.ListerPawns.AllPawns.Where(p => p.def.label == "Void").ToArray();
             Assert.InRange(voids.Length, 29, 31);
             Assert.All(voids, v => Assert.Equal(SanityState.Mauling, v.MindState.Sanity));
-            while (Things("BVcounter").Length > 0)
+            while (Game.Things("BVcounter").Length > 0)
             {
                 Game.Tick(100);
             }
@@ -46,11 +44,11 @@ namespace DalbeVo.Tests
             Assert.True(Game.Fire("Earthquake"));
             Game.Tick(2000);
             Assert.InRange(Find.CameraMap.shaker.shakes, 500, 1999);
-            Assert.Empty(Things("EQcounter"));
+            Assert.Empty(Game.Things("EQcounter"));
             Assert.Equal(2, Find.History.events.Count);
             int strong = Find.History.events[1].text.Contains("损坏严重") ? 1 : 0;
-            Assert.All(Things("Wall").Where(w => w.Faction != null), w => Assert.InRange(300 - w.health, strong == 1 ? 25 : 1, strong == 1 ? 49 : 9));
-            Assert.Equal(300, Things("Wall").Single(w => w.Faction == null).health);
+            Assert.All(Game.Things("Wall").Where(w => w.Faction != null), w => Assert.InRange(300 - w.health, strong == 1 ? 25 : 1, strong == 1 ? 49 : 9));
+            Assert.Equal(300, Game.Things("Wall").Single(w => w.Faction == null).health);
         }
 
         [Fact]
@@ -65,10 +63,10 @@ namespace DalbeVo.Tests
             Game.Tick(15000);
             Assert.Equal(2, Find.ListerPawns.AllPawns.Count(p => p.Faction != null && p.Faction.def.defName == "Spacer"));
             Assert.Single(Find.ListerPawns.AllPawns, p => p.def.defName == "Abomination" && p.Faction.def.defName == "Abomination");
-            Assert.True(Things("FilthBlood").Sum(b => b.stackCount) >= 80);
+            Assert.True(Game.Things("FilthBlood").Sum(b => b.stackCount) >= 80);
             Game.Tick(10000);
             Assert.DoesNotContain(Find.ListerPawns.AllPawns, p => p.def.defName == "Abomination");
-            Assert.Empty(Things("MTcounter"));
+            Assert.Empty(Game.Things("MTcounter"));
             Assert.Equal(3, Find.History.events.Count);
         }
 
@@ -80,7 +78,7 @@ namespace DalbeVo.Tests
             Game.Fire("MysteriousTransmission");
             Game.Tick(2);
             Assert.Single(Find.History.events);
-            Assert.Empty(Things("DropPod"));
+            Assert.Empty(Game.Things("DropPod"));
         }
 
         [Fact]
@@ -98,7 +96,7 @@ namespace DalbeVo.Tests
             Game.Tick(1);
             Assert.Equal(SanityState.Normal, dazed.MindState.Sanity);
             Assert.Contains(dazed.Name.nick + "混乱结束了", Find.History.events.Last().text);
-            Assert.Empty(Things("RPcounter"));
+            Assert.Empty(Game.Things("RPcounter"));
         }
 
         [Fact]
@@ -111,7 +109,7 @@ namespace DalbeVo.Tests
             Assert.Equal("Dark", Find.WeatherManager.curWeather.defName);
             Game.Tick(200);
             Assert.Equal("Clear", Find.WeatherManager.curWeather.defName);
-            Assert.Empty(Things("SScounter"));
+            Assert.Empty(Game.Things("SScounter"));
         }
 
         [Fact]
@@ -123,11 +121,11 @@ namespace DalbeVo.Tests
                 Game.Map(Game.Colonists, seed: seed);
                 Assert.True(Game.Fire("SuspiciousCrates"));
                 Game.Tick(200);
-                int crates = Things("Crate").Length;
+                int crates = Game.Things("Crate").Length;
                 Assert.InRange(crates, 3, 14);
                 Game.Tick(12300);
-                Assert.Empty(Things("Crate"));
-                Assert.Empty(Things("SCcounter"));
+                Assert.Empty(Game.Things("Crate"));
+                Assert.Empty(Game.Things("SCcounter"));
                 if (Find.Map.brains.Any())
                 {
                     openings.Add("raid");
@@ -147,10 +145,10 @@ namespace DalbeVo.Tests
             Game.Map(Game.Colonists);
             Game.Fire("SuspiciousCrates");
             Game.Tick(501);
-            Things("Crate")[0].Destroy();
+            Game.Things("Crate")[0].Destroy();
             Game.Tick(12000);
-            Assert.NotEmpty(Things("Crate"));
-            Assert.Single(Things("SCcounter"));
+            Assert.NotEmpty(Game.Things("Crate"));
+            Assert.Single(Game.Things("SCcounter"));
         }
     }
 }

@@ -9,8 +9,6 @@ namespace DalbeVo.Tests
     /// <summary>The flash flood, the hyper tornado and the tusk bears (jobs 13, 14, 39).</summary>
     public class CreatureTests
     {
-        private static Thing[] Things(string def) => Find.ListerThings.ThingsOfDef(ThingDef.Named(def)).ToArray();
-
         private const string Plants = "<thing def=\"PlantPotato\" x=\"1\" z=\"1\" w=\"38\" h=\"38\" />";
 
         [Fact]
@@ -22,14 +20,14 @@ namespace DalbeVo.Tests
             Assert.False(Game.Fire("FlashFlood"));
             Game.Map(Plants, "weather=\"Rain\"");
             Assert.True(Game.Fire("FlashFlood"));
-            FloodWater flood = (FloodWater)Things("FloodWater").Single();
+            FloodWater flood = (FloodWater)Game.Things("FloodWater").Single();
             Assert.Equal("Flood Water", flood.Label);
             Assert.Equal("Awash (size 0.1)", flood.InfoStringAddon);
             Game.Tick(40);
             Assert.Equal(1.75f, flood.CurrentSize());
             Game.Tick(400);
-            Assert.True(Things("FloodWater").Length > 1);
-            Assert.All(Things("FloodWater"), f => Assert.Contains(Find.ThingGrid.ThingsListAt(f.Position), t => t.Flammable));
+            Assert.True(Game.Things("FloodWater").Length > 1);
+            Assert.All(Game.Things("FloodWater"), f => Assert.Contains(Find.ThingGrid.ThingsListAt(f.Position), t => t.Flammable));
             Assert.Contains(Find.ThingGrid.ThingsListAt(flood.Position), t => t.Flammable && t.health < t.def.maxHealth);
         }
 
@@ -38,17 +36,17 @@ namespace DalbeVo.Tests
         {
             Game.Map("<thing def=\"PlantPotato\" x=\"10\" z=\"10\" />", "weather=\"Clear\"");
             FloodSpread.TryStartFloodWaterIn(new IntVec3(5, 0, 5), 1f);
-            Assert.Empty(Things("FloodWater"));
+            Assert.Empty(Game.Things("FloodWater"));
             FloodSpread.TryStartFloodWaterIn(new IntVec3(10, 0, 10), 1f);
             FloodSpread.TryStartFloodWaterIn(new IntVec3(10, 0, 10), 1f);
-            FloodWater flood = (FloodWater)Things("FloodWater").Single();
+            FloodWater flood = (FloodWater)Game.Things("FloodWater").Single();
             Find.ThingGrid.ThingsListAt(flood.Position).First(t => t.Flammable).Destroy();
             Game.Tick(80);
             Assert.True(flood.Destroyed);
             Game.Map("<thing def=\"PlantPotato\" x=\"10\" z=\"10\" />", "weather=\"Clear\"");
             FloodSpread.TryStartFloodWaterIn(new IntVec3(10, 0, 10), 1f);
             Game.Tick(60);
-            Assert.Empty(Things("FloodWater"));
+            Assert.Empty(Game.Things("FloodWater"));
         }
 
         [Theory]
@@ -57,7 +55,7 @@ namespace DalbeVo.Tests
         public void AFloodOf555TilesClearsTheRainAfterAThousandTicks(int tiles, string weather)
         {
             Game.Map("<thing def=\"PlantPotato\" x=\"0\" z=\"0\" w=\"37\" h=\"14\" /><thing def=\"PlantPotato\" x=\"0\" z=\"14\" w=\"" + (tiles - 37 * 14) + "\" />", "weather=\"Rain\"");
-            foreach (Thing plant in Things("PlantPotato"))
+            foreach (Thing plant in Game.Things("PlantPotato"))
             {
                 FloodSpread.TryStartFloodWaterIn(plant.Position, 1f);
             }
@@ -85,8 +83,8 @@ namespace DalbeVo.Tests
                 + "<thing def=\"Muffalo\" x=\"21\" z=\"20\" /><thing def=\"Silver\" x=\"20\" z=\"21\" stack=\"50\" /><thing def=\"Wall\" x=\"19\" z=\"19\" /><thing def=\"Wall\" x=\"25\" z=\"25\" />");
             Pawn tornado = Find.ListerPawns.AllPawns.Single(p => p.def.defName == "HyperTornado");
             Game.Tick(1);
-            Assert.Empty(Things("Muffalo").Concat(Things("Silver")));
-            Assert.Single(Things("Wall"));
+            Assert.Empty(Game.Things("Muffalo").Concat(Game.Things("Silver")));
+            Assert.Single(Game.Things("Wall"));
             Assert.Equal(2, Find.ListerPawns.FreeColonists.Count());
             Assert.Contains("Pawns/HyperTornado", UnityEngine.Graphics.drawnThisFrame.Single());
             Assert.EndsWith("rotated 15 degrees", UnityEngine.Graphics.drawnThisFrame.Single());
@@ -96,7 +94,7 @@ namespace DalbeVo.Tests
             Game.Tick(1);
             Assert.True(Game.Pawn("Ann").Downed);
             Assert.False(Game.Pawn("Bo").Downed);
-            Assert.Single(Things("FilthBlood"), b => (b.Position - tornado.Position).LengthHorizontalSquared <= 2);
+            Assert.Single(Game.Things("FilthBlood"), b => (b.Position - tornado.Position).LengthHorizontalSquared <= 2);
 
             tornado.TakeDamage(new DamageInfo(DamageTypeDefOf.Blunt, 100));
             Assert.Equal(450, tornado.health);

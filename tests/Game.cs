@@ -31,6 +31,8 @@ namespace DalbeVo.Tests
             }
         }
 
+        public static Thing[] Things(string def) => Find.ListerThings.ThingsOfDef(ThingDef.Named(def)).ToArray();
+
         public static Pawn Pawn(string nick) => Find.ListerPawns.AllPawns.Single(p => p.Name.nick == nick);
 
         /// <summary>How many letters hold the text, with runs of spaces read as one, as the start prints them.</summary>

@@ -6,11 +6,11 @@ using RimWorld;
 
 namespace Verse.AI
 {
-    public enum SanityState { Normal, None, Minor, Insane, Lunacy, DazedWander, Panic, Mauling, TantrumAnger, Warden, JobRunning }
-    public enum JobCondition { None, Succeeded, Incompletable, InterruptForced }
+    public enum SanityState { Normal, None, Minor, Insane, DazedWander, Panic, Mauling, TantrumAnger, Warden, JobRunning }
+    public enum JobCondition { Succeeded, Incompletable, InterruptForced }
     public enum TargetIndex { A, B }
-    public enum PathMode { Touch, OnCell }
-    public enum DutyType { Wander, Steal, SlaveAssault, Build, Assault }
+    public enum PathMode { Touch }
+    public enum DutyType { Wander, Steal, SlaveAssault, Build }
     public enum ToilCompleteMode { Instant, Delay, Never }
 
     public class PawnDuty

@@ -35,7 +35,7 @@ namespace Verse
         }
     }
 
-    public enum EntityType { Undefined, Pawn, Building, Structure, BuildingOrnament, Corpse, Item, Filth, Plant, Projectile, Mote }
+    public enum EntityType { Undefined, Pawn, Building, Structure, BuildingOrnament, Corpse, Item, Filth, Plant, Projectile }
     public enum EntityCategory { Undefined, Pawn, Item, Building, Filth, Plant, Projectile, Ethereal }
     public enum EquipmentType { None, Primary }
 

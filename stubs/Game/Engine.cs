@@ -7,10 +7,7 @@ namespace UnityEngine
 {
     public static class Random
     {
-        public static int seed { set { Rand.Seed = value; } }
-        public static float value => Rand.Value;
         public static int Range(int min, int max) => Rand.Range(min, max);
-        public static float Range(float min, float max) => min + (max - min) * Rand.Value;
     }
 
     public struct Vector3

@@ -66,7 +66,7 @@ namespace Verse
             map.Biome = DefDatabase<BiomeDef>.GetNamed((string)root.Attribute("biome") ?? "TemperateForest");
             foreach (FactionDef def in DefDatabase<FactionDef>.AllDefs)
             {
-                map.factionManager.AllFactions.Add(new Faction { def = def, name = def.label, loadID = map.factionManager.AllFactions.Count });
+                map.factionManager.AllFactions.Add(new Faction { def = def, name = def.label });
             }
             map.weatherManager.TransitionTo(WeatherDef.Named((string)root.Attribute("weather") ?? "Clear"));
             map.weatherManager.ticksLeft = Int(root, "weatherTicksLeft", map.weatherManager.ticksLeft);

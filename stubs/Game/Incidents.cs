@@ -29,13 +29,11 @@ namespace RimWorld
         public virtual bool TryExecute(IncidentParms parms) => false;
     }
 
-    public class Faction : IExposable
+    public class Faction
     {
         public FactionDef def;
         public string name;
-        public int loadID;
         public static Faction OfColony => Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Colony"));
-        public void ExposeData() { }
         public override string ToString() => name;
     }
 

@@ -472,7 +472,7 @@ namespace Verse
         public void TeachOpportunity(ConceptDef def, Thing subject, OpportunityType type) { }
     }
 
-    public enum OpportunityType { Critical, Important, GoodToKnow }
+    public enum OpportunityType { Critical }
 
     public class CameraShaker
     {

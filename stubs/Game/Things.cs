@@ -7,8 +7,8 @@ using UnityEngine;
 
 namespace Verse
 {
-    public enum DestroyMode { Vanish, Kill, Deconstruct }
-    public enum ThingPlaceMode { Direct, Near }
+    public enum DestroyMode { Vanish, Kill }
+    public enum ThingPlaceMode { Direct }
     public enum BodyPartDepth { Inside, Outside }
 
     public class BodyPartDamageInfo
