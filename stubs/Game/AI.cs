@@ -1,4 +1,4 @@
-// Stands in for the game (Verse.AI): jobs and their drivers and toils, think nodes, duties and sanity.
+// Stands in for the game: jobs and their drivers and toils, think nodes, duties and sanity.
 using System;
 using System.Collections.Generic;
 using System.Linq;

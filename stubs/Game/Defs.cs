@@ -1,4 +1,4 @@
-// Stands in for the game (Verse and RimWorld): defs, their database, the DefOf classes, and the XML loader.
+// Stands in for the game: defs, their database, the DefOf classes, and the XML loader.
 using System;
 using System.Collections;
 using System.Collections.Generic;

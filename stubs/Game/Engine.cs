@@ -1,4 +1,4 @@
-// Stands in for the engine (UnityEngine and VerseBase): the few types the mod calls, plain.
+// Stands in for the engine: the few types the mod calls, plain.
 using System.Collections.Generic;
 using System.IO;
 using Verse;

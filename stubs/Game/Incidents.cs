@@ -1,4 +1,4 @@
-// Stands in for the game (Verse and RimWorld): incidents and the game's own workers, factions, letters,
+// Stands in for the game: incidents and the game's own workers, factions, letters,
 // messages, the log, dialogs, designations, sounds and drawing helpers.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stands in for the game (Verse): cells, the map and its grids, the cell finders, randomness and Find.
+// Stands in for the game: cells, the map and its grids, the cell finders, randomness and Find.
 using System;
 using System.Collections.Generic;
 using System.Linq;

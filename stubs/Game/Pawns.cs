@@ -1,4 +1,4 @@
-// Stands in for the game (Verse and RimWorld): pawns, their trackers, generation, sanity and thoughts.
+// Stands in for the game: pawns, their trackers, generation, sanity and thoughts.
 using System;
 using System.Collections.Generic;
 using System.Linq;

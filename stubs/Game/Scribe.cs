@@ -1,4 +1,4 @@
-// Stands in for the game (Verse): the Scribe that writes and reads a saved game as XML through ExposeData.
+// Stands in for the game: the Scribe that writes and reads a saved game as XML through ExposeData.
 using System;
 using System.Globalization;
 using System.Linq;

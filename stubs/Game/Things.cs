@@ -1,4 +1,4 @@
-// Stands in for the game (Verse and RimWorld): things, their spawning, damage, explosions, projectiles and drop pods.
+// Stands in for the game: things, their spawning, damage, explosions, projectiles and drop pods.
 using System;
 using System.Collections.Generic;
 using System.Linq;
