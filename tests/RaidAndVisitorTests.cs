@@ -12,15 +12,6 @@ namespace DalbeVo.Tests
     {
         private const string Wealth = "<thing def=\"Silver\" x=\"10\" z=\"10\" stack=\"30000\" />";
 
-        /// <summary>What the start's `down` command does: the colonists' fight, won.</summary>
-        private static void Down(string faction)
-        {
-            foreach (Pawn p in Find.ListerPawns.AllPawns.Where(p => p.Faction != null && p.Faction.def.defName == faction))
-            {
-                p.healthTracker.ForceDowned();
-            }
-        }
-
         [Fact]
         public void FactionWarSendsRoundsThenEndsInALastRaidOrARetreat()
         {
@@ -36,7 +27,7 @@ namespace DalbeVo.Tests
                 while (Find.ListerThings.ThingsOfDef(ThingDef.Named("FWcounter")).Count > 0)
                 {
                     Game.Tick(1000);
-                    Down("Pirate");
+                    GameLoader.DownFaction("Pirate");
                 }
                 Assert.InRange(Game.Letters("Enemy raid"), 2, 5);
                 Assert.Equal(Game.Letters("Friendly help"), Game.Letters("Enemy raid") - Game.Letters("外乡人已经派遣"));
@@ -141,7 +132,7 @@ namespace DalbeVo.Tests
             Game.Tick(661);
             Pawn hunter = Find.ListerPawns.AllPawns.Single(p => p.Faction.def.defName == "Pirate");
             Assert.Equal("Hunt", hunter.jobs.curJob.def.defName);
-            Down("Pirate");
+            GameLoader.DownFaction("Pirate");
             Game.Tick(2000);
             Thing silver = Find.ListerThings.ThingsOfDef(ThingDef.Named("Silver")).Single();
             Assert.Equal(stranger.Position, silver.Position);

@@ -54,6 +54,9 @@ namespace Verse.AI
         private int version;
         private int ticksLeftThisToil;
 
+        /// <summary>The driver being run now: toils act for it.</summary>
+        [ThreadStatic] public static JobDriver Current;
+
         public JobDriver(Pawn pawn) { this.pawn = pawn; }
         protected abstract IEnumerable<Toil> MakeNewToils();
 
@@ -94,7 +97,7 @@ namespace Verse.AI
             }
             for (int guard = 0; guard < 20 && pawn.jobs.curDriver == this; guard++)
             {
-                Toils_Combat.Driver = this;
+                Current = this;
                 Toil toil = toils[index];
                 int v = version;
                 if (!initDone)
@@ -169,15 +172,15 @@ namespace Verse.AI
             Toil toil = new Toil { defaultCompleteMode = ToilCompleteMode.Never };
             toil.tickAction = () =>
             {
-                Pawn p = Driver.pawn;
-                TargetPack t = p.jobs.curJob.GetTarget(ind);
-                if (Touching(p, t))
+                JobDriver d = JobDriver.Current;
+                TargetPack t = d.job.GetTarget(ind);
+                if (Touching(d.pawn, t))
                 {
-                    p.jobs.curDriver.ReadyForNextToil();
+                    d.ReadyForNextToil();
                 }
                 else
                 {
-                    p.pather.StartPath(t.Loc);
+                    d.pawn.pather.StartPath(t.Loc);
                 }
             };
             return toil;
@@ -189,14 +192,11 @@ namespace Verse.AI
             Toil toil = new Toil { defaultCompleteMode = ToilCompleteMode.Delay, defaultDuration = 30 };
             toil.initAction = () =>
             {
-                Pawn p = Driver.pawn;
-                p.jobs.curJob.GetTarget(ind).Thing?.TakeDamage(new DamageInfo(DamageTypeDefOf.Cut, 10, p));
+                JobDriver d = JobDriver.Current;
+                d.job.GetTarget(ind).Thing?.TakeDamage(new DamageInfo(DamageTypeDefOf.Cut, 10, d.pawn));
             };
             return toil;
         }
-
-        /// <summary>The driver being run now: toils act for it.</summary>
-        [ThreadStatic] public static JobDriver Driver;
     }
 
     public static class Toils_Jump
@@ -206,10 +206,10 @@ namespace Verse.AI
             Toil toil = new Toil();
             toil.initAction = () =>
             {
-                Pawn p = Toils_Combat.Driver.pawn;
-                if (!Toils_Combat.Touching(p, p.jobs.curJob.GetTarget(ind)))
+                JobDriver d = JobDriver.Current;
+                if (!Toils_Combat.Touching(d.pawn, d.job.GetTarget(ind)))
                 {
-                    p.jobs.curDriver.JumpToToil(jumpTo);
+                    d.JumpToToil(jumpTo);
                 }
             };
             return toil;
@@ -218,7 +218,7 @@ namespace Verse.AI
         public static Toil Jump(Toil jumpTo)
         {
             Toil toil = new Toil();
-            toil.initAction = () => Toils_Combat.Driver.JumpToToil(jumpTo);
+            toil.initAction = () => JobDriver.Current.JumpToToil(jumpTo);
             return toil;
         }
     }

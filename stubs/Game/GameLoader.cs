@@ -84,9 +84,7 @@ namespace Verse
             {
                 if (el.Attribute("Class") != null)
                 {
-                    Thing t = (Thing)Activator.CreateInstance(DefLoader.FindType((string)el.Attribute("Class")));
-                    Scribe.Load(el, t);
-                    t.PostMake();
+                    Thing t = (Thing)Scribe.LoadNew(el);
                     Spawn(el, t, t.Position);
                     continue;
                 }
@@ -95,9 +93,12 @@ namespace Verse
                     PlaceThing(el, c);
                 }
             }
-            foreach (GenstepDef step in DefDatabase<GenstepDef>.AllDefs.Where(s => generate))
+            if (generate)
             {
-                step.genstep.Generate();
+                foreach (GenstepDef step in DefDatabase<GenstepDef>.AllDefs)
+                {
+                    step.genstep.Generate();
+                }
             }
             return map;
         }
@@ -169,6 +170,15 @@ namespace Verse
             if ((bool?)el.Attribute("downed") == true)
             {
                 ((Pawn)t).healthTracker.ForceDowned();
+            }
+        }
+
+        /// <summary>The start's stand-in for the colonists' fight: every standing pawn of the faction goes down.</summary>
+        public static void DownFaction(string factionDef)
+        {
+            foreach (Pawn p in Find.ListerPawns.AllPawns.Where(p => p.Faction != null && p.Faction.def.defName == factionDef && !p.Downed))
+            {
+                p.healthTracker.ForceDowned();
             }
         }
 

@@ -216,7 +216,7 @@ namespace Verse
                 }
             }
             Graphics.drawnThisFrame.Clear();
-            foreach (Thing t in things.ToList())
+            foreach (Thing t in things)
             {
                 t.Draw();
             }

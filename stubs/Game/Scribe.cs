@@ -30,6 +30,15 @@ namespace Verse
         /// <summary>Reads one object's fields back from its element.</summary>
         public static void Load(XElement el, IExposable obj) { Run(LoadSaveMode.LoadingVars, el, obj); }
 
+        /// <summary>Rebuilds a saved object of its element's class; a thing is then made whole from its def.</summary>
+        public static IExposable LoadNew(XElement el, params object[] ctorArgs)
+        {
+            IExposable obj = (IExposable)Activator.CreateInstance(DefLoader.FindType(el.Attribute("Class").Value), ctorArgs);
+            Load(el, obj);
+            (obj as Thing)?.PostMake();
+            return obj;
+        }
+
         private static void Run(LoadSaveMode runMode, XElement el, IExposable obj)
         {
             LoadSaveMode oldMode = mode;
@@ -129,9 +138,7 @@ namespace Verse
                 {
                     return;
                 }
-                target = (T)Activator.CreateInstance(DefLoader.FindType(el.Attribute("Class").Value), ctorArgs);
-                Scribe.Load(el, target);
-                (target as Thing)?.PostMake();
+                target = (T)Scribe.LoadNew(el, ctorArgs);
             }
         }
     }

@@ -42,11 +42,7 @@ public static class Program
                     GameLoader.LoadGame(args[i + 1]);
                     break;
                 case "down":
-                    // Stands in for the colonists' fight: every standing pawn of that faction goes down.
-                    foreach (Pawn p in Find.ListerPawns.AllPawns.Where(p => p.Faction != null && p.Faction.def.defName == args[i + 1] && !p.Downed))
-                    {
-                        p.healthTracker.ForceDowned();
-                    }
+                    GameLoader.DownFaction(args[i + 1]);
                     break;
                 default:
                     Console.WriteLine("unknown command " + args[i]);
