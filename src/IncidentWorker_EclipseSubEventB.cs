@@ -22,13 +22,8 @@ namespace DalbeVo
                     where col.IsColonist
                     select col).ToList();
                 var loc = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable() && !sq.Fogged());
-                // strikeLoc is kept on the worker instance, so once set it is never replaced;
-                // later runs draw sparks at the first location while explosions and metal use the
-                // new loc.
-                if (!strikeLoc.IsValid)
-                {
-                    this.strikeLoc = loc;
-                }
+                // The sparks are thrown where this strike lands.
+                this.strikeLoc = loc;
                 Vector3 drawPos = strikeLoc.ToVector3Shifted();
                 for (int index = 0; index < 15; index++)
                 {

@@ -39,12 +39,10 @@ namespace DalbeVo
                 {
                     for (int i = 0; i <= dDoor; i++)
                     {
-                        // Each inner pass picks a random door per element rather than the element
-                        // itself, so some doors may be hit several times and others not at all in
-                        // one pass.
+                        // Each inner pass blasts every door of the list once.
                         foreach (var d in Door.InRandomOrder())
                         {
-                            Building_Door dr = Door.RandomListElement();
+                            Building_Door dr = d;
                             GenExplosion.DoExplosion(dr.Position, 1f, DamageTypeDefOf.Flame, null);
                             // Each hit is a 1-cell flame blast plus 300 bomb damage to the door.
                             dr.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 300, null));
@@ -52,7 +50,7 @@ namespace DalbeVo
 
                         foreach (var d in Autodoor.InRandomOrder())
                         {
-                            Building_Door da = Autodoor.RandomListElement();
+                            Building_Door da = d;
                             GenExplosion.DoExplosion(da.Position, 1f, DamageTypeDefOf.Flame, null);
                             da.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 300, null));
                         }
@@ -70,14 +68,14 @@ namespace DalbeVo
                     {
                         foreach (var d in Door.InRandomOrder())
                         {
-                            Building_Door dr = Door.RandomListElement();
+                            Building_Door dr = d;
                             GenExplosion.DoExplosion(dr.Position, 1f, DamageTypeDefOf.Flame, null);
                             dr.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 300, null));
                         }
 
                         foreach (var d in Autodoor.InRandomOrder())
                         {
-                            Building_Door da = Autodoor.RandomListElement();
+                            Building_Door da = d;
                             GenExplosion.DoExplosion(da.Position, 1f, DamageTypeDefOf.Flame, null);
                             da.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 300, null));
                         }

@@ -17,9 +17,8 @@ namespace DalbeVo
                 if (Find.ListerPawns.PrisonersOfColonyCount > 1)
                 {
                     Pawn pawn;
-                    // The attacker must be a prisoner that is neither downed nor in bed; the
-                    // attacker can be the same pawn as the target.
-                    if (!Find.ListerPawns.PrisonersOfColony.Where((Pawn col) => col.Downed == false && !col.InBed()).TryRandomElement(out pawn))
+                    // The attacker must be another prisoner that is neither downed nor in bed.
+                    if (!Find.ListerPawns.PrisonersOfColony.Where((Pawn col) => col != target && col.Downed == false && !col.InBed()).TryRandomElement(out pawn))
                     {
                         return false;
                     }

@@ -24,8 +24,8 @@ namespace DalbeVo
 		private IntVec3 place;
 		private int i;
 		/// <summary>
-		/// Death or loss threshold in percent, drawn from 40 to 99. A roll below it counts as the
-		/// bad outcome.
+		/// Odds in percent, drawn from 40 to 99: of survival in scenario 0, of the bad outcome in
+		/// the others. A roll below it counts as that outcome.
 		/// </summary>
 		private int chance;
 		
@@ -47,10 +47,10 @@ namespace DalbeVo
 				int stackCount;
 				if (i == 0)
 				{
-					// Integer Range excludes its max, so num is 0 to 99 and the bad outcome has
-					// exactly chance percent odds.
+					// Integer Range excludes its max, so num is 0 to 99 and the colonist survives
+					// with exactly chance percent odds, as the dialog states.
 					num = UnityEngine.Random.Range(0, 100);
-					if (num < chance)
+					if (num >= chance)
 					{
 						string text = pawn.Name.nick + "打开箱子的过程中遇难.                                           \n\n查看    " + pawn.Name.nick+"最后的位置找到银.                             ";
 						Find.History.AddGameEvent(text, GameEventType.BadNonUrgent, true, place, string.Empty);

@@ -33,9 +33,9 @@ namespace DalbeVo
 		public override void ExposeData()
 		{
 			base.ExposeData();
-			// Only time, doOnce and hasStarted are saved; sequence and rounds start again after a
-			// load.
 			Scribe_Values.LookValue<int>(ref this.time, "Time", 0, false);
+			Scribe_Values.LookValue<int>(ref this.sequence, "Sequence", 0, false);
+			Scribe_Values.LookValue<int>(ref this.rounds, "Rounds", 0, false);
 			Scribe_Values.LookValue<bool>(ref doOnce, "Doonce",false,true);
 			Scribe_Values.LookValue<bool>(ref hasStarted, "HasStarted",false,true);
 		}

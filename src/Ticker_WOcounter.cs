@@ -25,17 +25,17 @@ namespace DalbeVo
         public override void ExposeData()
         {
             base.ExposeData();
-            // Pawn, pawnStart and hasHelp are not saved; after a load hasHelp is false, so a
-            // started event no longer pays out.
             Scribe_Values.LookValue<int>(ref this.time, "Time", 0, false);
             Scribe_Values.LookValue<bool>(ref this.hasStarted, "HasStarted", false, true);
+            Scribe_Values.LookValue<bool>(ref this.hasHelp, "HasHelp", false, true);
+            Scribe_Values.LookValue<IntVec3>(ref this.pawnStart, "PawnStart", IntVec3.Invalid, false);
             Scribe_Values.LookValue<string>(ref this.traderName, "TraderName", null, false);
         }
 		
 		public override void SpawnSetup()
         {
 			base.SpawnSetup();
-			if(this.hasStarted == false)
+			if(this.traderName == null)
 			{
 				// The chosen pawn is marked by setting its rest to 100, which also keeps it from
 				// being picked again by this test.

@@ -92,6 +92,8 @@ namespace DalbeVo.Tests
             Assert.InRange(metal.stackCount, 225, 674);
             Assert.True(metal.forbidden);
             Assert.Contains("EclipseSubEventBMeteor", Thoughts(Game.Pawn("Ann")));
+            Assert.True(Game.Fire("EclipseSubEventB"));
+            Assert.Equal("MOTE: micro sparks at " + Game.Things("Metal").Last().Position.ToVector3Shifted(), Log.lines.Last(l => l.StartsWith("MOTE")));
         }
 
         [Fact]

@@ -31,6 +31,16 @@ namespace DalbeVo.Tests
             }
         }
 
+        /// <summary>
+        /// Saves the game and loads it back, as the start's save and load commands do.
+        /// </summary>
+        public static void SaveAndLoad()
+        {
+            string file = Path.GetTempFileName();
+            GameLoader.SaveGame(file);
+            GameLoader.LoadGame(file);
+        }
+
         public static Thing[] Things(string def) => Find.ListerThings.ThingsOfDef(ThingDef.Named(def)).ToArray();
 
         public static Pawn Pawn(string nick) => Find.ListerPawns.AllPawns.Single(p => p.Name.nick == nick);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Verse;
 using Verse.AI;
 using Xunit;
@@ -25,10 +26,13 @@ namespace DalbeVo.Tests
         [Fact]
         public void PrisonBreakBlastsTheDoorsAndUpsetsOnlyWhenAutodoorsOutnumberDoors()
         {
-            Game.Map(Game.Colonists + Prisoners(5) + Doors(2, 1));
-            Assert.True(Game.Fire("PrisonBreak"));
-            Assert.All(Find.ListerBuildings.allBuildingsColonist, d => Assert.True(d.health < d.def.maxHealth));
-            Assert.False(Thought("Ann", "PrisonBreak"));
+            for (int seed = 1; seed < 20; seed++)
+            {
+                Game.Map(Game.Colonists + Prisoners(5) + Doors(2, 1), seed: seed);
+                Assert.True(Game.Fire("PrisonBreak"));
+                Assert.Empty(Find.ListerBuildings.allBuildingsColonist);
+                Assert.False(Thought("Ann", "PrisonBreak"));
+            }
             Game.Map(Game.Colonists + Prisoners(5) + Doors(1, 2));
             Assert.True(Game.Fire("PrisonBreak"));
             Assert.True(Thought("Ann", "PrisonBreak"));
@@ -55,10 +59,14 @@ namespace DalbeVo.Tests
         [Fact]
         public void PrisonerAssaultPunchesAFellowPrisoner()
         {
-            Game.Map(Prisoners(2));
-            Assert.True(Game.Fire("PrisonerAssault"));
-            Pawn hurt = Find.ListerPawns.PrisonersOfColony.Single(p => p.health == 90);
-            Assert.True(Game.Letter(hurt.Name.nick + "的脸"));
+            for (int seed = 1; seed < 10; seed++)
+            {
+                Game.Map(Prisoners(2), seed: seed);
+                Assert.True(Game.Fire("PrisonerAssault"));
+                Pawn hurt = Find.ListerPawns.PrisonersOfColony.Single(p => p.health == 90);
+                Pawn attacker = Find.ListerPawns.PrisonersOfColony.Single(p => p != hurt);
+                Assert.True(Game.Letter(attacker.Name.nick + "因为愤怒失去控制,用拳猛击囚友 " + hurt.Name.nick + "的脸"));
+            }
             Game.Map(Prisoners(1));
             Assert.False(Game.Fire("PrisonerAssault"));
             Game.Map("");
@@ -131,12 +139,17 @@ namespace DalbeVo.Tests
                 int scenario = story.Contains("银石") ? 0 : story.Contains("山洞") ? 1 : story.Contains("农作物") ? 2 : 3;
                 int option = seed % 2 + 1;
                 seen.Add(scenario + "/" + option);
+                // Scenario 0 states the odds that the colonist survives; the roll is the option's first.
+                Rand.Seed = seed;
+                bool survives = UnityEngine.Random.Range(0, 100) < int.Parse(Regex.Match(story, "(\\d+)%").Groups[1].Value);
+                Rand.Seed = seed;
                 Find.UIMapRoot.layers.Choose(option);
                 Assert.Empty(Find.UIMapRoot.layers);
                 Assert.Single(Find.History.events, e => e.text != "Blight: 3 crop plants died.");
                 Assert.Equal(scenario == 2, Find.ListerThings.ThingsOfDef(ThingDef.Named("PlantPotato")).Count == 0);
                 bool lost = Find.ListerPawns.FreeColonists.Count() == 1;
                 Assert.True(!lost || option == 1);
+                Assert.True(scenario != 0 || option == 2 || survives != lost);
                 int loot = Find.Map.things.Where(t => t.def.category == EntityCategory.Item && t.forbidden).Sum(t => t.stackCount);
                 if (option == 2)
                 {

@@ -47,13 +47,22 @@ namespace DalbeVo.Tests
         }
 
         [Fact]
-        public void FactionWarWaitsWhileRaidersStand()
+        public void FactionWarWaitsWhileRaidersStandAndSendsNoMoreRoundsThanItRolledAcrossLoads()
         {
             Game.Map(Game.Colonists + Wealth);
             Game.Fire("FactionWar");
-            Game.Tick(40000);
+            int rounds = 0;
+            int endings = 0;
+            for (int i = 0; i < 40; i++)
+            {
+                Game.Tick(1000);
+                rounds += Game.Letters("Friendly help");
+                endings += Game.Letters("袭击者终于放弃") + Game.Letters("外乡人已经派遣");
+                Game.SaveAndLoad();
+            }
+            Assert.InRange(rounds, 2, 4);
             Assert.Single(Find.ListerThings.ThingsOfDef(ThingDef.Named("FWcounter")));
-            Assert.Equal(0, Game.Letters("袭击者终于放弃") + Game.Letters("外乡人已经派遣"));
+            Assert.Equal(0, endings);
         }
 
         [Fact]
@@ -129,9 +138,16 @@ namespace DalbeVo.Tests
             Assert.True(Game.Fire("WantedOutlander"));
             Pawn stranger = Find.ListerPawns.AllPawns.Single(p => p.Faction.def.defName == "Outlander");
             Assert.Equal(100f, stranger.rest.Rest.CurLevel);
-            Game.Tick(661);
+            // Saved before and after the mercenary comes, the counter goes on with its own stranger.
+            Game.Tick(300);
+            Game.SaveAndLoad();
+            stranger = Find.ListerPawns.AllPawns.Single(p => p.Faction.def.defName == "Outlander");
+            Game.Tick(361);
             Pawn hunter = Find.ListerPawns.AllPawns.Single(p => p.Faction.def.defName == "Pirate");
             Assert.Equal("Hunt", hunter.jobs.curJob.def.defName);
+            Assert.Same(stranger, hunter.jobs.curJob.targetA.Thing);
+            Game.SaveAndLoad();
+            stranger = Find.ListerPawns.AllPawns.Single(p => p.Faction.def.defName == "Outlander");
             GameLoader.DownFaction("Pirate");
             Game.Tick(2000);
             Thing silver = Find.ListerThings.ThingsOfDef(ThingDef.Named("Silver")).Single();
