@@ -164,6 +164,15 @@ namespace DalbeVo.Tests
             Assert.InRange(Game.Pawn("Bo").health, 10, 19);
             Assert.Equal(100, Game.Pawn("Cy").health);
             Assert.Contains("SolarFlareSubEventACosmicRadiation", Thoughts(Game.Pawn("Cy")));
+            // When every pawn hit was old and left under 80, a downed colonist is healed.
+            for (int seed = 1; seed < 6; seed++)
+            {
+                Game.Map("<condition>SolarFlare</condition>" + Game.Colonists.Replace("age=\"25\"", "age=\"50\" downed=\"true\""), seed: seed);
+                Assert.True(Game.Fire("SolarFlareSubEventA"));
+                Pawn healed = Find.ListerPawns.FreeColonists.Single(p => Game.Letter(p.Name.nick + "通过辐射"));
+                Assert.InRange(healed.health, 25, 100);
+                Assert.Equal(healed.health < 30, healed.Downed);
+            }
         }
 
         [Fact]

@@ -47,6 +47,14 @@ namespace DalbeVo.Tests
             FloodSpread.TryStartFloodWaterIn(new IntVec3(10, 0, 10), 1f);
             Game.Tick(60);
             Assert.Empty(Game.Things("FloodWater"));
+            // A spread in flight when the game is saved lands, after the load, where it was going.
+            Game.Map(Plants, "weather=\"Rain\"");
+            FloodSpread spread = (FloodSpread)GenSpawn.Spawn(ThingDef.Named("FloodSpread"), new IntVec3(5, 0, 5));
+            spread.Launch(null, new TargetPack(new IntVec3(5, 0, 15)));
+            Game.Tick(10);
+            Game.SaveAndLoad();
+            Game.Tick(20);
+            Assert.Equal(new IntVec3(5, 0, 15), Game.Things("FloodWater").Single().Position);
         }
 
         [Theory]
@@ -148,6 +156,8 @@ namespace DalbeVo.Tests
             Assert.Equal(SanityState.Panic, bear.MindState.Sanity);
             Game.Tick(400);
             Assert.Null(bear.jobs.curJob);
+            bear.TakeDamage(new DamageInfo(DamageTypeDefOf.Bullet, 300));
+            Assert.True(bear.Destroyed && !bear.Downed);
         }
 
         [Fact]

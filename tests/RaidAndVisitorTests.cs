@@ -68,9 +68,13 @@ namespace DalbeVo.Tests
         [Fact]
         public void RaidKidnappersDownAColonistAndSendTheRaidersToAssault()
         {
-            Game.Map(Game.Colonists);
-            Assert.True(Game.Fire("RaidKidnappers"));
-            Assert.Equal(1, Game.Letters("Enemy raid"));
+            for (int seed = 1; seed < 12; seed++)
+            {
+                Game.Map(Game.Colonists, seed: seed);
+                Assert.True(Game.Fire("RaidKidnappers"));
+                Assert.Equal(1, Game.Letters("Enemy raid"));
+                Assert.Equal(0, Game.Letters("of tribal raiders"));
+            }
             Game.Tick(999);
             Assert.DoesNotContain(Find.ListerPawns.FreeColonists, p => p.Downed);
             Game.Tick(1);
@@ -134,7 +138,7 @@ namespace DalbeVo.Tests
         [Fact]
         public void WantedOutlanderPaysWhenTheHuntersAreDownAndEndsWhenTheStrangerIsGone()
         {
-            Game.Map(Game.Colonists);
+            Game.Map("");
             Assert.True(Game.Fire("WantedOutlander"));
             Pawn stranger = Find.ListerPawns.AllPawns.Single(p => p.Faction.def.defName == "Outlander");
             Assert.Equal(100f, stranger.rest.Rest.CurLevel);

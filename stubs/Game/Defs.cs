@@ -104,6 +104,7 @@ namespace Verse
     public class DamageTypeDef : Def
     {
         public int explosionDamage = 10;
+        public bool healing;
     }
 
     public class DesignationDef : Def { }

@@ -229,7 +229,6 @@ namespace Verse
             Console.WriteLine(line);
         }
 
-        public static void Message(string text) { Report("LOG: " + text); }
         public static void Warning(string text) { Report("WARNING: " + text); }
         public static void Error(string text) { Report("ERROR: " + text); }
     }

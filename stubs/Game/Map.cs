@@ -28,7 +28,6 @@ namespace Verse
 
     public struct IntRot
     {
-        public int asInt;
         public static readonly IntRot north = new IntRot();
     }
 

@@ -79,9 +79,15 @@ namespace Verse
 
         public void HealthTick() { }
 
-        /// <summary>The damage becomes an injury and lowers health; under 30% the pawn goes down, at zero it dies.</summary>
+        /// <summary>The damage becomes an injury and lowers health; under 30% the pawn goes down, at zero it dies. Healing damage raises health instead.</summary>
         public void ApplyDamage(DamageInfo dinfo)
         {
+            if (dinfo.Def.healing)
+            {
+                pawn.health = Math.Min(MaxHealth, pawn.health + dinfo.Amount);
+                downed = downed && pawn.health < MaxHealth * 0.3f;
+                return;
+            }
             bodyModel.injuries.Add(new Injury { damage = dinfo.Amount });
             pawn.health -= dinfo.Amount;
             PostApplyDamage(dinfo);
@@ -94,7 +100,7 @@ namespace Verse
                 Log.Report(pawn.Label + " died");
                 pawn.Destroy(DestroyMode.Kill);
             }
-            else if (pawn.health < MaxHealth * 0.3f)
+            else if (pawn.health < MaxHealth * 0.3f && !pawn.Destroyed)
             {
                 ForceDowned();
             }
@@ -374,7 +380,7 @@ namespace Verse
     {
         private static readonly string[] Nicks = { "Ann", "Bo", "Cal", "Dee", "Eli", "Fay", "Gus", "Hal", "Ivy", "Jo", "Kit", "Lu", "Max", "Ned", "Oz", "Pia" };
         private static readonly string[] Titles = { "farm hand", "scavenger", "medic", "cook", "soldier", "miner" };
-        private static int made;
+        internal static int made;
 
         public static Pawn GeneratePawn(PawnKindDef kind, Faction faction = null)
         {
@@ -383,8 +389,12 @@ namespace Verse
             p.SetFactionDirect(faction);
             p.gender = Rand.Value < 0.5f ? Gender.Male : Gender.Female;
             p.ageTracker.age = kind.ageRange.RandomInRange;
-            p.name = new PawnName { nick = kind.race.race.humanoid ? Nicks[made % Nicks.Length] + (made / Nicks.Length > 0 ? (made / Nicks.Length).ToString() : "") : kind.label };
-            made++;
+            do
+            {
+                p.name = new PawnName { nick = kind.race.race.humanoid ? Nicks[made % Nicks.Length] + (made / Nicks.Length > 0 ? (made / Nicks.Length).ToString() : "") : kind.label };
+                made++;
+            }
+            while (kind.race.race.humanoid && Find.ListerPawns.AllPawns.Any(o => o.Name.nick == p.name.nick));
             p.story.childhood = new Backstory { title = Titles.RandomElement(), baseDesc = "grew up on a " + Titles.RandomElement() + "'s world" };
             p.story.adulthood = new Backstory { title = Titles.RandomElement(), baseDesc = "worked as a " + Titles.RandomElement() };
             return p;

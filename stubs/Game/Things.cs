@@ -211,6 +211,13 @@ namespace Verse
             ticksToImpact = Math.Max(1, (int)Math.Sqrt((destination - Position).LengthHorizontalSquared) * 3);
         }
 
+        public override void ExposeData()
+        {
+            base.ExposeData();
+            Scribe_Values.LookValue(ref destination, "destination");
+            Scribe_Values.LookValue(ref ticksToImpact, "ticksToImpact");
+        }
+
         public override void Tick()
         {
             if (--ticksToImpact > 0)
