@@ -28,7 +28,7 @@ namespace DalbeVo.Tests
             Assert.Empty(Game.Things("GeothermalGenerator"));
             Assert.Equal(300 - 10, Game.Things("Wall").Single().health);
             Assert.Single(Find.History.events);
-            Game.Map("<thing def=\"GeothermalGenerator\" x=\"10\" z=\"10\" />");
+            Game.Map("<thing def=\"GeothermalGenerator\" x=\"10\" z=\"10\" /><thing def=\"SolarGenerator\" x=\"20\" z=\"20\" faction=\"Colony\" />");
             Assert.False(Game.Fire("BrokenBuildingGeothermal"));
         }
 

@@ -131,9 +131,17 @@ namespace DalbeVo.Tests
                     openings.Add("raid");
                     Assert.All(Find.Map.brains.Single().ownedPawns, p => Assert.Equal("Pirate", p.Faction.def.defName));
                 }
+                else if (Game.Letter("里面有一些随机的物品"))
+                {
+                    openings.Add("valuables");
+                    Thing[] items = Find.Map.things.Where(t => t.def.category == EntityCategory.Item).ToArray();
+                    Assert.Equal(crates, items.Length);
+                    Assert.All(items, i => Assert.True(i.def.tradersCarry && i.def.BaseMarketValue >= 100 && i.stackCount >= 1 && i.stackCount <= 9));
+                }
                 else
                 {
-                    openings.Add(Find.ListerPawns.AllPawns.Count == 2 + crates ? "animals" : "valuables");
+                    openings.Add("animals");
+                    Assert.Equal(2 + crates, Find.ListerPawns.AllPawns.Count);
                 }
             }
             Assert.Equal(3, openings.Count);

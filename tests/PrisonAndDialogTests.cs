@@ -99,10 +99,11 @@ namespace DalbeVo.Tests
                 {
                     continue;
                 }
-                string text = Find.History.events[0].text;
+                string text = Regex.Replace(Find.History.events[0].text, " {2,}", " ");
                 bool bedStory = text.Contains("从床上滚了下来") || text.Contains("恶梦");
-                sets.Add(text.StartsWith("你的囚犯") ? "prisoner" : text.Contains("恶梦") || text.Contains("大哭") ? "sad" : text.Contains("问:") || text.Contains("想,") || text.Contains("说:") ? "thought" : "funny");
-                Assert.True(text.StartsWith("你的囚犯 P1") || text.StartsWith("Ann") == bedStory);
+                string set = text.StartsWith("你的囚犯") ? "prisoner" : text.Contains("恶梦") || text.Contains("大哭") ? "sad" : text.Contains("问:") || text.Contains("想,") || text.Contains("说:") ? "thought" : "funny";
+                sets.Add(set);
+                Assert.True(set == "prisoner" ? text.StartsWith("你的囚犯 P1") : text.StartsWith("Ann") == bedStory);
             }
             Assert.Equal(4, sets.Count);
             Game.Map("<thing def=\"Human\" x=\"20\" z=\"20\" faction=\"Colony\" name=\"Ann\" />");

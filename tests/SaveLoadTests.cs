@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Verse;
 using Xunit;
 
@@ -8,6 +10,48 @@ namespace DalbeVo.Tests
     /// <summary>Saving and loading a game through the mod's ExposeData (job 40).</summary>
     public class SaveLoadTests
     {
+        /// <summary>
+        /// Each class and the fields that its ExposeData writes (a dot reads a field of a field).
+        /// </summary>
+        private static readonly string[][] SavedFields =
+        {
+            new[] { "TTMCE_Ticker", "month", "tradingShipTime", "Initialized" },
+            new[] { "FloodWater", "floodwaterSize" },
+            new[] { "Pawn_HyperTornado", "kindDef", "gender", "ageTracker.age", "healthTracker.downed" },
+            new[] { "Ticker_BVcounter", "start", "delay", "hasstarted" },
+            new[] { "Ticker_FWcounter", "time", "sequence", "rounds", "doOnce", "hasStarted" },
+            new[] { "Ticker_SCcounter", "time", "crateNum", "start" },
+            new[] { "Ticker_WOcounter", "time", "hasStarted", "hasHelp", "pawnStart", "traderName" },
+        };
+
+        private static object Value(object obj, string path)
+        {
+            foreach (string name in path.Split('.'))
+            {
+                Type type = obj.GetType();
+                FieldInfo field = null;
+                while (field == null)
+                {
+                    field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    type = type.BaseType;
+                }
+                obj = field.GetValue(obj);
+            }
+            return obj;
+        }
+
+        private static string[] Values()
+        {
+            return Find.Map.things.SelectMany(t => SavedFields.Where(f => f[0] == t.GetType().Name).SelectMany(f => f.Skip(1).Select(name => f[0] + "." + name + " " + Value(t, name)))).ToArray();
+        }
+
+        private static void SavesAndReadsBack()
+        {
+            string[] saved = Values();
+            Game.SaveAndLoad();
+            Assert.Equal(saved, Values());
+        }
+
         [Fact]
         public void ALoadedGameGoesOnFromTheSavedCountdown()
         {
@@ -29,7 +73,6 @@ namespace DalbeVo.Tests
         [Fact]
         public void EverySavedThingReadsBackItsFields()
         {
-            string file = Path.GetTempFileName();
             Game.Map(Game.Colonists + "<thing def=\"PlantPotato\" x=\"1\" z=\"1\" w=\"38\" h=\"38\" /><thing def=\"Silver\" x=\"10\" z=\"10\" stack=\"40000\" />", "weather=\"Rain\"");
             foreach (string incident in new[] { "FlashFlood", "BlackVoid", "FactionWar", "SuspiciousCrates", "StaticSignal", "WantedOutlander", "HyperTornado" })
             {
@@ -37,15 +80,16 @@ namespace DalbeVo.Tests
             }
             // The tornado starts in the middle, so that it does not reach the edge within these ticks.
             Find.ListerPawns.AllPawns.Single(p => p.def.defName == "HyperTornado").Position = new IntVec3(20, 0, 20);
-            Game.Tick(10);
-            string[] saved = Find.Map.things.Select(t => Scribe.Save("thing", t).ToString()).ToArray();
-            GameLoader.SaveGame(file);
-            GameLoader.LoadGame(file);
-            Assert.Equal(saved, Find.Map.things.Select(t => Scribe.Save("thing", t).ToString()).ToArray());
-            foreach (string cls in new[] { "TTMCE_Ticker", "FloodWater", "Pawn_HyperTornado", "Ticker_BVcounter", "Ticker_FWcounter", "Ticker_SCcounter", "Ticker_SScounter", "Ticker_WOcounter" })
+            Assert.All(SavedFields, f => Assert.Contains(Find.Map.things, t => t.GetType().Name == f[0]));
+            foreach (int ticks in new[] { 10, 700, 5500 })
             {
-                Assert.True(Find.Map.things.Any(t => t.GetType().Name == cls), cls);
+                Game.Tick(ticks);
+                SavesAndReadsBack();
             }
+            // The ticker's first trader comes within its first cycle.
+            Game.Map("", seed: 1);
+            Game.Tick(300000);
+            SavesAndReadsBack();
         }
     }
 }

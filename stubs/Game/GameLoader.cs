@@ -63,6 +63,7 @@ namespace Verse
             Map map = new Map(Int(root, "width", 50), Int(root, "height", 50));
             map.ticksGame = Int(root, "ticks", 0);
             Map.Current = map;
+            Log.lines.Clear();
             // A map, new or loaded, names its pawns anew, as a new run of the start does.
             PawnGenerator.made = 0;
             map.Biome = DefDatabase<BiomeDef>.GetNamed((string)root.Attribute("biome") ?? "TemperateForest");
