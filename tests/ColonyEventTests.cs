@@ -5,12 +5,18 @@ using Xunit;
 
 namespace DalbeVo.Tests
 {
-    /// <summary>Events on colonists, animals and buildings (jobs 3, 5, 7, 9, 10, 16, 17, 19, 24, 28, 31, 33).</summary>
+    /// <summary>
+    /// Events on colonists, animals and buildings
+    /// (jobs 3, 5, 7, 9, 10, 16, 17, 19, 24, 28, 31, 33).
+    /// </summary>
     public class ColonyEventTests
     {
         private const string Eclipse = "<condition>Eclipse</condition>";
 
-        private static string[] Thoughts(Pawn p) => p.psychology.thoughts.thoughts.Select(t => t.def.defName).ToArray();
+        private static string[] Thoughts(Pawn p)
+        {
+            return p.psychology.thoughts.thoughts.Select(t => t.def.defName).ToArray();
+        }
 
         [Fact]
         public void AnimalGenocideKillsAnimalsButSparesHumansAndTheTwoMechanoids()

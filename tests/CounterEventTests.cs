@@ -7,7 +7,9 @@ using Xunit;
 
 namespace DalbeVo.Tests
 {
-    /// <summary>The events that leave a counter building behind (jobs 4, 8, 18, 29, 32, 34).</summary>
+    /// <summary>
+    /// The events that leave a counter building behind (jobs 4, 8, 18, 29, 32, 34).
+    /// </summary>
     public class CounterEventTests
     {
         private const string Wealth = "<thing def=\"Silver\" x=\"10\" z=\"10\" stack=\"40000\" />";

@@ -6,7 +6,9 @@ using Xunit;
 
 namespace DalbeVo.Tests
 {
-    /// <summary>The flash flood, the hyper tornado and the tusk bears (jobs 13, 14, 39).</summary>
+    /// <summary>
+    /// The flash flood, the hyper tornado and the tusk bears (jobs 13, 14, 39).
+    /// </summary>
     public class CreatureTests
     {
         private const string Plants = "<thing def=\"PlantPotato\" x=\"1\" z=\"1\" w=\"38\" h=\"38\" />";

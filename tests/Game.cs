@@ -11,7 +11,10 @@ using Xunit;
 
 namespace DalbeVo.Tests
 {
-    /// <summary>Makes a seeded map from map-file XML through the start's own loader, and fires and ticks as the start does.</summary>
+    /// <summary>
+    /// Makes a seeded map from map-file XML through the start's own loader, and fires and ticks as
+    /// the start does.
+    /// </summary>
     public static class Game
     {
         public static Map Map(string content, string attributes = "", int seed = 1)
@@ -21,7 +24,10 @@ namespace DalbeVo.Tests
             return GameLoader.NewMap(XElement.Parse("<map width=\"40\" height=\"40\" " + attributes + ">" + content + "</map>"));
         }
 
-        public static bool Fire(string incident, IncidentParms parms = null) => IncidentDef.Named(incident).Worker.TryExecute(parms ?? new IncidentParms());
+        public static bool Fire(string incident, IncidentParms parms = null)
+        {
+            return IncidentDef.Named(incident).Worker.TryExecute(parms ?? new IncidentParms());
+        }
 
         public static void Tick(int n)
         {
@@ -41,14 +47,29 @@ namespace DalbeVo.Tests
             GameLoader.LoadGame(file);
         }
 
-        public static Thing[] Things(string def) => Find.ListerThings.ThingsOfDef(ThingDef.Named(def)).ToArray();
+        public static Thing[] Things(string def)
+        {
+            return Find.ListerThings.ThingsOfDef(ThingDef.Named(def)).ToArray();
+        }
 
-        public static Pawn Pawn(string nick) => Find.ListerPawns.AllPawns.Single(p => p.Name.nick == nick);
+        public static Pawn Pawn(string nick)
+        {
+            return Find.ListerPawns.AllPawns.Single(p => p.Name.nick == nick);
+        }
 
-        /// <summary>How many letters hold the text, with runs of spaces read as one, as the start prints them.</summary>
-        public static int Letters(string part) => Find.History.events.Count(e => Regex.Replace(e.text, " {2,}", " ").Contains(part));
+        /// <summary>
+        /// How many letters hold the text,
+        /// with runs of spaces read as one, as the start prints them.
+        /// </summary>
+        public static int Letters(string part)
+        {
+            return Find.History.events.Count(e => Regex.Replace(e.text, " {2,}", " ").Contains(part));
+        }
 
-        public static bool Letter(string part) => Letters(part) > 0;
+        public static bool Letter(string part)
+        {
+            return Letters(part) > 0;
+        }
 
         public const string Colonists = "<thing def=\"Human\" x=\"20\" z=\"20\" faction=\"Colony\" name=\"Ann\" gender=\"Female\" age=\"45\" /><thing def=\"Human\" x=\"22\" z=\"20\" faction=\"Colony\" name=\"Bo\" gender=\"Male\" age=\"25\" />";
     }

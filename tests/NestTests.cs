@@ -5,12 +5,20 @@ using Xunit;
 
 namespace DalbeVo.Tests
 {
-    /// <summary>The buzzant hill, the mechanoid cocoon and the raider command center (jobs 6, 15, 25).</summary>
+    /// <summary>
+    /// The buzzant hill, the mechanoid cocoon and the raider command center (jobs 6, 15, 25).
+    /// </summary>
     public class NestTests
     {
-        private static int Count(string race) => Find.ListerPawns.AllPawns.Count(p => p.def.defName == race);
+        private static int Count(string race)
+        {
+            return Find.ListerPawns.AllPawns.Count(p => p.def.defName == race);
+        }
 
-        private static Thing Nest(string def) => Find.ListerThings.ThingsOfDef(ThingDef.Named(def)).Single();
+        private static Thing Nest(string def)
+        {
+            return Find.ListerThings.ThingsOfDef(ThingDef.Named(def)).Single();
+        }
 
         [Fact]
         public void BuzzantHillReleasesTwelveThenAWaveBelowEachThreshold()

@@ -7,7 +7,9 @@ using Xunit;
 
 namespace DalbeVo.Tests
 {
-    /// <summary>Prisoner events, text events and the two dialogs (jobs 11, 20, 21, 22, 23, 30, 36).</summary>
+    /// <summary>
+    /// Prisoner events, text events and the two dialogs (jobs 11, 20, 21, 22, 23, 30, 36).
+    /// </summary>
     public class PrisonAndDialogTests
     {
         private static string Prisoners(int n, int downed = 0)
@@ -21,7 +23,10 @@ namespace DalbeVo.Tests
                 + string.Concat(Enumerable.Range(0, autodoors).Select(i => "<thing def=\"Autodoor\" x=\"" + (5 + i * 4) + "\" z=\"35\" faction=\"Colony\" />"));
         }
 
-        private static bool Thought(string nick, string def) => Game.Pawn(nick).psychology.thoughts.thoughts.Any(t => t.def.defName == def);
+        private static bool Thought(string nick, string def)
+        {
+            return Game.Pawn(nick).psychology.thoughts.thoughts.Any(t => t.def.defName == def);
+        }
 
         [Fact]
         public void PrisonBreakBlastsTheDoorsAndUpsetsOnlyWhenAutodoorsOutnumberDoors()

@@ -7,7 +7,9 @@ using Xunit;
 
 namespace DalbeVo.Tests
 {
-    /// <summary>Raids, the faction war and visitors (jobs 12, 26, 27, 35, 37, 38).</summary>
+    /// <summary>
+    /// Raids, the faction war and visitors (jobs 12, 26, 27, 35, 37, 38).
+    /// </summary>
     public class RaidAndVisitorTests
     {
         private const string Wealth = "<thing def=\"Silver\" x=\"10\" z=\"10\" stack=\"30000\" />";

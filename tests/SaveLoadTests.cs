@@ -7,7 +7,9 @@ using Xunit;
 
 namespace DalbeVo.Tests
 {
-    /// <summary>Saving and loading a game through the mod's ExposeData (job 40).</summary>
+    /// <summary>
+    /// Saving and loading a game through the mod's ExposeData (job 40).
+    /// </summary>
     public class SaveLoadTests
     {
         /// <summary>

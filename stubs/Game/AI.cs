@@ -16,22 +16,43 @@ namespace Verse.AI
     public class PawnDuty
     {
         public DutyType type;
-        public PawnDuty(DutyType type) { this.type = type; }
+
+        public PawnDuty(DutyType type)
+        {
+            this.type = type;
+        }
     }
 
     public class Job
     {
         public JobDef def;
         public TargetPack targetA;
-        public Job(JobDef def) { this.def = def; }
-        public Job(JobDef def, TargetPack targetA) { this.def = def; this.targetA = targetA; }
-        public TargetPack GetTarget(TargetIndex ind) => targetA;
+
+        public Job(JobDef def)
+        {
+            this.def = def;
+        }
+
+        public Job(JobDef def, TargetPack targetA)
+        {
+            this.def = def;
+            this.targetA = targetA;
+        }
+
+        public TargetPack GetTarget(TargetIndex ind)
+        {
+            return targetA;
+        }
     }
 
     public class JobPackage
     {
         public Job job;
-        public JobPackage(Job job) { this.job = job; }
+
+        public JobPackage(Job job)
+        {
+            this.job = job;
+        }
     }
 
     public class Toil
@@ -42,7 +63,9 @@ namespace Verse.AI
         public int defaultDuration;
     }
 
-    /// <summary>Runs its toils in order: instant toils pass at once, others tick until they end or jump.</summary>
+    /// <summary>
+    /// Runs its toils in order: instant toils pass at once, others tick until they end or jump.
+    /// </summary>
     public abstract class JobDriver
     {
         public Pawn pawn;
@@ -54,10 +77,16 @@ namespace Verse.AI
         private int version;
         private int ticksLeftThisToil;
 
-        /// <summary>The driver being run now: toils act for it.</summary>
+        /// <summary>
+        /// The driver being run now: toils act for it.
+        /// </summary>
         [ThreadStatic] public static JobDriver Current;
 
-        public JobDriver(Pawn pawn) { this.pawn = pawn; }
+        public JobDriver(Pawn pawn)
+        {
+            this.pawn = pawn;
+        }
+
         protected abstract IEnumerable<Toil> MakeNewToils();
 
         public void EndOnDespawned(TargetIndex ind, JobCondition condition)
@@ -65,7 +94,10 @@ namespace Verse.AI
             failConditions.Add(() => job.GetTarget(ind).Thing != null && !job.GetTarget(ind).Thing.Spawned);
         }
 
-        public void FailOn(Func<bool> condition) { failConditions.Add(condition); }
+        public void FailOn(Func<bool> condition)
+        {
+            failConditions.Add(condition);
+        }
 
         public void JumpToToil(Toil toil)
         {
@@ -104,7 +136,10 @@ namespace Verse.AI
                 {
                     initDone = true;
                     ticksLeftThisToil = toil.defaultDuration;
-                    toil.initAction?.Invoke();
+                    if (toil.initAction != null)
+                    {
+                        toil.initAction();
+                    }
                     if (v != version)
                     {
                         continue;
@@ -115,7 +150,10 @@ namespace Verse.AI
                     ReadyForNextToil();
                     continue;
                 }
-                toil.tickAction?.Invoke();
+                if (toil.tickAction != null)
+                {
+                    toil.tickAction();
+                }
                 if (v == version && toil.defaultCompleteMode == ToilCompleteMode.Delay && --ticksLeftThisToil <= 0)
                 {
                     ReadyForNextToil();
@@ -129,7 +167,10 @@ namespace Verse.AI
     {
         public Job curJob;
         public JobDriver curDriver;
-        public Pawn_JobTracker(Pawn pawn) : base(pawn) { }
+
+        public Pawn_JobTracker(Pawn pawn) : base(pawn)
+        {
+        }
 
         public void StartJob(Job job)
         {
@@ -148,7 +189,10 @@ namespace Verse.AI
             pawn.pather.destination = IntVec3.Invalid;
         }
 
-        public void StopAll(bool ifLayingKeepLaying = false) { EndCurrentJob(JobCondition.InterruptForced); }
+        public void StopAll(bool ifLayingKeepLaying = false)
+        {
+            EndCurrentJob(JobCondition.InterruptForced);
+        }
 
         public void JobTrackerTick()
         {
@@ -158,14 +202,22 @@ namespace Verse.AI
             }
         }
 
-        public void Notify_DamageTaken(DamageInfo dinfo) { }
+        public void Notify_DamageTaken(DamageInfo dinfo)
+        {
+        }
     }
 
     public static class Toils_Combat
     {
-        public static bool Touching(Pawn p, TargetPack t) => Math.Abs(p.Position.x - t.Loc.x) <= 1 && Math.Abs(p.Position.z - t.Loc.z) <= 1;
+        public static bool Touching(Pawn p, TargetPack t)
+        {
+            return Math.Abs(p.Position.x - t.Loc.x) <= 1 && Math.Abs(p.Position.z - t.Loc.z) <= 1;
+        }
 
-        public static Toil SetJobToUseToBestAttackVerb() => new Toil();
+        public static Toil SetJobToUseToBestAttackVerb()
+        {
+            return new Toil();
+        }
 
         public static Toil GotoCastPosition(TargetIndex ind)
         {
@@ -186,14 +238,20 @@ namespace Verse.AI
             return toil;
         }
 
-        /// <summary>One melee blow of 10 Cut damage, then a cooldown of 30 ticks.</summary>
+        /// <summary>
+        /// One melee blow of 10 Cut damage, then a cooldown of 30 ticks.
+        /// </summary>
         public static Toil CastVerb(TargetIndex ind)
         {
             Toil toil = new Toil { defaultCompleteMode = ToilCompleteMode.Delay, defaultDuration = 30 };
             toil.initAction = () =>
             {
                 JobDriver d = JobDriver.Current;
-                d.job.GetTarget(ind).Thing?.TakeDamage(new DamageInfo(DamageTypeDefOf.Cut, 10, d.pawn));
+                Thing target = d.job.GetTarget(ind).Thing;
+                if (target != null)
+                {
+                    target.TakeDamage(new DamageInfo(DamageTypeDefOf.Cut, 10, d.pawn));
+                }
             };
             return toil;
         }
@@ -226,11 +284,17 @@ namespace Verse.AI
     public abstract class ThinkNode
     {
         public List<ThinkNode> subNodes = new List<ThinkNode>();
-        public virtual void PostLoad() { }
+
+        public virtual void PostLoad()
+        {
+        }
+
         public abstract JobPackage TryIssueJobPackage(Pawn pawn);
     }
 
-    /// <summary>Gives a walk to a random standable cell within 12 cells.</summary>
+    /// <summary>
+    /// Gives a walk to a random standable cell within 12 cells.
+    /// </summary>
     public class JobGiver_Wander : ThinkNode
     {
         public override JobPackage TryIssueJobPackage(Pawn pawn)
@@ -241,7 +305,10 @@ namespace Verse.AI
 
     public class JobDriver_Wait : JobDriver
     {
-        public JobDriver_Wait(Pawn pawn) : base(pawn) { }
+        public JobDriver_Wait(Pawn pawn) : base(pawn)
+        {
+        }
+
         protected override IEnumerable<Toil> MakeNewToils()
         {
             yield return new Toil { defaultCompleteMode = ToilCompleteMode.Never };
@@ -250,7 +317,10 @@ namespace Verse.AI
 
     public class JobDriver_Goto : JobDriver
     {
-        public JobDriver_Goto(Pawn pawn) : base(pawn) { }
+        public JobDriver_Goto(Pawn pawn) : base(pawn)
+        {
+        }
+
         protected override IEnumerable<Toil> MakeNewToils()
         {
             Toil toil = new Toil { defaultCompleteMode = ToilCompleteMode.Never };
@@ -266,10 +336,15 @@ namespace Verse.AI
         }
     }
 
-    /// <summary>Closes in on its prey and strikes it until it is gone.</summary>
+    /// <summary>
+    /// Closes in on its prey and strikes it until it is gone.
+    /// </summary>
     public class JobDriver_Hunt : JobDriver
     {
-        public JobDriver_Hunt(Pawn pawn) : base(pawn) { }
+        public JobDriver_Hunt(Pawn pawn) : base(pawn)
+        {
+        }
+
         protected override IEnumerable<Toil> MakeNewToils()
         {
             this.EndOnDespawned(TargetIndex.A, JobCondition.Incompletable);
@@ -286,7 +361,9 @@ namespace RimWorld
     using Verse;
     using Verse.AI;
 
-    /// <summary>Hunts the closest pawn of another kind.</summary>
+    /// <summary>
+    /// Hunts the closest pawn of another kind.
+    /// </summary>
     public class JobGiver_GetOrHuntFood : ThinkNode
     {
         public override JobPackage TryIssueJobPackage(Pawn pawn)

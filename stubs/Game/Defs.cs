@@ -16,14 +16,31 @@ namespace Verse
     {
         public string defName;
         public string label;
-        public override string ToString() => defName;
+
+        public override string ToString()
+        {
+            return defName;
+        }
     }
 
     public static class DefDatabase<T> where T : Def
     {
         private static readonly List<T> defs = new List<T>();
-        public static IEnumerable<T> AllDefs => defs;
-        public static void Add(T def) { defs.RemoveAll(d => d.defName == def.defName); defs.Add(def); }
+
+        public static IEnumerable<T> AllDefs
+        {
+            get
+            {
+                return defs;
+            }
+        }
+
+        public static void Add(T def)
+        {
+            defs.RemoveAll(d => d.defName == def.defName);
+            defs.Add(def);
+        }
+
         public static T GetNamed(string defName, bool errorOnFail = true)
         {
             T def = defs.FirstOrDefault(d => d.defName == defName);
@@ -68,8 +85,19 @@ namespace Verse
         public EquipmentType equipmentType;
         public float marketValue;
         public List<CompProperties> comps = new List<CompProperties>();
-        public float BaseMarketValue => marketValue;
-        public static ThingDef Named(string defName) => DefDatabase<ThingDef>.GetNamed(defName);
+
+        public float BaseMarketValue
+        {
+            get
+            {
+                return marketValue;
+            }
+        }
+
+        public static ThingDef Named(string defName)
+        {
+            return DefDatabase<ThingDef>.GetNamed(defName);
+        }
     }
 
     public class PawnKindDef : Def
@@ -80,25 +108,41 @@ namespace Verse
         public bool isFighter;
         public float combatPower = 50f;
         public IntRange ageRange = new IntRange(18, 60);
-        public static PawnKindDef Named(string defName) => DefDatabase<PawnKindDef>.GetNamed(defName);
+
+        public static PawnKindDef Named(string defName)
+        {
+            return DefDatabase<PawnKindDef>.GetNamed(defName);
+        }
     }
 
     public class WeatherDef : Def
     {
         public IntRange durationRange = new IntRange(10000, 20000);
-        public static WeatherDef Named(string defName) => DefDatabase<WeatherDef>.GetNamed(defName);
+
+        public static WeatherDef Named(string defName)
+        {
+            return DefDatabase<WeatherDef>.GetNamed(defName);
+        }
     }
 
-    public class BiomeDef : Def { }
+    public class BiomeDef : Def
+    {
+    }
 
     public class MapConditionDef : Def
     {
-        public static MapConditionDef Named(string defName) => DefDatabase<MapConditionDef>.GetNamed(defName);
+        public static MapConditionDef Named(string defName)
+        {
+            return DefDatabase<MapConditionDef>.GetNamed(defName);
+        }
     }
 
     public class SoundDef : Def
     {
-        public static SoundDef Named(string defName) => DefDatabase<SoundDef>.GetNamed(defName);
+        public static SoundDef Named(string defName)
+        {
+            return DefDatabase<SoundDef>.GetNamed(defName);
+        }
     }
 
     public class DamageTypeDef : Def
@@ -107,9 +151,13 @@ namespace Verse
         public bool healing;
     }
 
-    public class DesignationDef : Def { }
+    public class DesignationDef : Def
+    {
+    }
 
-    public class ConceptDef : Def { }
+    public class ConceptDef : Def
+    {
+    }
 
     public class JobDef : Def
     {
@@ -123,10 +171,15 @@ namespace Verse
 
     public class ThoughtDef : Def
     {
-        public static ThoughtDef Named(string defName) => DefDatabase<ThoughtDef>.GetNamed(defName);
+        public static ThoughtDef Named(string defName)
+        {
+            return DefDatabase<ThoughtDef>.GetNamed(defName);
+        }
     }
 
-    /// <summary>A map-generation step that runs on every new map.</summary>
+    /// <summary>
+    /// A map-generation step that runs on every new map.
+    /// </summary>
     public class GenstepDef : Def
     {
         public Genstep genstep;
@@ -138,9 +191,13 @@ namespace Verse
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public class DefOf : Attribute { }
+    public class DefOf : Attribute
+    {
+    }
 
-    /// <summary>Reads defs from XML: an element's name picks the def class, its children set the fields.</summary>
+    /// <summary>
+    /// Reads defs from XML: an element's name picks the def class, its children set the fields.
+    /// </summary>
     public static class DefLoader
     {
         private static readonly List<Action> crossRefs = new List<Action>();
@@ -181,7 +238,9 @@ namespace Verse
             }
         }
 
-        /// <summary>After every folder is read: references between defs, the DefOf fields, and PostLoad.</summary>
+        /// <summary>
+        /// After every folder is read: references between defs, the DefOf fields, and PostLoad.
+        /// </summary>
         public static void ResolveAll()
         {
             crossRefs.ForEach(a => a());
@@ -195,7 +254,10 @@ namespace Verse
             }
             foreach (ThinkTreeDef tree in DefDatabase<ThinkTreeDef>.AllDefs)
             {
-                tree.thinkRoot?.PostLoad();
+                if (tree.thinkRoot != null)
+                {
+                    tree.thinkRoot.PostLoad();
+                }
             }
         }
 
@@ -230,12 +292,30 @@ namespace Verse
         private static object Convert(Type type, XElement el)
         {
             string text = el.Value.Trim();
-            if (type == typeof(string)) return text;
-            if (type == typeof(int)) return int.Parse(text, CultureInfo.InvariantCulture);
-            if (type == typeof(float)) return float.Parse(text, CultureInfo.InvariantCulture);
-            if (type == typeof(bool)) return bool.Parse(text);
-            if (type.IsEnum) return Enum.Parse(type, text);
-            if (type == typeof(Type)) return FindType(text);
+            if (type == typeof(string))
+            {
+                return text;
+            }
+            if (type == typeof(int))
+            {
+                return int.Parse(text, CultureInfo.InvariantCulture);
+            }
+            if (type == typeof(float))
+            {
+                return float.Parse(text, CultureInfo.InvariantCulture);
+            }
+            if (type == typeof(bool))
+            {
+                return bool.Parse(text);
+            }
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, text);
+            }
+            if (type == typeof(Type))
+            {
+                return FindType(text);
+            }
             if (type == typeof(IntRange))
             {
                 string[] parts = text.Split('~');
@@ -266,7 +346,9 @@ namespace Verse
         }
     }
 
-    /// <summary>The keyed translations: a small table read from XML.</summary>
+    /// <summary>
+    /// The keyed translations: a small table read from XML.
+    /// </summary>
     public static class Translator
     {
         public static Dictionary<string, string> keyed = new Dictionary<string, string>();
@@ -288,7 +370,10 @@ namespace Verse
 
     public static class GenText
     {
-        public static string TextAdjustedFor(Pawn p, string text) => text;
+        public static string TextAdjustedFor(Pawn p, string text)
+        {
+            return text;
+        }
     }
 }
 
@@ -312,7 +397,11 @@ namespace RimWorld
                 return worker;
             }
         }
-        public static IncidentDef Named(string defName) => DefDatabase<IncidentDef>.GetNamed(defName);
+
+        public static IncidentDef Named(string defName)
+        {
+            return DefDatabase<IncidentDef>.GetNamed(defName);
+        }
     }
 
     public class FactionDef : Def
@@ -320,13 +409,27 @@ namespace RimWorld
         public bool hostile;
         public bool hidden;
         public List<PawnKindDef> pawnKinds = new List<PawnKindDef>();
-        public static FactionDef Named(string defName) => DefDatabase<FactionDef>.GetNamed(defName);
+
+        public static FactionDef Named(string defName)
+        {
+            return DefDatabase<FactionDef>.GetNamed(defName);
+        }
     }
 
     [DefOf]
     public static class DamageTypeDefOf
     {
-        public static DamageTypeDef Bomb, Flame, Blunt, Bullet, Stab, Cut, Crush, Extinguish, Breakdown, Starvation, HealGlobalInjury;
+        public static DamageTypeDef Bomb;
+        public static DamageTypeDef Flame;
+        public static DamageTypeDef Blunt;
+        public static DamageTypeDef Bullet;
+        public static DamageTypeDef Stab;
+        public static DamageTypeDef Cut;
+        public static DamageTypeDef Crush;
+        public static DamageTypeDef Extinguish;
+        public static DamageTypeDef Breakdown;
+        public static DamageTypeDef Starvation;
+        public static DamageTypeDef HealGlobalInjury;
     }
 
     [DefOf]
@@ -338,7 +441,8 @@ namespace RimWorld
     [DefOf]
     public static class ConceptDefOf
     {
-        public static ConceptDef HomeRegion, EquippingWeapons;
+        public static ConceptDef HomeRegion;
+        public static ConceptDef EquippingWeapons;
     }
 }
 
@@ -347,6 +451,8 @@ namespace Verse.AI
     [DefOf]
     public static class JobDefOf
     {
-        public static JobDef Wait, Hunt, Goto;
+        public static JobDef Wait;
+        public static JobDef Hunt;
+        public static JobDef Goto;
     }
 }

@@ -7,18 +7,52 @@ namespace UnityEngine
 {
     public static class Random
     {
-        public static int Range(int min, int max) => Rand.Range(min, max);
+        public static int Range(int min, int max)
+        {
+            return Rand.Range(min, max);
+        }
     }
 
     public struct Vector3
     {
-        public float x, y, z;
-        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public float sqrMagnitude => x * x + y * y + z * z;
-        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator *(float f, Vector3 a) => new Vector3(a.x * f, a.y * f, a.z * f);
-        public override string ToString() => "(" + x.ToString("0.0") + ", " + y.ToString("0.0") + ", " + z.ToString("0.0") + ")";
+        public float x;
+        public float y;
+        public float z;
+
+        public Vector3(float x, float y, float z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public float sqrMagnitude
+        {
+            get
+            {
+                return x * x + y * y + z * z;
+            }
+        }
+
+        public static Vector3 operator +(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        }
+
+        public static Vector3 operator -(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+        }
+
+        public static Vector3 operator *(float f, Vector3 a)
+        {
+            return new Vector3(a.x * f, a.y * f, a.z * f);
+        }
+
+        public override string ToString()
+        {
+            return "(" + x.ToString("0.0") + ", " + y.ToString("0.0") + ", " + z.ToString("0.0") + ")";
+        }
     }
 
     public struct Quaternion
@@ -31,7 +65,13 @@ namespace UnityEngine
         public Vector3 position;
         public Quaternion rotation;
         public Vector3 scale;
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { position = pos; rotation = q; scale = s; }
+
+        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
+        {
+            position = pos;
+            rotation = q;
+            scale = s;
+        }
     }
 
     public class Material
@@ -44,7 +84,9 @@ namespace UnityEngine
         public string name;
     }
 
-    /// <summary>Records every draw of the current frame.</summary>
+    /// <summary>
+    /// Records every draw of the current frame.
+    /// </summary>
     public static class Graphics
     {
         public static List<string> drawnThisFrame = new List<string>();
@@ -71,7 +113,9 @@ namespace VerseBase
 
     public static class MaterialPool
     {
-        /// <summary>The folder that holds Textures/, set when the mod is loaded.</summary>
+        /// <summary>
+        /// The folder that holds Textures/, set when the mod is loaded.
+        /// </summary>
         public static string modRoot = ".";
         public static Material MatFrom(string path)
         {

@@ -13,7 +13,9 @@ namespace Verse
     {
         private static bool loaded;
 
-        /// <summary>The folder that holds Defs/ and stubs/, found upwards from here.</summary>
+        /// <summary>
+        /// The folder that holds Defs/ and stubs/, found upwards from here.
+        /// </summary>
         public static string FindRoot()
         {
             foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
@@ -29,7 +31,9 @@ namespace Verse
             throw new DirectoryNotFoundException("No folder with Defs/ and stubs/ above " + Directory.GetCurrentDirectory());
         }
 
-        /// <summary>The mod's assembly, then the game's defs, then the mod's, once a process.</summary>
+        /// <summary>
+        /// The mod's assembly, then the game's defs, then the mod's, once a process.
+        /// </summary>
         public static void LoadDefs(string modAssembly)
         {
             if (loaded)
@@ -52,11 +56,22 @@ namespace Verse
             return a != null ? int.Parse(a.Value, CultureInfo.InvariantCulture) : fallback;
         }
 
-        /// <summary>Makes the map that a map file describes, then runs every map-generation step.</summary>
-        public static Map NewMap(string file) => NewMap(XDocument.Load(file).Root);
+        /// <summary>
+        /// Makes the map that a map file describes, then runs every map-generation step.
+        /// </summary>
+        public static Map NewMap(string file)
+        {
+            return NewMap(XDocument.Load(file).Root);
+        }
 
-        /// <summary>A saved game is a map file whose things hold their saved fields: the same reader, without map generation.</summary>
-        public static Map LoadGame(string file) => NewMap(XDocument.Load(file).Root, false);
+        /// <summary>
+        /// A saved game is a map file whose things hold their saved fields: the same reader,
+        /// without map generation.
+        /// </summary>
+        public static Map LoadGame(string file)
+        {
+            return NewMap(XDocument.Load(file).Root, false);
+        }
 
         public static Map NewMap(XElement root, bool generate = true)
         {
@@ -106,7 +121,10 @@ namespace Verse
             return map;
         }
 
-        /// <summary>Writes the map and every spawned thing, through its ExposeData, as a map file that LoadGame reads back.</summary>
+        /// <summary>
+        /// Writes the map and every spawned thing, through its ExposeData, as a map file that
+        /// LoadGame reads back.
+        /// </summary>
         public static void SaveGame(string file)
         {
             Map map = Find.Map;
@@ -135,7 +153,10 @@ namespace Verse
             return Enumerable.Range(x, Int(el, "w", 1)).SelectMany(cx => Enumerable.Range(z, Int(el, "h", 1)).Select(cz => new IntVec3(cx, 0, cz))).Where(c => c.InBounds()).ToArray();
         }
 
-        /// <summary>A thing of a map file: def, position, faction, stack and health; pawns also name, gender, age, prisoner and more.</summary>
+        /// <summary>
+        /// A thing of a map file: def, position, faction, stack and health; pawns also name,
+        /// gender, age, prisoner and more.
+        /// </summary>
         private static void PlaceThing(XElement el, IntVec3 c)
         {
             ThingDef def = ThingDef.Named((string)el.Attribute("def"));
@@ -176,7 +197,10 @@ namespace Verse
             }
         }
 
-        /// <summary>The start's stand-in for the colonists' fight: every standing pawn of the faction goes down.</summary>
+        /// <summary>
+        /// The start's stand-in for the colonists' fight:
+        /// every standing pawn of the faction goes down.
+        /// </summary>
         public static void DownFaction(string factionDef)
         {
             foreach (Pawn p in Find.ListerPawns.AllPawns.Where(p => p.Faction != null && p.Faction.def.defName == factionDef && !p.Downed))

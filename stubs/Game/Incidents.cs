@@ -26,37 +26,72 @@ namespace RimWorld
     public class IncidentWorker
     {
         public IncidentDef def;
-        public virtual bool TryExecute(IncidentParms parms) => false;
+
+        public virtual bool TryExecute(IncidentParms parms)
+        {
+            return false;
+        }
     }
 
     public class Faction
     {
         public FactionDef def;
         public string name;
-        public static Faction OfColony => Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Colony"));
-        public override string ToString() => name;
+
+        public static Faction OfColony
+        {
+            get
+            {
+                return Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Colony"));
+            }
+        }
+
+        public override string ToString()
+        {
+            return name;
+        }
     }
 
     public static class FactionUtility
     {
-        /// <summary>Two different factions are hostile when either's def is; no faction is hostile to none.</summary>
-        public static bool IsHostileToward(this Faction a, Faction b) => a != null && b != null && a != b && (a.def.hostile || b.def.hostile);
+        /// <summary>
+        /// Two different factions are hostile when either's def is; no faction is hostile to none.
+        /// </summary>
+        public static bool IsHostileToward(this Faction a, Faction b)
+        {
+            return a != null && b != null && a != b && (a.def.hostile || b.def.hostile);
+        }
     }
 
     public class FactionManager
     {
         public List<Faction> AllFactions = new List<Faction>();
-        public Faction FirstFactionOfDef(FactionDef def) => AllFactions.FirstOrDefault(f => f.def == def);
+
+        public Faction FirstFactionOfDef(FactionDef def)
+        {
+            return AllFactions.FirstOrDefault(f => f.def == def);
+        }
     }
 
-    /// <summary>Enemies or friends of parms.faction worth parms.points, arriving as parms.raidArrivalMode says.</summary>
+    /// <summary>
+    /// Enemies or friends of parms.faction worth parms.points,
+    /// arriving as parms.raidArrivalMode says.
+    /// </summary>
     public class IncidentWorker_Raid : IncidentWorker
     {
-        protected virtual void ResolveRaidStyle(IncidentParms parms) { }
+        protected virtual void ResolveRaidStyle(IncidentParms parms)
+        {
+        }
 
-        protected virtual string GetGameEventText(IncidentParms parms) => "Raid";
+        protected virtual string GetGameEventText(IncidentParms parms)
+        {
+            return "Raid";
+        }
 
-        protected virtual StateGraph GetSquadBrainStateGraph(ref IncidentParms parms) => GraphMaker.AssaultColonyGraph(parms.faction);
+        protected virtual StateGraph GetSquadBrainStateGraph(ref IncidentParms parms)
+        {
+            return GraphMaker.AssaultColonyGraph(parms.faction);
+        }
 
         protected virtual bool TryResolveRaidFaction(IncidentParms parms)
         {
@@ -87,7 +122,10 @@ namespace RimWorld
             }
         }
 
-        protected virtual GameEventType GetGameEventType() => GameEventType.BadUrgent;
+        protected virtual GameEventType GetGameEventType()
+        {
+            return GameEventType.BadUrgent;
+        }
 
         public override bool TryExecute(IncidentParms parms)
         {
@@ -118,17 +156,33 @@ namespace RimWorld
 
     public class IncidentWorker_RaidEnemy : IncidentWorker_Raid
     {
-        protected override string GetGameEventText(IncidentParms parms) => "Enemy raid";
+        protected override string GetGameEventText(IncidentParms parms)
+        {
+            return "Enemy raid";
+        }
     }
 
     public class IncidentWorker_RaidFriendly : IncidentWorker_Raid
     {
-        protected override string GetGameEventText(IncidentParms parms) => "Friendly help";
-        protected override StateGraph GetSquadBrainStateGraph(ref IncidentParms parms) => new StateGraph("AssistColony");
-        protected override GameEventType GetGameEventType() => GameEventType.Good;
+        protected override string GetGameEventText(IncidentParms parms)
+        {
+            return "Friendly help";
+        }
+
+        protected override StateGraph GetSquadBrainStateGraph(ref IncidentParms parms)
+        {
+            return new StateGraph("AssistColony");
+        }
+
+        protected override GameEventType GetGameEventType()
+        {
+            return GameEventType.Good;
+        }
     }
 
-    /// <summary>A group of a non-hostile faction that walks in at an entry cell.</summary>
+    /// <summary>
+    /// A group of a non-hostile faction that walks in at an entry cell.
+    /// </summary>
     public class IncidentWorker_NeutralGroup : IncidentWorker
     {
         protected bool TryResolveParms(IncidentParms parms)
@@ -156,7 +210,9 @@ namespace RimWorld
         }
     }
 
-    /// <summary>Kills every crop plant on the map.</summary>
+    /// <summary>
+    /// Kills every crop plant on the map.
+    /// </summary>
     public class IncidentWorker_CropBlight : IncidentWorker
     {
         public override bool TryExecute(IncidentParms parms)
@@ -217,7 +273,9 @@ namespace Verse
         }
     }
 
-    /// <summary>The game's log and the stand-in's printout: each line goes to the console and is kept.</summary>
+    /// <summary>
+    /// The game's log and the stand-in's printout: each line goes to the console and is kept.
+    /// </summary>
     public static class Log
     {
         public static List<string> lines = new List<string>();
@@ -229,40 +287,64 @@ namespace Verse
             Console.WriteLine(line);
         }
 
-        public static void Warning(string text) { Report("WARNING: " + text); }
-        public static void Error(string text) { Report("ERROR: " + text); }
+        public static void Warning(string text)
+        {
+            Report("WARNING: " + text);
+        }
+
+        public static void Error(string text)
+        {
+            Report("ERROR: " + text);
+        }
     }
 
-    public class Layer { }
+    public class Layer
+    {
+    }
 
     public class DiaOption
     {
         public string text;
         public Action action;
         public bool resolveTree;
-        public DiaOption(string text) { this.text = text; }
+
+        public DiaOption(string text)
+        {
+            this.text = text;
+        }
     }
 
     public class DiaNode
     {
         public string text;
         public List<DiaOption> options = new List<DiaOption>();
-        public DiaNode(string text) { this.text = text; }
+
+        public DiaNode(string text)
+        {
+            this.text = text;
+        }
     }
 
     public class Dialog_NodeTree : Layer
     {
         public DiaNode node;
-        public Dialog_NodeTree(DiaNode node) { this.node = node; }
+
+        public Dialog_NodeTree(DiaNode node)
+        {
+            this.node = node;
+        }
     }
 
-    /// <summary>The open layers; a dialog is printed as it opens.</summary>
+    /// <summary>
+    /// The open layers; a dialog is printed as it opens.
+    /// </summary>
     public class WindowStack : Collection<Layer>
     {
         protected override void InsertItem(int index, Layer item)
         {
             base.InsertItem(index, item);
-            DiaNode node = (item as Dialog_NodeTree)?.node;
+            Dialog_NodeTree dialog = item as Dialog_NodeTree;
+            DiaNode node = dialog != null ? dialog.node : null;
             if (node != null)
             {
                 Log.Report("DIALOG: " + node.text);
@@ -273,7 +355,10 @@ namespace Verse
             }
         }
 
-        /// <summary>Option k (from 1) of the top dialog: its action runs, then the dialog closes where resolveTree says so.</summary>
+        /// <summary>
+        /// Option k (from 1) of the top dialog: its action runs, then the dialog closes where
+        /// resolveTree says so.
+        /// </summary>
         public void Choose(int k)
         {
             Dialog_NodeTree dialog = this.OfType<Dialog_NodeTree>().LastOrDefault();
@@ -284,7 +369,10 @@ namespace Verse
             }
             DiaOption option = dialog.node.options[k - 1];
             Log.Report("CHOSEN: " + option.text);
-            option.action?.Invoke();
+            if (option.action != null)
+            {
+                option.action();
+            }
             if (option.resolveTree)
             {
                 Remove(dialog);
@@ -306,8 +394,16 @@ namespace Verse
     public class DesignationManager
     {
         public List<Designation> designations = new List<Designation>();
-        public Designation DesignationOn(Thing t, DesignationDef def) => designations.FirstOrDefault(d => d.target == t && d.def == def);
-        public void RemoveDesignation(Designation d) { designations.Remove(d); }
+
+        public Designation DesignationOn(Thing t, DesignationDef def)
+        {
+            return designations.FirstOrDefault(d => d.target == t && d.def == def);
+        }
+
+        public void RemoveDesignation(Designation d)
+        {
+            designations.Remove(d);
+        }
     }
 
     public static class Altitudes
@@ -317,7 +413,10 @@ namespace Verse
 
     public static class Gen
     {
-        public static Quaternion ToQuat(float angle) => new Quaternion { angle = angle };
+        public static Quaternion ToQuat(float angle)
+        {
+            return new Quaternion { angle = angle };
+        }
     }
 }
 
@@ -325,6 +424,9 @@ namespace Verse.Sound
 {
     public static class SoundStarter
     {
-        public static void PlayOneShotOnCamera(this SoundDef def) { Log.Report("SOUND: " + def.defName); }
+        public static void PlayOneShotOnCamera(this SoundDef def)
+        {
+            Log.Report("SOUND: " + def.defName);
+        }
     }
 }

@@ -9,21 +9,84 @@ namespace Verse
 {
     public struct IntVec3 : IEquatable<IntVec3>
     {
-        public int x, y, z;
-        public IntVec3(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
+        public int x;
+        public int y;
+        public int z;
+
+        public IntVec3(int x, int y, int z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
         public static readonly IntVec3 Invalid = new IntVec3(-1000, -1000, -1000);
-        public bool IsValid => y >= 0;
-        public int LengthHorizontalSquared => x * x + z * z;
-        public static IntVec3 operator +(IntVec3 a, IntVec3 b) => new IntVec3(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static IntVec3 operator -(IntVec3 a, IntVec3 b) => new IntVec3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static bool operator ==(IntVec3 a, IntVec3 b) => a.Equals(b);
-        public static bool operator !=(IntVec3 a, IntVec3 b) => !a.Equals(b);
-        public bool Equals(IntVec3 o) => x == o.x && y == o.y && z == o.z;
-        public override bool Equals(object o) => o is IntVec3 v && Equals(v);
-        public override int GetHashCode() => x * 7919 + z * 31 + y;
-        public Vector3 ToVector3() => new Vector3(x, y, z);
-        public Vector3 ToVector3Shifted() => new Vector3(x + 0.5f, y, z + 0.5f);
-        public override string ToString() => "(" + x + ", " + y + ", " + z + ")";
+
+        public bool IsValid
+        {
+            get
+            {
+                return y >= 0;
+            }
+        }
+
+        public int LengthHorizontalSquared
+        {
+            get
+            {
+                return x * x + z * z;
+            }
+        }
+
+        public static IntVec3 operator +(IntVec3 a, IntVec3 b)
+        {
+            return new IntVec3(a.x + b.x, a.y + b.y, a.z + b.z);
+        }
+
+        public static IntVec3 operator -(IntVec3 a, IntVec3 b)
+        {
+            return new IntVec3(a.x - b.x, a.y - b.y, a.z - b.z);
+        }
+
+        public static bool operator ==(IntVec3 a, IntVec3 b)
+        {
+            return a.Equals(b);
+        }
+
+        public static bool operator !=(IntVec3 a, IntVec3 b)
+        {
+            return !a.Equals(b);
+        }
+
+        public bool Equals(IntVec3 o)
+        {
+            return x == o.x && y == o.y && z == o.z;
+        }
+
+        public override bool Equals(object o)
+        {
+            return o is IntVec3 && Equals((IntVec3)o);
+        }
+
+        public override int GetHashCode()
+        {
+            return x * 7919 + z * 31 + y;
+        }
+
+        public Vector3 ToVector3()
+        {
+            return new Vector3(x, y, z);
+        }
+
+        public Vector3 ToVector3Shifted()
+        {
+            return new Vector3(x + 0.5f, y, z + 0.5f);
+        }
+
+        public override string ToString()
+        {
+            return "(" + x + ", " + y + ", " + z + ")";
+        }
     }
 
     public struct IntRot
@@ -33,25 +96,69 @@ namespace Verse
 
     public struct IntRange
     {
-        public int min, max;
-        public IntRange(int min, int max) { this.min = min; this.max = max; }
-        public int RandomInRange => Rand.RangeInclusive(min, max);
-        public int Lerped(float t) => min + (int)((max - min) * t);
+        public int min;
+        public int max;
+
+        public IntRange(int min, int max)
+        {
+            this.min = min;
+            this.max = max;
+        }
+
+        public int RandomInRange
+        {
+            get
+            {
+                return Rand.RangeInclusive(min, max);
+            }
+        }
+
+        public int Lerped(float t)
+        {
+            return min + (int)((max - min) * t);
+        }
     }
 
-    /// <summary>The one source of randomness of the game and the engine; seed it for repeatable runs.</summary>
+    /// <summary>
+    /// The one source of randomness of the game and the engine; seed it for repeatable runs.
+    /// </summary>
     public static class Rand
     {
         private static System.Random random = new System.Random();
-        public static int Seed { set { random = new System.Random(value); } }
-        public static float Value => (float)random.NextDouble();
-        public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
-        public static int RangeInclusive(int min, int max) => Range(min, max + 1);
+
+        public static int Seed
+        {
+            set
+            {
+                random = new System.Random(value);
+            }
+        }
+
+        public static float Value
+        {
+            get
+            {
+                return (float)random.NextDouble();
+            }
+        }
+
+        public static int Range(int min, int max)
+        {
+            return max <= min ? min : random.Next(min, max);
+        }
+
+        public static int RangeInclusive(int min, int max)
+        {
+            return Range(min, max + 1);
+        }
     }
 
     public static class GenCollection
     {
-        public static T RandomListElement<T>(this List<T> list) => list.Count == 0 ? default(T) : list[Rand.Range(0, list.Count)];
+        public static T RandomListElement<T>(this List<T> list)
+        {
+            return list.Count == 0 ? default(T) : list[Rand.Range(0, list.Count)];
+        }
 
         public static IEnumerable<T> InRandomOrder<T>(this IEnumerable<T> source)
         {
@@ -91,7 +198,10 @@ namespace Verse
 
     public static class GenLinq
     {
-        public static T RandomElement<T>(this IEnumerable<T> source) => source.ToList().RandomListElement();
+        public static T RandomElement<T>(this IEnumerable<T> source)
+        {
+            return source.ToList().RandomListElement();
+        }
     }
 
     public class Room
@@ -145,7 +255,10 @@ namespace Verse
             roofGrid = new RoofGrid(this);
         }
 
-        public int IndexOf(IntVec3 c) => c.z * Size.x + c.x;
+        public int IndexOf(IntVec3 c)
+        {
+            return c.z * Size.x + c.x;
+        }
 
         public IEnumerable<IntVec3> AllCells
         {
@@ -161,9 +274,14 @@ namespace Verse
             }
         }
 
-        public void Notify_PassabilityChanged() { rooms = null; }
+        public void Notify_PassabilityChanged()
+        {
+            rooms = null;
+        }
 
-        /// <summary>Rooms are the connected areas of standable cells.</summary>
+        /// <summary>
+        /// Rooms are the connected areas of standable cells.
+        /// </summary>
         public Room RoomAt(IntVec3 c)
         {
             if (!c.Standable())
@@ -202,7 +320,9 @@ namespace Verse
             return rooms[IndexOf(c)];
         }
 
-        /// <summary>One tick of the game: the weather, then every spawned thing, then a frame drawn.</summary>
+        /// <summary>
+        /// One tick of the game: the weather, then every spawned thing, then a frame drawn.
+        /// </summary>
         public void DoTick()
         {
             ticksGame++;
@@ -226,37 +346,87 @@ namespace Verse
     {
         private readonly Map map;
         private static readonly List<Thing> Empty = new List<Thing>();
-        public ThingGrid(Map map) { this.map = map; }
-        public List<Thing> ThingsListAt(IntVec3 c) => c.InBounds() ? map.grid[map.IndexOf(c)] : Empty;
-        public IEnumerable<Thing> ThingsAt(IntVec3 c) => ThingsListAt(c).ToList();
+
+        public ThingGrid(Map map)
+        {
+            this.map = map;
+        }
+
+        public List<Thing> ThingsListAt(IntVec3 c)
+        {
+            return c.InBounds() ? map.grid[map.IndexOf(c)] : Empty;
+        }
+
+        public IEnumerable<Thing> ThingsAt(IntVec3 c)
+        {
+            return ThingsListAt(c).ToList();
+        }
     }
 
     public class RoofGrid
     {
         private readonly Map map;
-        public RoofGrid(Map map) { this.map = map; }
-        public bool Roofed(IntVec3 c) => c.InBounds() && map.roofed[map.IndexOf(c)];
+
+        public RoofGrid(Map map)
+        {
+            this.map = map;
+        }
+
+        public bool Roofed(IntVec3 c)
+        {
+            return c.InBounds() && map.roofed[map.IndexOf(c)];
+        }
     }
 
     public class PathGrid
     {
-        public void RecalculatePerceivedPathCostAt(IntVec3 c) { }
+        public void RecalculatePerceivedPathCostAt(IntVec3 c)
+        {
+        }
     }
 
     public static class GenGrid
     {
-        public static bool InBounds(this IntVec3 c) => c.x >= 0 && c.z >= 0 && c.x < Find.Map.Size.x && c.z < Find.Map.Size.z;
-        public static bool Standable(this IntVec3 c) => c.InBounds() && !Find.ThingGrid.ThingsListAt(c).Any(t => t.def.impassable);
-        public static bool Fogged(this IntVec3 c) => c.InBounds() && Find.Map.fogged[Find.Map.IndexOf(c)];
-        public static bool Roofed(this IntVec3 c) => Find.RoofGrid.Roofed(c);
-        public static bool OnEdge(this IntVec3 c) => c.x == 0 || c.z == 0 || c.x == Find.Map.Size.x - 1 || c.z == Find.Map.Size.z - 1;
+        public static bool InBounds(this IntVec3 c)
+        {
+            return c.x >= 0 && c.z >= 0 && c.x < Find.Map.Size.x && c.z < Find.Map.Size.z;
+        }
+
+        public static bool Standable(this IntVec3 c)
+        {
+            return c.InBounds() && !Find.ThingGrid.ThingsListAt(c).Any(t => t.def.impassable);
+        }
+
+        public static bool Fogged(this IntVec3 c)
+        {
+            return c.InBounds() && Find.Map.fogged[Find.Map.IndexOf(c)];
+        }
+
+        public static bool Roofed(this IntVec3 c)
+        {
+            return Find.RoofGrid.Roofed(c);
+        }
+
+        public static bool OnEdge(this IntVec3 c)
+        {
+            return c.x == 0 || c.z == 0 || c.x == Find.Map.Size.x - 1 || c.z == Find.Map.Size.z - 1;
+        }
+
         public static bool InNoBuildEdgeArea(this IntVec3 c)
         {
             int w = Map.NoBuildEdgeWidth;
             return c.x < w || c.z < w || c.x >= Find.Map.Size.x - w || c.z >= Find.Map.Size.z - w;
         }
-        public static Room GetRoom(this IntVec3 c) => Find.Map.RoomAt(c);
-        public static Building GetBuilding(this IntVec3 c) => Find.ThingGrid.ThingsListAt(c).OfType<Building>().FirstOrDefault();
+
+        public static Room GetRoom(this IntVec3 c)
+        {
+            return Find.Map.RoomAt(c);
+        }
+
+        public static Building GetBuilding(this IntVec3 c)
+        {
+            return Find.ThingGrid.ThingsListAt(c).OfType<Building>().FirstOrDefault();
+        }
     }
 
     public static class GenAdj
@@ -269,7 +439,10 @@ namespace Verse
         };
         public static readonly IntVec3[] AdjacentSquaresAndInside = AdjacentSquares8WayOffsets.Concat(new[] { new IntVec3(0, 0, 0) }).ToArray();
 
-        public static IEnumerable<IntVec3> AdjacentSquares8Way(this Thing t) => AdjacentSquares8WayOffsets.Select(o => t.Position + o);
+        public static IEnumerable<IntVec3> AdjacentSquares8Way(this Thing t)
+        {
+            return AdjacentSquares8WayOffsets.Select(o => t.Position + o);
+        }
 
         public static IntVec3 RandomAdjSquare8Way(IntVec3 root)
         {
@@ -280,7 +453,9 @@ namespace Verse
 
     public static class GenRadial
     {
-        /// <summary>Cell offsets ordered by distance from the centre, the centre first.</summary>
+        /// <summary>
+        /// Cell offsets ordered by distance from the centre, the centre first.
+        /// </summary>
         public static readonly IntVec3[] ManualRadialPattern = MakePattern(30);
 
         private static IntVec3[] MakePattern(int r)
@@ -322,7 +497,10 @@ namespace Verse
             return true;
         }
 
-        public static IntVec3 RandomEdgeCell() => RandomCellWith(c => c.OnEdge());
+        public static IntVec3 RandomEdgeCell()
+        {
+            return RandomCellWith(c => c.OnEdge());
+        }
 
         public static IntVec3 RandomStandableClosewalkCellNear(IntVec3 root, int radius)
         {
@@ -345,7 +523,9 @@ namespace Verse
             return c.IsValid ? c : GenCellFinder.RandomCellWith(sq => sq.Standable());
         }
 
-        /// <summary>A standable edge cell of the same room, at least half the map's width away.</summary>
+        /// <summary>
+        /// A standable edge cell of the same room, at least half the map's width away.
+        /// </summary>
         public static bool TryFindTravelDestFrom(IntVec3 root, ref IntVec3 dest)
         {
             Room room = root.GetRoom();
@@ -359,7 +539,9 @@ namespace Verse
             return true;
         }
 
-        /// <summary>A standable cell near a random colonist, or near the root without colonists.</summary>
+        /// <summary>
+        /// A standable cell near a random colonist, or near the root without colonists.
+        /// </summary>
         public static IntVec3 RandomChillNearColonySpot(IntVec3 root)
         {
             Pawn colonist;
@@ -373,45 +555,221 @@ namespace Verse
 
     public static class Find
     {
-        public static Map Map => Map.Current;
-        public static ThingGrid ThingGrid => Map.thingGrid;
-        public static RoofGrid RoofGrid => Map.roofGrid;
-        public static PathGrid PathGrid => Map.pathGrid;
-        public static ListerPawns ListerPawns => Map.listerPawns;
-        public static ListerBuildings ListerBuildings => Map.listerBuildings;
-        public static ListerThings ListerThings => Map.listerThings;
-        public static History History => Map.history;
-        public static WeatherManager WeatherManager => Map.weatherManager;
-        public static MapConditionManager MapConditionManager => Map.mapConditionManager;
-        public static StoryWatcher StoryWatcher => Map.storyWatcher;
-        public static FactionManager FactionManager => Map.factionManager;
-        public static ConceptTracker ConceptTracker => Map.conceptTracker;
-        public static DesignationManager DesignationManager => Map.designationManager;
-        public static CameraMap CameraMap => Map.cameraMap;
-        public static UIMapRoot UIMapRoot => Map.uiMapRoot;
+        public static Map Map
+        {
+            get
+            {
+                return Map.Current;
+            }
+        }
+
+        public static ThingGrid ThingGrid
+        {
+            get
+            {
+                return Map.thingGrid;
+            }
+        }
+
+        public static RoofGrid RoofGrid
+        {
+            get
+            {
+                return Map.roofGrid;
+            }
+        }
+
+        public static PathGrid PathGrid
+        {
+            get
+            {
+                return Map.pathGrid;
+            }
+        }
+
+        public static ListerPawns ListerPawns
+        {
+            get
+            {
+                return Map.listerPawns;
+            }
+        }
+
+        public static ListerBuildings ListerBuildings
+        {
+            get
+            {
+                return Map.listerBuildings;
+            }
+        }
+
+        public static ListerThings ListerThings
+        {
+            get
+            {
+                return Map.listerThings;
+            }
+        }
+
+        public static History History
+        {
+            get
+            {
+                return Map.history;
+            }
+        }
+
+        public static WeatherManager WeatherManager
+        {
+            get
+            {
+                return Map.weatherManager;
+            }
+        }
+
+        public static MapConditionManager MapConditionManager
+        {
+            get
+            {
+                return Map.mapConditionManager;
+            }
+        }
+
+        public static StoryWatcher StoryWatcher
+        {
+            get
+            {
+                return Map.storyWatcher;
+            }
+        }
+
+        public static FactionManager FactionManager
+        {
+            get
+            {
+                return Map.factionManager;
+            }
+        }
+
+        public static ConceptTracker ConceptTracker
+        {
+            get
+            {
+                return Map.conceptTracker;
+            }
+        }
+
+        public static DesignationManager DesignationManager
+        {
+            get
+            {
+                return Map.designationManager;
+            }
+        }
+
+        public static CameraMap CameraMap
+        {
+            get
+            {
+                return Map.cameraMap;
+            }
+        }
+
+        public static UIMapRoot UIMapRoot
+        {
+            get
+            {
+                return Map.uiMapRoot;
+            }
+        }
     }
 
     public class ListerPawns
     {
-        public List<Pawn> AllPawns => Find.Map.things.OfType<Pawn>().ToList();
-        public IEnumerable<Pawn> FreeColonists => AllPawns.Where(p => p.IsColonist);
-        public IEnumerable<Pawn> PrisonersOfColony => AllPawns.Where(p => p.IsPrisonerOfColony);
-        public int PrisonersOfColonyCount => PrisonersOfColony.Count();
-        public IEnumerable<Pawn> ColonistsAndPrisoners => AllPawns.Where(p => p.IsColonist || p.IsPrisonerOfColony);
-        public IEnumerable<Pawn> PawnsHostileToColony => AllPawns.Where(p => p.HostileTo(Faction.OfColony));
+        public List<Pawn> AllPawns
+        {
+            get
+            {
+                return Find.Map.things.OfType<Pawn>().ToList();
+            }
+        }
+
+        public IEnumerable<Pawn> FreeColonists
+        {
+            get
+            {
+                return AllPawns.Where(p => p.IsColonist);
+            }
+        }
+
+        public IEnumerable<Pawn> PrisonersOfColony
+        {
+            get
+            {
+                return AllPawns.Where(p => p.IsPrisonerOfColony);
+            }
+        }
+
+        public int PrisonersOfColonyCount
+        {
+            get
+            {
+                return PrisonersOfColony.Count();
+            }
+        }
+
+        public IEnumerable<Pawn> ColonistsAndPrisoners
+        {
+            get
+            {
+                return AllPawns.Where(p => p.IsColonist || p.IsPrisonerOfColony);
+            }
+        }
+
+        public IEnumerable<Pawn> PawnsHostileToColony
+        {
+            get
+            {
+                return AllPawns.Where(p => p.HostileTo(Faction.OfColony));
+            }
+        }
     }
 
     public class ListerBuildings
     {
-        public List<Building> allBuildingsColonist => Find.Map.things.OfType<Building>().Where(b => b.Faction == Faction.OfColony).ToList();
-        public bool ColonistsHaveBuilding(ThingDef def) => allBuildingsColonist.Any(b => b.def == def);
-        public IEnumerable<Building> AllBuildingsColonistOfType(EntityType type) => allBuildingsColonist.Where(b => b.def.eType == type);
+        public List<Building> allBuildingsColonist
+        {
+            get
+            {
+                return Find.Map.things.OfType<Building>().Where(b => b.Faction == Faction.OfColony).ToList();
+            }
+        }
+
+        public bool ColonistsHaveBuilding(ThingDef def)
+        {
+            return allBuildingsColonist.Any(b => b.def == def);
+        }
+
+        public IEnumerable<Building> AllBuildingsColonistOfType(EntityType type)
+        {
+            return allBuildingsColonist.Where(b => b.def.eType == type);
+        }
     }
 
     public class ListerThings
     {
-        public List<Thing> AllThings => Find.Map.things.ToList();
-        public List<Thing> ThingsOfDef(ThingDef def) => Find.Map.things.Where(t => t.def == def).ToList();
+        public List<Thing> AllThings
+        {
+            get
+            {
+                return Find.Map.things.ToList();
+            }
+        }
+
+        public List<Thing> ThingsOfDef(ThingDef def)
+        {
+            return Find.Map.things.Where(t => t.def == def).ToList();
+        }
     }
 
     public class WeatherManager
@@ -429,7 +787,9 @@ namespace Verse
             ticksLeft = def.durationRange.RandomInRange;
         }
 
-        /// <summary>A weather ends after its duration, and Clear returns.</summary>
+        /// <summary>
+        /// A weather ends after its duration, and Clear returns.
+        /// </summary>
         public void WeatherManagerTick()
         {
             if (curWeather != null && curWeather.defName != "Clear" && --ticksLeft <= 0)
@@ -447,7 +807,11 @@ namespace Verse
     public class MapConditionManager
     {
         public List<MapConditionDef> active = new List<MapConditionDef>();
-        public bool ConditionIsActive(MapConditionDef def) => active.Contains(def);
+
+        public bool ConditionIsActive(MapConditionDef def)
+        {
+            return active.Contains(def);
+        }
     }
 
     public class StoryWatcher
@@ -455,7 +819,9 @@ namespace Verse
         public WealthWatcher watcherWealth = new WealthWatcher();
     }
 
-    /// <summary>Colony wealth: the market value of loose items and of the colony's own things.</summary>
+    /// <summary>
+    /// Colony wealth: the market value of loose items and of the colony's own things.
+    /// </summary>
     public class WealthWatcher
     {
         public float WealthTotal;
@@ -467,8 +833,13 @@ namespace Verse
 
     public class ConceptTracker
     {
-        public void TeachOpportunity(ConceptDef def, OpportunityType type) { }
-        public void TeachOpportunity(ConceptDef def, Thing subject, OpportunityType type) { }
+        public void TeachOpportunity(ConceptDef def, OpportunityType type)
+        {
+        }
+
+        public void TeachOpportunity(ConceptDef def, Thing subject, OpportunityType type)
+        {
+        }
     }
 
     public enum OpportunityType { Critical }
@@ -476,7 +847,11 @@ namespace Verse
     public class CameraShaker
     {
         public int shakes;
-        public void DoShake(float mag) { shakes++; }
+
+        public void DoShake(float mag)
+        {
+            shakes++;
+        }
     }
 
     public class CameraMap
@@ -496,6 +871,9 @@ namespace Verse
 
     public static class ModsConfig
     {
-        public static bool IsActive(string name) => Find.Map.activeMods.Contains(name);
+        public static bool IsActive(string name)
+        {
+            return Find.Map.activeMods.Contains(name);
+        }
     }
 }

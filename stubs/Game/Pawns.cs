@@ -13,7 +13,11 @@ namespace Verse
     public class PawnName
     {
         public string nick;
-        public override string ToString() => nick;
+
+        public override string ToString()
+        {
+            return nick;
+        }
     }
 
     public class Backstory
@@ -22,12 +26,21 @@ namespace Verse
         public string baseDesc;
     }
 
-    /// <summary>A tracker belongs to one pawn and saves its own state.</summary>
+    /// <summary>
+    /// A tracker belongs to one pawn and saves its own state.
+    /// </summary>
     public class PawnTracker : IExposable
     {
         public Pawn pawn;
-        public PawnTracker(Pawn pawn) { this.pawn = pawn; }
-        public virtual void ExposeData() { }
+
+        public PawnTracker(Pawn pawn)
+        {
+            this.pawn = pawn;
+        }
+
+        public virtual void ExposeData()
+        {
+        }
     }
 
     public class StatusLevel
@@ -35,13 +48,35 @@ namespace Verse
         public float CurLevel = 80f;
     }
 
-    public class StatusLevel_Rest : StatusLevel { }
+    public class StatusLevel_Rest : StatusLevel
+    {
+    }
 
     public class StatusLevel_Food : StatusLevel
     {
-        public bool Hungry => CurLevel < 30f;
-        public bool UrgentlyHungry => CurLevel < 10f;
-        public bool ShouldTrySatisfy => Hungry;
+        public bool Hungry
+        {
+            get
+            {
+                return CurLevel < 30f;
+            }
+        }
+
+        public bool UrgentlyHungry
+        {
+            get
+            {
+                return CurLevel < 10f;
+            }
+        }
+
+        public bool ShouldTrySatisfy
+        {
+            get
+            {
+                return Hungry;
+            }
+        }
     }
 
     public class Injury
@@ -55,18 +90,53 @@ namespace Verse
     public class PawnBodyModel
     {
         public List<Injury> injuries = new List<Injury>();
-        public List<Injury> GetInjuries() => injuries;
+
+        public List<Injury> GetInjuries()
+        {
+            return injuries;
+        }
     }
 
     public class Pawn_HealthTracker : PawnTracker
     {
         public PawnBodyModel bodyModel = new PawnBodyModel();
         private bool downed;
-        public Pawn_HealthTracker(Pawn pawn) : base(pawn) { }
-        public int Health => pawn.health;
-        public int MaxHealth => pawn.def.maxHealth;
-        public bool Downed => downed;
-        public bool NeedsTreatment => bodyModel.injuries.Any(i => !i.isTreated);
+
+        public Pawn_HealthTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public int Health
+        {
+            get
+            {
+                return pawn.health;
+            }
+        }
+
+        public int MaxHealth
+        {
+            get
+            {
+                return pawn.def.maxHealth;
+            }
+        }
+
+        public bool Downed
+        {
+            get
+            {
+                return downed;
+            }
+        }
+
+        public bool NeedsTreatment
+        {
+            get
+            {
+                return bodyModel.injuries.Any(i => !i.isTreated);
+            }
+        }
 
         public void ForceDowned()
         {
@@ -77,9 +147,14 @@ namespace Verse
             }
         }
 
-        public void HealthTick() { }
+        public void HealthTick()
+        {
+        }
 
-        /// <summary>The damage becomes an injury and lowers health; under 30% the pawn goes down, at zero it dies. Healing damage raises health instead.</summary>
+        /// <summary>
+        /// The damage becomes an injury and lowers health; under 30% the pawn goes down, at zero it
+        /// dies. Healing damage raises health instead.
+        /// </summary>
         public void ApplyDamage(DamageInfo dinfo)
         {
             if (dinfo.Def.healing)
@@ -112,13 +187,22 @@ namespace Verse
         }
     }
 
-    /// <summary>Walks its pawn one cell every six ticks toward a destination.</summary>
+    /// <summary>
+    /// Walks its pawn one cell every six ticks toward a destination.
+    /// </summary>
     public class Pawn_PathFollower : PawnTracker
     {
         public IntVec3 destination = IntVec3.Invalid;
         private int cooldown;
-        public Pawn_PathFollower(Pawn pawn) : base(pawn) { }
-        public void StartPath(IntVec3 dest) { destination = dest; }
+
+        public Pawn_PathFollower(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void StartPath(IntVec3 dest)
+        {
+            destination = dest;
+        }
 
         public void PatherTick()
         {
@@ -138,114 +222,245 @@ namespace Verse
 
     public class Pawn_DrawTracker : PawnTracker
     {
-        public Pawn_DrawTracker(Pawn pawn) : base(pawn) { }
-        public void DrawTrackerTick() { }
-        public void Notify_DamageApplied(DamageInfo dinfo) { }
+        public Pawn_DrawTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void DrawTrackerTick()
+        {
+        }
+
+        public void Notify_DamageApplied(DamageInfo dinfo)
+        {
+        }
     }
 
     public class Pawn_StanceTracker : PawnTracker
     {
-        public Pawn_StanceTracker(Pawn pawn) : base(pawn) { }
-        public bool FullBodyBusy => pawn.Downed;
-        public void StanceTrackerTick() { }
-        public void Notify_DamageTaken(DamageInfo dinfo) { }
+        public Pawn_StanceTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public bool FullBodyBusy
+        {
+            get
+            {
+                return pawn.Downed;
+            }
+        }
+
+        public void StanceTrackerTick()
+        {
+        }
+
+        public void Notify_DamageTaken(DamageInfo dinfo)
+        {
+        }
     }
 
-    public class Pawn_NativeVerbs : PawnTracker { public Pawn_NativeVerbs(Pawn pawn) : base(pawn) { } }
-    public class Pawn_InventoryTracker : PawnTracker { public Pawn_InventoryTracker(Pawn pawn) : base(pawn) { } }
-    public class Pawn_FilthTracker : PawnTracker { public Pawn_FilthTracker(Pawn pawn) : base(pawn) { } }
-    public class Pawn_ApparelTracker : PawnTracker { public Pawn_ApparelTracker(Pawn pawn) : base(pawn) { } }
-    public class Pawn_Ownership : PawnTracker { public Pawn_Ownership(Pawn pawn) : base(pawn) { } }
+    public class Pawn_NativeVerbs : PawnTracker
+    {
+        public Pawn_NativeVerbs(Pawn pawn) : base(pawn)
+        {
+        }
+    }
+
+    public class Pawn_InventoryTracker : PawnTracker
+    {
+        public Pawn_InventoryTracker(Pawn pawn) : base(pawn)
+        {
+        }
+    }
+
+    public class Pawn_FilthTracker : PawnTracker
+    {
+        public Pawn_FilthTracker(Pawn pawn) : base(pawn)
+        {
+        }
+    }
+
+    public class Pawn_ApparelTracker : PawnTracker
+    {
+        public Pawn_ApparelTracker(Pawn pawn) : base(pawn)
+        {
+        }
+    }
+
+    public class Pawn_Ownership : PawnTracker
+    {
+        public Pawn_Ownership(Pawn pawn) : base(pawn)
+        {
+        }
+    }
 
     public class Pawn_EquipmentTracker : PawnTracker
     {
-        public Pawn_EquipmentTracker(Pawn pawn) : base(pawn) { }
-        public void EquipmentTrackerTick() { }
+        public Pawn_EquipmentTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void EquipmentTrackerTick()
+        {
+        }
     }
 
     public class Pawn_CarryHands : PawnTracker
     {
-        public Pawn_CarryHands(Pawn pawn) : base(pawn) { }
-        public void CarryHandsTick() { }
+        public Pawn_CarryHands(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void CarryHandsTick()
+        {
+        }
     }
 
     public class Pawn_TalkTracker : PawnTracker
     {
-        public Pawn_TalkTracker(Pawn pawn) : base(pawn) { }
-        public void TalkTrackerTick() { }
+        public Pawn_TalkTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void TalkTrackerTick()
+        {
+        }
     }
 
     public class Pawn_PrisonerTracker : PawnTracker
     {
-        public Pawn_PrisonerTracker(Pawn pawn) : base(pawn) { }
-        public void PrisonerTrackerTick() { }
+        public Pawn_PrisonerTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void PrisonerTrackerTick()
+        {
+        }
     }
 
     public class Pawn_SkillTracker : PawnTracker
     {
-        public Pawn_SkillTracker(Pawn pawn) : base(pawn) { }
-        public void SkillsTick() { }
+        public Pawn_SkillTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void SkillsTick()
+        {
+        }
     }
 
     public class Pawn_PlayerController : PawnTracker
     {
-        public Pawn_PlayerController(Pawn pawn) : base(pawn) { }
-        public void PlayerControllerTick() { }
+        public Pawn_PlayerController(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void PlayerControllerTick()
+        {
+        }
     }
 
     public class Pawn_AgeTracker : PawnTracker
     {
         public int age = 30;
-        public Pawn_AgeTracker(Pawn pawn) : base(pawn) { }
-        public override void ExposeData() { Scribe_Values.LookValue(ref age, "age"); }
+
+        public Pawn_AgeTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public override void ExposeData()
+        {
+            Scribe_Values.LookValue(ref age, "age");
+        }
     }
 
     public class Pawn_StoryTracker : PawnTracker
     {
         public Backstory childhood;
         public Backstory adulthood;
-        public Pawn_StoryTracker(Pawn pawn) : base(pawn) { }
+
+        public Pawn_StoryTracker(Pawn pawn) : base(pawn)
+        {
+        }
     }
 
     public class Pawn_FoodTracker : PawnTracker
     {
         public StatusLevel_Food Food = new StatusLevel_Food();
-        public Pawn_FoodTracker(Pawn pawn) : base(pawn) { }
-        public void FoodTick() { Food.CurLevel = Math.Max(0f, Food.CurLevel - 0.002f); }
-        public override void ExposeData() { Scribe_Values.LookValue(ref Food.CurLevel, "food"); }
+
+        public Pawn_FoodTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void FoodTick()
+        {
+            Food.CurLevel = Math.Max(0f, Food.CurLevel - 0.002f);
+        }
+
+        public override void ExposeData()
+        {
+            Scribe_Values.LookValue(ref Food.CurLevel, "food");
+        }
     }
 
     public class Pawn_RestTracker : PawnTracker
     {
         public StatusLevel_Rest Rest = new StatusLevel_Rest();
-        public Pawn_RestTracker(Pawn pawn) : base(pawn) { }
-        public void RestTick() { }
-        public override void ExposeData() { Scribe_Values.LookValue(ref Rest.CurLevel, "rest"); }
+
+        public Pawn_RestTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void RestTick()
+        {
+        }
+
+        public override void ExposeData()
+        {
+            Scribe_Values.LookValue(ref Rest.CurLevel, "rest");
+        }
     }
 
     public class Thought
     {
         public ThoughtDef def;
-        public Thought(ThoughtDef def) { this.def = def; }
+
+        public Thought(ThoughtDef def)
+        {
+            this.def = def;
+        }
     }
 
     public class ThoughtHandler
     {
         public List<Thought> thoughts = new List<Thought>();
-        public void TryGainThought(Thought t) { thoughts.Add(t); }
+
+        public void TryGainThought(Thought t)
+        {
+            thoughts.Add(t);
+        }
     }
 
     public class Pawn_PsychologyTracker : PawnTracker
     {
         public ThoughtHandler thoughts = new ThoughtHandler();
-        public Pawn_PsychologyTracker(Pawn pawn) : base(pawn) { }
-        public void PsychologyTick() { }
+
+        public Pawn_PsychologyTracker(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public void PsychologyTick()
+        {
+        }
     }
 
-    /// <summary>Asks the race's think tree for a job whenever its pawn is idle.</summary>
+    /// <summary>
+    /// Asks the race's think tree for a job whenever its pawn is idle.
+    /// </summary>
     public class Pawn_Thinker : PawnTracker
     {
-        public Pawn_Thinker(Pawn pawn) : base(pawn) { }
+        public Pawn_Thinker(Pawn pawn) : base(pawn)
+        {
+        }
 
         public void MindTick()
         {
@@ -266,8 +481,15 @@ namespace Verse
     {
         public SanityState Sanity = SanityState.Normal;
         public PawnDuty duty;
-        public Pawn_MindState(Pawn pawn) : base(pawn) { }
-        public override void ExposeData() { Scribe_Values.LookValue(ref Sanity, "sanity", SanityState.Normal); }
+
+        public Pawn_MindState(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public override void ExposeData()
+        {
+            Scribe_Values.LookValue(ref Sanity, "sanity", SanityState.Normal);
+        }
     }
 
     public class Pawn : ThingWithComponents
@@ -300,15 +522,65 @@ namespace Verse
         public Pawn_NativeVerbs natives;
         public Pawn_MindState mindState;
 
-        public PawnName Name => name;
-        public override string Label => name != null ? name.nick : def.label;
-        public RaceProperties RaceProps => def.race;
-        public Pawn_MindState MindState => mindState;
-        public bool Downed => healthTracker.Downed;
-        public bool IsPrisonerOfColony => jailerFactionInt != null && jailerFactionInt == Faction.OfColony;
-        public bool IsColonist => Faction != null && Faction == Faction.OfColony && RaceProps.humanoid && !IsPrisonerOfColony;
+        public PawnName Name
+        {
+            get
+            {
+                return name;
+            }
+        }
 
-        /// <summary>Makes every tracker that the class's own constructor, or a loaded game, has not made.</summary>
+        public override string Label
+        {
+            get
+            {
+                return name != null ? name.nick : def.label;
+            }
+        }
+
+        public RaceProperties RaceProps
+        {
+            get
+            {
+                return def.race;
+            }
+        }
+
+        public Pawn_MindState MindState
+        {
+            get
+            {
+                return mindState;
+            }
+        }
+
+        public bool Downed
+        {
+            get
+            {
+                return healthTracker.Downed;
+            }
+        }
+
+        public bool IsPrisonerOfColony
+        {
+            get
+            {
+                return jailerFactionInt != null && jailerFactionInt == Faction.OfColony;
+            }
+        }
+
+        public bool IsColonist
+        {
+            get
+            {
+                return Faction != null && Faction == Faction.OfColony && RaceProps.humanoid && !IsPrisonerOfColony;
+            }
+        }
+
+        /// <summary>
+        /// Makes every tracker that the class's own constructor, or a loaded game, has not made.
+        /// </summary>
         public override void PostMake()
         {
             base.PostMake();
@@ -351,7 +623,10 @@ namespace Verse
             healthTracker.ApplyDamage(dinfo);
         }
 
-        public void TryDoMentalBreak(SanityState state) { PsychologyUtility.TryDoMentalBreak(this, state); }
+        public void TryDoMentalBreak(SanityState state)
+        {
+            PsychologyUtility.TryDoMentalBreak(this, state);
+        }
 
         public void ChangePawnFactionTo(Faction faction)
         {
@@ -365,7 +640,7 @@ namespace Verse
             Scribe_Defs.LookDef(ref kindDef, "kindDef");
             Scribe_Values.LookValue(ref gender, "sex");
             Scribe_References.LookReference(ref jailerFactionInt, "jailerFaction");
-            string nick = name?.nick;
+            string nick = name != null ? name.nick : null;
             Scribe_Values.LookValue(ref nick, "nick");
             name = nick != null ? new PawnName { nick = nick } : null;
             Scribe_Deep.LookDeep(ref healthTracker, "healthTracker", this);
@@ -403,19 +678,27 @@ namespace Verse
 
     public static class RestUtility
     {
-        public static bool InBed(this Pawn p) => p.Spawned && Find.ThingGrid.ThingsListAt(p.Position).Any(t => t.def.isBed);
+        public static bool InBed(this Pawn p)
+        {
+            return p.Spawned && Find.ThingGrid.ThingsListAt(p.Position).Any(t => t.def.isBed);
+        }
     }
 
     public static class GenHostility
     {
-        public static bool HostileTo(this Thing t, Faction f) => t.Faction.IsHostileToward(f);
+        public static bool HostileTo(this Thing t, Faction f)
+        {
+            return t.Faction.IsHostileToward(f);
+        }
     }
 
     public enum ReservationType { All }
 
     public static class ReservationUtility
     {
-        /// <summary>A thing is reserved while another pawn's current job targets it.</summary>
+        /// <summary>
+        /// A thing is reserved while another pawn's current job targets it.
+        /// </summary>
         public static bool CanReserve(this Pawn p, Thing target, ReservationType type)
         {
             return !Find.ListerPawns.AllPawns.Any(o => o != p && o.jobs.curJob != null && o.jobs.curJob.targetA.Thing == target);
@@ -425,7 +708,11 @@ namespace Verse
     public struct RegionTraverseParameters
     {
         public Pawn pawn;
-        public static RegionTraverseParameters For(Pawn pawn, bool canBash) => new RegionTraverseParameters { pawn = pawn };
+
+        public static RegionTraverseParameters For(Pawn pawn, bool canBash)
+        {
+            return new RegionTraverseParameters { pawn = pawn };
+        }
     }
 
     public static class GenClosest
@@ -450,7 +737,10 @@ namespace RimWorld
         }
     }
 
-    /// <summary>Raiders and groups: kinds of the faction drawn at random until their combat power reaches the points.</summary>
+    /// <summary>
+    /// Raiders and groups: kinds of the faction drawn at random until their combat power reaches
+    /// the points.
+    /// </summary>
     public static class PawnGroupMaker
     {
         public static IEnumerable<Pawn> GenerateArrivingPawns(IncidentParms parms, Faction faction, bool fighters)
@@ -481,23 +771,43 @@ namespace RimWorld.SquadAI
     public class StateGraph
     {
         public string name;
-        public StateGraph(string name) { this.name = name; }
+
+        public StateGraph(string name)
+        {
+            this.name = name;
+        }
     }
 
     public static class GraphMaker
     {
-        public static StateGraph AssaultColonyGraph(Faction faction) => new StateGraph("AssaultColony");
-        public static StateGraph TravelAndExitGraph(IntVec3 dest) => new StateGraph("TravelAndExit to " + dest);
-        public static StateGraph VisitColonyGraph(Faction faction, IntVec3 chillSpot) => new StateGraph("VisitColony at " + chillSpot);
+        public static StateGraph AssaultColonyGraph(Faction faction)
+        {
+            return new StateGraph("AssaultColony");
+        }
+
+        public static StateGraph TravelAndExitGraph(IntVec3 dest)
+        {
+            return new StateGraph("TravelAndExit to " + dest);
+        }
+
+        public static StateGraph VisitColonyGraph(Faction faction, IntVec3 chillSpot)
+        {
+            return new StateGraph("VisitColony at " + chillSpot);
+        }
     }
 
-    /// <summary>Records the squad it was given; it does not steer the pawns.</summary>
+    /// <summary>
+    /// Records the squad it was given; it does not steer the pawns.
+    /// </summary>
     public class Brain
     {
         public Faction faction;
         public StateGraph graph;
         public List<Pawn> ownedPawns;
-        public void Notify_PawnTookDamage(Pawn p, DamageInfo dinfo) { }
+
+        public void Notify_PawnTookDamage(Pawn p, DamageInfo dinfo)
+        {
+        }
     }
 
     public static class BrainMaker
@@ -513,6 +823,9 @@ namespace RimWorld.SquadAI
 
     public static class KingUtility
     {
-        public static Brain GetSquadBrain(this Pawn p) => Find.Map.brains.FirstOrDefault(b => b.ownedPawns.Contains(p));
+        public static Brain GetSquadBrain(this Pawn p)
+        {
+            return Find.Map.brains.FirstOrDefault(b => b.ownedPawns.Contains(p));
+        }
     }
 }

@@ -19,7 +19,9 @@ namespace Verse
         public static LoadSaveMode mode = LoadSaveMode.Inactive;
         public static XElement curParent;
 
-        /// <summary>Writes one object's fields into a new element.</summary>
+        /// <summary>
+        /// Writes one object's fields into a new element.
+        /// </summary>
         public static XElement Save(string label, IExposable obj)
         {
             XElement el = new XElement(label, new XAttribute("Class", obj.GetType().FullName));
@@ -27,15 +29,26 @@ namespace Verse
             return el;
         }
 
-        /// <summary>Reads one object's fields back from its element.</summary>
-        public static void Load(XElement el, IExposable obj) { Run(LoadSaveMode.LoadingVars, el, obj); }
+        /// <summary>
+        /// Reads one object's fields back from its element.
+        /// </summary>
+        public static void Load(XElement el, IExposable obj)
+        {
+            Run(LoadSaveMode.LoadingVars, el, obj);
+        }
 
-        /// <summary>Rebuilds a saved object of its element's class; a thing is then made whole from its def.</summary>
+        /// <summary>
+        /// Rebuilds a saved object of its element's class; a thing is then made whole from its def.
+        /// </summary>
         public static IExposable LoadNew(XElement el, params object[] ctorArgs)
         {
             IExposable obj = (IExposable)Activator.CreateInstance(DefLoader.FindType(el.Attribute("Class").Value), ctorArgs);
             Load(el, obj);
-            (obj as Thing)?.PostMake();
+            Thing thing = obj as Thing;
+            if (thing != null)
+            {
+                thing.PostMake();
+            }
             return obj;
         }
 
@@ -58,7 +71,11 @@ namespace Verse
 
         public static string ToText(object value)
         {
-            if (value is IntVec3 c) return c.x + "," + c.y + "," + c.z;
+            if (value is IntVec3)
+            {
+                IntVec3 c = (IntVec3)value;
+                return c.x + "," + c.y + "," + c.z;
+            }
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
@@ -69,7 +86,10 @@ namespace Verse
                 int[] p = text.Split(',').Select(int.Parse).ToArray();
                 return new IntVec3(p[0], p[1], p[2]);
             }
-            if (type.IsEnum) return Enum.Parse(type, text);
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, text);
+            }
             return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
     }
@@ -106,12 +126,15 @@ namespace Verse
         }
     }
 
-    /// <summary>References to factions, written as the faction's def name.</summary>
+    /// <summary>
+    /// References to factions, written as the faction's def name.
+    /// </summary>
     public static class Scribe_References
     {
         public static void LookReference<T>(ref T refee, string label) where T : class
         {
-            if (Scribe.mode == LoadSaveMode.Saving && refee is Faction f)
+            Faction f = refee as Faction;
+            if (Scribe.mode == LoadSaveMode.Saving && f != null)
             {
                 Scribe.curParent.Add(new XElement(label, f.def.defName));
             }

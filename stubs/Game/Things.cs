@@ -15,7 +15,12 @@ namespace Verse
     {
         public object part;
         public BodyPartDepth? depth;
-        public BodyPartDamageInfo(object part, BodyPartDepth? depth) { this.part = part; this.depth = depth; }
+
+        public BodyPartDamageInfo(object part, BodyPartDepth? depth)
+        {
+            this.part = part;
+            this.depth = depth;
+        }
     }
 
     public struct DamageInfo
@@ -28,12 +33,20 @@ namespace Verse
 
         public DamageInfo(DamageTypeDef def, int amount, Thing instigator = null, BodyPartDamageInfo part = null, ThingDef source = null)
         {
-            Def = def; Amount = amount; Instigator = instigator; Part = part; Direction = new Vector3();
+            Def = def;
+            Amount = amount;
+            Instigator = instigator;
+            Part = part;
+            Direction = new Vector3();
         }
 
         public DamageInfo(DamageTypeDef def, int amount, Thing instigator, Vector3 direction, ThingDef source = null)
         {
-            Def = def; Amount = amount; Instigator = instigator; Part = null; Direction = direction;
+            Def = def;
+            Amount = amount;
+            Instigator = instigator;
+            Part = null;
+            Direction = direction;
         }
     }
 
@@ -51,17 +64,68 @@ namespace Verse
         private bool spawned;
         private bool destroyed;
 
-        public bool Spawned => spawned;
-        public bool Destroyed => destroyed;
-        public Faction Faction => factionInt;
-        public bool Flammable => def.flammability > 0f;
-        public virtual string Label => def.label;
-        public virtual string InfoStringAddon => null;
-        public Vector3 DrawPos => Position.ToVector3Shifted();
+        public bool Spawned
+        {
+            get
+            {
+                return spawned;
+            }
+        }
+
+        public bool Destroyed
+        {
+            get
+            {
+                return destroyed;
+            }
+        }
+
+        public Faction Faction
+        {
+            get
+            {
+                return factionInt;
+            }
+        }
+
+        public bool Flammable
+        {
+            get
+            {
+                return def.flammability > 0f;
+            }
+        }
+
+        public virtual string Label
+        {
+            get
+            {
+                return def.label;
+            }
+        }
+
+        public virtual string InfoStringAddon
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public Vector3 DrawPos
+        {
+            get
+            {
+                return Position.ToVector3Shifted();
+            }
+        }
 
         public IntVec3 Position
         {
-            get { return positionInt; }
+            get
+            {
+                return positionInt;
+            }
             set
             {
                 if (spawned)
@@ -73,11 +137,26 @@ namespace Verse
             }
         }
 
-        public virtual void PostMake() { }
-        public virtual void SpawnSetup() { }
-        public virtual void Tick() { }
-        public virtual void Draw() { }
-        public void SetFactionDirect(Faction f) { factionInt = f; }
+        public virtual void PostMake()
+        {
+        }
+
+        public virtual void SpawnSetup()
+        {
+        }
+
+        public virtual void Tick()
+        {
+        }
+
+        public virtual void Draw()
+        {
+        }
+
+        public void SetFactionDirect(Faction f)
+        {
+            factionInt = f;
+        }
 
         public virtual void ExposeData()
         {
@@ -130,7 +209,9 @@ namespace Verse
             }
         }
 
-        /// <summary>Lowers health by the damage; at zero the thing is destroyed.</summary>
+        /// <summary>
+        /// Lowers health by the damage; at zero the thing is destroyed.
+        /// </summary>
         public virtual void PostApplyDamage(DamageInfo dinfo)
         {
             health -= dinfo.Amount;
@@ -140,14 +221,20 @@ namespace Verse
             }
         }
 
-        public override string ToString() => Label;
+        public override string ToString()
+        {
+            return Label;
+        }
     }
 
     public abstract class ThingComp
     {
         public ThingWithComponents parent;
         public CompProperties props;
-        public virtual void Initialize() { }
+
+        public virtual void Initialize()
+        {
+        }
     }
 
     public class ThingWithComponents : Thing
@@ -166,10 +253,15 @@ namespace Verse
             }
         }
 
-        public T GetComp<T>() where T : ThingComp => comps.OfType<T>().FirstOrDefault();
+        public T GetComp<T>() where T : ThingComp
+        {
+            return comps.OfType<T>().FirstOrDefault();
+        }
     }
 
-    public class Building : ThingWithComponents { }
+    public class Building : ThingWithComponents
+    {
+    }
 
     public class AttachableThing : Thing
     {
@@ -186,18 +278,66 @@ namespace Verse
         public Thing thing;
         public IntVec3 cell;
         private bool hasCell;
-        public TargetPack(IntVec3 c) { thing = null; cell = c; hasCell = c.IsValid; }
-        public TargetPack(Thing t) { thing = t; cell = IntVec3.Invalid; hasCell = false; }
+
+        public TargetPack(IntVec3 c)
+        {
+            thing = null;
+            cell = c;
+            hasCell = c.IsValid;
+        }
+
+        public TargetPack(Thing t)
+        {
+            thing = t;
+            cell = IntVec3.Invalid;
+            hasCell = false;
+        }
+
         public static readonly TargetPack Invalid = new TargetPack(IntVec3.Invalid);
-        public Thing Thing => thing;
-        public IntVec3 Loc => thing != null ? thing.Position : cell;
-        public bool IsValid => thing != null || hasCell;
-        public static implicit operator TargetPack(Thing t) => new TargetPack(t);
-        public static implicit operator TargetPack(IntVec3 c) => new TargetPack(c);
-        public override string ToString() => thing != null ? thing.Label + " at " + thing.Position : cell.ToString();
+
+        public Thing Thing
+        {
+            get
+            {
+                return thing;
+            }
+        }
+
+        public IntVec3 Loc
+        {
+            get
+            {
+                return thing != null ? thing.Position : cell;
+            }
+        }
+
+        public bool IsValid
+        {
+            get
+            {
+                return thing != null || hasCell;
+            }
+        }
+
+        public static implicit operator TargetPack(Thing t)
+        {
+            return new TargetPack(t);
+        }
+
+        public static implicit operator TargetPack(IntVec3 c)
+        {
+            return new TargetPack(c);
+        }
+
+        public override string ToString()
+        {
+            return thing != null ? thing.Label + " at " + thing.Position : cell.ToString();
+        }
     }
 
-    /// <summary>Flies to its target cell, a few ticks a cell, then calls Impact there.</summary>
+    /// <summary>
+    /// Flies to its target cell, a few ticks a cell, then calls Impact there.
+    /// </summary>
     public class Projectile : ThingWithComponents
     {
         protected Thing launcher;
@@ -265,7 +405,10 @@ namespace Verse
             return t;
         }
 
-        public static Thing Spawn(ThingDef def, IntVec3 c) => Spawn(ThingMaker.MakeThing(def), c);
+        public static Thing Spawn(ThingDef def, IntVec3 c)
+        {
+            return Spawn(ThingMaker.MakeThing(def), c);
+        }
     }
 
     public static class GenPlace
@@ -279,9 +422,14 @@ namespace Verse
 
     public static class FilthMaker
     {
-        public static bool MakeFilth(IntVec3 c, ThingDef def, string source) => MakeFilth(c, def, 1);
+        public static bool MakeFilth(IntVec3 c, ThingDef def, string source)
+        {
+            return MakeFilth(c, def, 1);
+        }
 
-        /// <summary>Filth on a cell that already holds some of its kind thickens it instead.</summary>
+        /// <summary>
+        /// Filth on a cell that already holds some of its kind thickens it instead.
+        /// </summary>
         public static bool MakeFilth(IntVec3 c, ThingDef def, int count = 1)
         {
             if (!c.Standable())
@@ -303,7 +451,9 @@ namespace Verse
 
     public static class GenExplosion
     {
-        /// <summary>Every thing within the radius takes the damage type's explosion damage once.</summary>
+        /// <summary>
+        /// Every thing within the radius takes the damage type's explosion damage once.
+        /// </summary>
         public static void DoExplosion(IntVec3 center, float radius, DamageTypeDef type, Thing instigator, SoundDef sound = null, ThingDef projectile = null)
         {
             Log.Report("EXPLOSION: " + type.defName + " radius " + radius + " at " + center);
@@ -317,7 +467,10 @@ namespace Verse
 
     public static class ForbidUtility
     {
-        public static void SetForbidden(this Thing t, bool value, bool warnOnFail = true) { t.forbidden = value; }
+        public static void SetForbidden(this Thing t, bool value, bool warnOnFail = true)
+        {
+            t.forbidden = value;
+        }
     }
 }
 
@@ -328,18 +481,37 @@ namespace RimWorld
     public class CompPowerTrader : ThingComp
     {
         public float powerOutput;
-        public override void Initialize() { powerOutput = props.powerOutput; }
+
+        public override void Initialize()
+        {
+            powerOutput = props.powerOutput;
+        }
     }
 
-    public class Building_Door : Building { }
+    public class Building_Door : Building
+    {
+    }
 
-    public class Building_PowerPlant : Building { }
+    public class Building_PowerPlant : Building
+    {
+    }
 
     public static class FireUtility
     {
-        public static bool CanEverAttachFire(Thing t) => t.Flammable;
-        public static void TryIgnite(Thing t, float size) { t.burning = true; }
-        public static bool IsBurning(Thing t) => t.burning;
+        public static bool CanEverAttachFire(Thing t)
+        {
+            return t.Flammable;
+        }
+
+        public static void TryIgnite(Thing t, float size)
+        {
+            t.burning = true;
+        }
+
+        public static bool IsBurning(Thing t)
+        {
+            return t.burning;
+        }
     }
 
     public class DropPodInfo : IExposable
@@ -347,7 +519,14 @@ namespace RimWorld
         public List<Thing> containedThings = new List<Thing>();
         public int openDelay = 110;
         public bool leaveSlag;
-        public Thing SingleContainedThing { set { containedThings.Add(value); } }
+
+        public Thing SingleContainedThing
+        {
+            set
+            {
+                containedThings.Add(value);
+            }
+        }
 
         public void ExposeData()
         {
@@ -366,7 +545,9 @@ namespace RimWorld
         }
     }
 
-    /// <summary>Lands holding its things, and after its open delay puts them on the map.</summary>
+    /// <summary>
+    /// Lands holding its things, and after its open delay puts them on the map.
+    /// </summary>
     public class DropPod : Thing
     {
         public DropPodInfo info;
@@ -413,6 +594,9 @@ namespace RimWorld
 
     public static class MoteMaker
     {
-        public static void TryThrowMicroSparks(Vector3 loc) { Log.Report("MOTE: micro sparks at " + loc); }
+        public static void TryThrowMicroSparks(Vector3 loc)
+        {
+            Log.Report("MOTE: micro sparks at " + loc);
+        }
     }
 }
