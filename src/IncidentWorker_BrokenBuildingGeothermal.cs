@@ -8,9 +8,9 @@ namespace DalbeVo
     {
         public override bool TryExecute(IncidentParms parms)
         {
-            // The cast to Building_PowerPlant assumes every colonist structure is one. Only plants
-            // producing more than 3000 W can be picked.
-            var enumerable = from Building_PowerPlant g in Find.ListerBuildings.AllBuildingsColonistOfType(EntityType.Structure)
+            // Only the colonist structures that are power plants, producing more than 3000 W, can
+            // be picked.
+            var enumerable = from g in Find.ListerBuildings.AllBuildingsColonistOfType(EntityType.Structure).OfType<Building_PowerPlant>()
                              where g.GetComp<CompPowerTrader>().powerOutput > 3000f
                              select g;
             var list = enumerable.ToList();

@@ -17,11 +17,11 @@ namespace DalbeVo
         {
             Pawn p;
             var allColonists = Find.ListerPawns.FreeColonists;
-            if (allColonists.Where(col => col.IsColonist).TryRandomElement(out p))
+            // Only a colonist not yet in DazedWander can be picked; with none the incident fails.
+            if (allColonists.Where(col => col.IsColonist && col.MindState.Sanity != SanityState.DazedWander).TryRandomElement(out p))
             {
                 string status = p.MindState.Sanity.ToString();
-                // Redraws until the colonist is not in DazedWander; if every colonist is, this
-                // never ends.
+                // The pick above is never in DazedWander, so this redraw does not run.
                 while (status == "DazedWander")
                 {
                     allColonists.Where(col => col.IsColonist).TryRandomElement(out p);
@@ -41,6 +41,10 @@ namespace DalbeVo
                     Find.History.AddGameEvent(letter2, GameEventType.PositiveEvent, true, p);
                 }
             }
+            else
+            {
+                return false;
+            }
             // Items traders carry worth at least 100 qualify; the constant weight makes the pick
             // uniform.
             var selectLoot = DefDatabase<ThingDef>.AllDefs.Where(def => def.category == EntityCategory.Item && def.tradersCarry && def.BaseMarketValue >= 100);
@@ -59,7 +63,7 @@ namespace DalbeVo
                     break;
                 }
             }
-            // Uses p even when no colonist was found above, in which case p is null.
+            // The pods land near the colonist picked above.
             IntVec3 loc = GenCellFinder.RandomStandableClosewalkCellNear(p.Position, 5);
             DropPodUtility.DropThingsNear(loc, list, 110, true, false);
             IntVec3 rndloc = GenCellFinder.RandomCellWith(sq => sq.Standable() && !sq.Fogged());

@@ -154,10 +154,8 @@ namespace DalbeVo
 					{
 						string text = pawn.Name.nick+"令人惊讶的带着枪躲开了袭击者.                                           \n\n查看    " + pawn.Name.nick+"最后的位置找到枪.                           ";
 						Find.History.AddGameEvent(text, GameEventType.Good, true, place, string.Empty);
-						// Range(3, 22) is evaluated again on every iteration, so the number of
-						// guns is not fixed up front. It is random and tends to be lower than a
-						// single draw would give.
-						for (int i = 0; i < UnityEngine.Random.Range(3, 22); i++)
+						// Range(3, 22) is drawn once, so 3 to 21 guns are left.
+						for (int i = 0, count = UnityEngine.Random.Range(3, 22); i < count; i++)
 						{
 							IntVec3 loc = GenCellFinder.RandomStandableClosewalkCellNear(pawn.Position, 3);
 							ThingDef debug;

@@ -31,13 +31,13 @@ namespace DalbeVo
 		
 		protected override bool TryResolveRaidFaction(IncidentParms parms)
 		{
-			// Single throws unless exactly one faction has this defName, so the faction def must
-			// be loaded and unique. The false branch in TryExecute is therefore never reached.
+			// The faction must be unique; a world without it, such as a game saved before the mod
+			// was added, gets no raid.
 			parms.faction = (from fac 
 			                 in Find.FactionManager.AllFactions 
 			                 where fac.def.defName == "Terminators" 
-			                 select fac).Single<Faction>();
-			return true;
+			                 select fac).SingleOrDefault<Faction>();
+			return parms.faction != null;
 		}
 		
 		protected override void ResolveRaidPoints(IncidentParms parms)

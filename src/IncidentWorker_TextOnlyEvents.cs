@@ -59,9 +59,9 @@ namespace DalbeVo
                 Pawn Col1;
                 if (Find.ListerPawns.FreeColonists.Where(col => col.IsColonist).TryRandomElement(out Col1))
                 {
-                    // With fewer than two colonists the event is cancelled, since no second,
-                    // different colonist exists for the loop below.
-                    if (Find.ListerPawns.FreeColonists.Count(col => col.IsColonist) < 2)
+                    // With fewer than two nicknames among the colonists the event is cancelled,
+                    // since no second, different colonist exists for the loop below.
+                    if (Find.ListerPawns.FreeColonists.Where(col => col.IsColonist).Select(col => col.Name.nick).Distinct().Count() < 2)
                     {
                         return false;
                     }
@@ -93,7 +93,7 @@ namespace DalbeVo
                         RandomThought[3] = Col1.Name.nick + "问:为什么当地动物无缘故的发疯?" + "                               ";
                         RandomThought[4] = Col1.Name.nick + "想, '我真的希望僵尸不是真的.'" + "                                   ";
                         RandomThought[5] = Col1.Name.nick + "问:爆炸鼠都吃草,为什么还会爆炸." + "                                            \n\n" + Col2.Name.nick + "告诉他,也许是爆炸鼠将植物消化成分子并转换为一种可燃的物质,经过胃肠道时和酸性物质发生混合变异形成可燃气体,引发爆炸而死." + "                                                                                                                                                                                        \n\n" + Col1.Name.nick + "低头私语: '真是个书呆子!'" + "                   ";
-                        RandomThought[6] = Col1.Name.nick + "对" + "               " + Col2.Name.nick + "说:\n\n嘿,伙计,你有什么故事?" + "                   " + Col2.Name.nick + "回答道,我还是小孩子的时候" + "                         " + Col2.story.childhood.title + "当我成年后" + "                                " + Col2.story.adulthood.title + " ";
+                        RandomThought[6] = Col1.Name.nick + "对" + "               " + Col2.Name.nick + "说:\n\n嘿,伙计,你有什么故事?" + "                   " + Col2.Name.nick + "回答道,我还是小孩子的时候" + "                         " + Col2.story.childhood.title + "当我成年后" + "                                " + (Col2.story.adulthood ?? Col2.story.childhood).title + " ";
                         RandomThought[7] = Col1.Name.nick + "对" + "               " + Col2.Name.nick + "说:\n\n在飞船爆炸前你在做什么?" + "                              " + Col2.Name.nick + "说,我当时已经从冬眠中醒过来,开始在船上工作,当我舒服的坐在厕所时,突然警笛就响了,操!太疯狂了!" + "                                                                                                                                       ";
 
                     }
@@ -116,7 +116,7 @@ namespace DalbeVo
                         RandomThought[3] = Col1.Name.nick + "问:为什么当地动物无缘故的发疯?" + "                               ";
                         RandomThought[4] = Col1.Name.nick + "想, '我真的希望僵尸不是真的.'" + "                                   ";
                         RandomThought[5] = Col1.Name.nick + "问:爆炸鼠都吃草,为什么还会爆炸." + "                                                \n\n" + Col2.Name.nick + "告诉她,也许是爆炸鼠将植物消化成分子并转换为一种可燃的物质,经过胃肠道时和酸性物质发生混合变异形成可燃气体,引发爆炸而死." + "                                                                                                                                                                                        \n\n" + Col1.Name.nick + "低头私语: '真是个书呆子!'" + "                   ";
-                        RandomThought[6] = Col1.Name.nick + "对" + "               " + Col2.Name.nick + "说:\n\n嘿,伙计,你有什么故事?" + "                   " + Col2.Name.nick + "回答道,我还是小孩子的时候我是一个" + "                  " + Col2.story.childhood.baseDesc + "当我老的时候我的工作是" + "                       " + Col2.story.adulthood.baseDesc + " ";
+                        RandomThought[6] = Col1.Name.nick + "对" + "               " + Col2.Name.nick + "说:\n\n嘿,伙计,你有什么故事?" + "                   " + Col2.Name.nick + "回答道,我还是小孩子的时候我是一个" + "                  " + Col2.story.childhood.title + "当我老的时候我的工作是" + "                       " + (Col2.story.adulthood ?? Col2.story.childhood).title + " ";
                         RandomThought[7] = Col1.Name.nick + "对" + "               " + Col2.Name.nick + "说:\n\n在飞船爆炸前你在做什么?" + "                              " + Col2.Name.nick + "说,我当时已经从冬眠中醒过来,开始在船上工作,当我舒服的坐在厕所时,突然警笛就响了,操!太疯狂了!" + "                                                                                                                                       ";
                     }
 

@@ -33,8 +33,8 @@ namespace DalbeVo
             if (list.Count == 1)
             {
                 // A lone traveler gets the translated text, filled with its lowercased adulthood
-                // title, faction name and name.
-                text = "SingleTravelerPassing".Translate(list[0].story.adulthood.title.ToLower(), parms.faction.name, list[0].Name);
+                // title (childhood title when it is too young for one), faction name and name.
+                text = "SingleTravelerPassing".Translate((list[0].story.adulthood ?? list[0].story.childhood).title.ToLower(), parms.faction.name, list[0].Name);
                 text = GenText.TextAdjustedFor(list[0], text);
             }
             else

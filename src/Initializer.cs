@@ -76,9 +76,10 @@ namespace DalbeVo
                 {
                     string errMassage = "TechTree Zalrevia: \n\nERROR!!! \n\nPlease check if the DropPods and Compact Research Terminal have spawned near the colonists. \n\nIf you are seeing this, the starting ELMEVIK spawns may or may not have spawned. \n\nIf there are no DropPods and a Compact Research Terminal in the map, Please start another game!. \n\nSorry for the inconvenience!";
                     Find.History.AddGameEvent(errMassage, GameEventType.Raid, true, string.Empty);
+                    return;
                 }
 
-                // The spawn runs whether or not a cell was found.
+                // The spawn runs only when a cell was found.
                 Thing ELMEVIK_Spawns = ThingMaker.MakeThing(ThingDef.Named("ELMEVIK_GameStartSpawns"), null);
                 GenSpawn.Spawn(ELMEVIK_Spawns, result);
             }

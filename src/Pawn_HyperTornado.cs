@@ -198,7 +198,8 @@ namespace DalbeVo
 
 				foreach (IntVec3 loc in this.AdjacentSquares8Way())
 				{
-					foreach (Thing thing in Find.ThingGrid.ThingsAt(loc))
+					// The cell's list is copied first, since destroying a thing changes it.
+					foreach (Thing thing in Find.ThingGrid.ThingsAt(loc).ToList())
 					{
 						// Corpses, other tornadoes and pawns of the Human def survive; everything
 						// else adjacent is removed without leaving debris.
@@ -216,11 +217,11 @@ namespace DalbeVo
 					delay = 40;
 				}
 
-				// Destroying here does not end the tick; the remaining steps still run on the
-				// destroyed pawn.
+				// A downed tornado vanishes and its tick ends there.
 				if (Downed)
 				{
 					this.Destroy(DestroyMode.Vanish);
+					return;
 				}
 
 				// Two decrements per tick while positive; an odd start value steps from 1 to 0 to

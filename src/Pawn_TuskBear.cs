@@ -94,10 +94,10 @@ namespace DalbeVo
                     {
                         Time--;
                     }
-                    // Fed means not Hungry and a food level of at least 60. A fed bear drops its
-                    // current jobs, starts a hunt and checks again 300 ticks later. Otherwise the
-                    // next check waits 2000 to 2999 ticks, since Unity's int Range excludes the
-                    // max.
+                    // Fed means not Hungry and a food level of at least 60. A fed bear that is not
+                    // burning drops its current jobs, starts a hunt and checks again 300 ticks
+                    // later. Otherwise the next check waits 2000 to 2999 ticks, since Unity's int
+                    // Range excludes the max.
                     bool flag15 = Time == 0;
                     if (flag15)
                     {
@@ -107,7 +107,7 @@ namespace DalbeVo
                             Time = UnityEngine.Random.Range(2000, 3000);
                         }
                         bool hungry = food.Food.Hungry || food.Food.CurLevel < 60f;
-                        if (hungry)
+                        if (flag16 || hungry)
                         {                           
                             Time = UnityEngine.Random.Range(2000, 3000);
                         }

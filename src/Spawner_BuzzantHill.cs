@@ -67,9 +67,10 @@ namespace DalbeVo
             //每过设置秒数，刷新敌人增量，>
             if (sec == 0)
             {
-                // Only rolls of 1, 26, 111 or 256 send an extra wave, about 4 in 333 cycles.
+                // Only rolls of 1, 26, 111 or 256 send an extra wave and a roll of 7 the great
+                // swarm, about 5 in 333 cycles.
                 int random = UnityEngine.Random.Range(0, 333);
-                bool flag = random == 26 || random == 256 || random == 333 || random == 1 || random == 111;
+                bool flag = random == 26 || random == 256 || random == 333 || random == 1 || random == 111 || random == 7;
                 if (flag)
                 {
 
@@ -79,7 +80,7 @@ namespace DalbeVo
                         
                         String log = "本地的变异蚂蚁巢穴开始在这个区域繁衍下去,大量的变异蚂蚁从巢穴涌出.                                                                                  ";
                         Find.History.AddGameEvent(log, GameEventType.Birthday, true);
-                        for (int i = 0; i < UnityEngine.Random.Range(100, 200); i++)
+                        for (int i = 0, count = UnityEngine.Random.Range(100, 200); i < count; i++)
                         {
                             Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Buzzant"), null);
                             IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
@@ -96,7 +97,7 @@ namespace DalbeVo
                         // Extra waves stop once 200 or more buzzants exist.
                         if (hunterlist.Count() < 200)
                         {
-                            for (int i = 0; i < UnityEngine.Random.Range(6, 22); i++)
+                            for (int i = 0, count = UnityEngine.Random.Range(6, 22); i < count; i++)
                             {
                                 Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Buzzant"), null);
                                 IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
@@ -132,7 +133,7 @@ namespace DalbeVo
         {
             if (this.health < 9000)
             {
-                for (int i = 0; i < UnityEngine.Random.Range(6, 22); i++)
+                for (int i = 0, count = UnityEngine.Random.Range(6, 22); i < count; i++)
                 {
                     Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Buzzant"), null);
                     IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
@@ -145,7 +146,7 @@ namespace DalbeVo
         {
             if (this.health < 5000 )
             {
-                for (int i = 0; i < UnityEngine.Random.Range(8, 22); i++)
+                for (int i = 0, count = UnityEngine.Random.Range(8, 22); i < count; i++)
                 {
                     Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Buzzant"), null);
                     IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
@@ -158,7 +159,7 @@ namespace DalbeVo
         {
             if (this.health < 1000)
             {
-                for (int i = 0; i < UnityEngine.Random.Range(12, 22); i++)
+                for (int i = 0, count = UnityEngine.Random.Range(12, 22); i < count; i++)
                 {
                     Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Buzzant"), null);
                     IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);

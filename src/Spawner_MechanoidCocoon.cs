@@ -69,9 +69,10 @@ namespace DalbeVo
             //每过设置秒数，刷新敌人增量，>
             if (sec == 0)
             {
-                // Uses the same roll as the hill, so about 4 in 333 cycles call a raid.
+                // Uses the same roll as the hill, so about 5 in 333 cycles call a raid, a roll of 7
+                // the great one.
                 int random = UnityEngine.Random.Range(0, 333);
-                bool flag = random == 26 || random == 256 || random == 333 || random == 1 || random == 111;
+                bool flag = random == 26 || random == 256 || random == 333 || random == 1 || random == 111 || random == 7;
                 if (flag)
                 {
 

@@ -90,9 +90,9 @@ namespace DalbeVo
             if (sec == 0)
             {
                 // Upper bound is exclusive, so values run from 0 to 332. Only the listed values in
-                // that range start a raid, about 5 in 333 per check.
+                // that range start a raid, about 6 in 333 per check; 7 the great one.
                 int rand = UnityEngine.Random.Range(0, 333);
-                if (rand == 26 || rand == 256 || rand == 333 || rand == 1 || rand == 111 || rand == 199)
+                if (rand == 26 || rand == 256 || rand == 333 || rand == 1 || rand == 111 || rand == 199 || rand == 7)
                 {
                     if (rand == 7)
                     {

@@ -145,7 +145,8 @@ namespace DalbeVo
                     // weather ends the event.
                     if (Find.WeatherManager.curWeather.defName == "Dark")
                     {
-                        if ((from col in Find.ListerPawns.FreeColonists 
+                        // A new downed colonist is picked only once the last one has been taken.
+                        if (!takecol && (from col in Find.ListerPawns.FreeColonists 
                                 where col.IsColonist && col.Downed 
                                 select col).TryRandomElement(out taken))
                         {

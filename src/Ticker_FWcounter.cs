@@ -77,9 +77,8 @@ namespace DalbeVo
 					time = UnityEngine.Random.Range(2000,6000);
 					doOnce=true;
 				}
-				// Checked on every tick once time runs out, including the tick on which the last
-				// round is sent.
-				if(sequence == rounds){
+				// Checked once time runs out after the last round, so its drop pods have landed.
+				if(sequence == rounds && time<=0){
 					checkRaiders();
 					if(raidersPresent == false){
 						int chance=UnityEngine.Random.Range(0,100);
@@ -100,9 +99,9 @@ namespace DalbeVo
 							else if(chance<60){
 							string er = "袭击者终于放弃,停止了对殖民地的战争,感谢外乡人的努力,阻止了袭击者的入侵.                                                                                                            ";
 							Find.History.AddGameEvent(er, GameEventType.Good);
-							// Every pawn not hostile to the colony, colonists included, is given
-							// an assault duty.
-							List<Pawn> tamed =  Find.ListerPawns.AllPawns.Where(col=>!col.Faction.IsHostileToward(Faction.OfColony)).ToList();
+							// Every pawn of a faction not hostile to the colony, colonists
+							// included, is given an assault duty.
+							List<Pawn> tamed =  Find.ListerPawns.AllPawns.Where(col=>col.Faction != null && !col.Faction.IsHostileToward(Faction.OfColony)).ToList();
 								foreach(Pawn pwn in tamed.InRandomOrder()){
 										pwn.jobs.StopAll();
 										pwn.MindState.duty = new PawnDuty(DutyType.SlaveAssault);

@@ -102,8 +102,8 @@ namespace DalbeVo
 				int trig = UnityEngine.Random.Range(50,100);
 				if(trig>50){
 										Pawn newHuman;
-                                // When no Spacer human is left, nothing spawns, spawn stays false
-                                // and the building is never destroyed.
+                                // When no Spacer human is left, nothing spawns and the building
+                                // destroys itself.
                                 if (Find.ListerPawns.AllPawns.Where((Func<Pawn, bool>)(pwn => pwn.def.defName == "Human" && pwn.Faction.def.defName == "Spacer")).TryRandomElement<Pawn>(out newHuman)) 
 					{
 										Mutator = newHuman;
@@ -126,6 +126,10 @@ namespace DalbeVo
                     PsychologyUtility.TryDoMentalBreak(abom, SanityState.TantrumAnger);
 										spawn=true;
 					}
+					else
+					{
+						this.Destroy();
+					}
 
 				} else {
 					string ev = "看来三体的噩梦结束了,攻击他们的飞船将他们与飞船一起毁灭了.                                                                                                              " + "\n\n只希望他们忘记了曾经的恐怖经历并继续生活下去.                                                                   ";
@@ -139,8 +143,11 @@ namespace DalbeVo
 	if(spawn){
 		lifeTime--;
 
-
-	if(lifeTime<=0){
+	// An abomination killed before its time ends the event without the blast.
+	if(abom.Destroyed){
+		this.Destroy();
+	}
+	else if(lifeTime<=0){
 
 		place = abom.Position;
 		// Health is set before the explosion, so the blast cannot kill the abomination before it

@@ -77,7 +77,8 @@ namespace DalbeVo
 								ThingDef itemdef = valuables.RandomElementByWeight(def => 100f);
 								
 								Thing item=ThingMaker.MakeThing(itemdef);
-								item.stackCount = UnityEngine.Random.Range(1,10);
+								// 1 to 9, but no more than the item's stack limit.
+								item.stackCount = System.Math.Min(UnityEngine.Random.Range(1,10), itemdef.stackLimit);
 								
 								GenSpawn.Spawn(item, t.Position);
 								

@@ -84,6 +84,7 @@ namespace Verse
         public bool tradersCarry;
         public EquipmentType equipmentType;
         public float marketValue;
+        public int stackLimit = int.MaxValue;
         public List<CompProperties> comps = new List<CompProperties>();
 
         public float BaseMarketValue

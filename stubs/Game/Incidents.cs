@@ -55,11 +55,12 @@ namespace RimWorld
     public static class FactionUtility
     {
         /// <summary>
-        /// Two different factions are hostile when either's def is; no faction is hostile to none.
+        /// Two different factions are hostile when either's def is; none is hostile to no faction.
+        /// Asked of no faction, it fails, as a call on a missing object does.
         /// </summary>
         public static bool IsHostileToward(this Faction a, Faction b)
         {
-            return a != null && b != null && a != b && (a.def.hostile || b.def.hostile);
+            return b != null && a != b && (a.def.hostile || b.def.hostile);
         }
     }
 

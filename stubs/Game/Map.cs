@@ -359,7 +359,7 @@ namespace Verse
 
         public IEnumerable<Thing> ThingsAt(IntVec3 c)
         {
-            return ThingsListAt(c).ToList();
+            return ThingsListAt(c);
         }
     }
 

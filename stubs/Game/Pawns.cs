@@ -376,10 +376,25 @@ namespace Verse
     public class Pawn_StoryTracker : PawnTracker
     {
         public Backstory childhood;
-        public Backstory adulthood;
+        private Backstory adulthoodInt;
 
         public Pawn_StoryTracker(Pawn pawn) : base(pawn)
         {
+        }
+
+        /// <summary>
+        /// Only a pawn of 20 or more has lived an adulthood.
+        /// </summary>
+        public Backstory adulthood
+        {
+            get
+            {
+                return pawn.ageTracker.age >= 20 ? adulthoodInt : null;
+            }
+            set
+            {
+                adulthoodInt = value;
+            }
         }
     }
 
@@ -688,7 +703,7 @@ namespace Verse
     {
         public static bool HostileTo(this Thing t, Faction f)
         {
-            return t.Faction.IsHostileToward(f);
+            return t.Faction != null && t.Faction.IsHostileToward(f);
         }
     }
 
