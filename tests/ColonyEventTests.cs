@@ -29,7 +29,7 @@ namespace DalbeVo.Tests
         [Fact]
         public void BrokenBuildingGeothermalBlastsAStrongPlantAndRefusesWithoutOne()
         {
-            Game.Map("<thing def=\"GeothermalGenerator\" x=\"10\" z=\"10\" faction=\"Colony\" /><thing def=\"Wall\" x=\"13\" z=\"10\" faction=\"Colony\" />");
+            Game.Map("<thing def=\"GeothermalGenerator\" x=\"10\" z=\"10\" faction=\"Colony\" /><thing def=\"Wall\" x=\"13\" z=\"10\" faction=\"Colony\" /><thing def=\"Battery\" x=\"30\" z=\"30\" faction=\"Colony\" />");
             Assert.True(Game.Fire("BrokenBuildingGeothermal"));
             Assert.Empty(Game.Things("GeothermalGenerator"));
             Assert.Equal(300 - 10, Game.Things("Wall").Single().health);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using RimWorld;
 using Verse;
 using Verse.AI;
@@ -20,13 +21,24 @@ namespace DalbeVo.Tests
             Game.Map(Game.Colonists + "<thing def=\"Silver\" x=\"10\" z=\"10\" stack=\"35000\" />");
             Assert.False(Game.Fire("BlackVoid"));
             Game.Map(Game.Colonists + Wealth);
+            Game.Pawn("Ann").healthTracker.ForceDowned();
             Game.Pawn("Bo").healthTracker.ForceDowned();
             Assert.True(Game.Fire("BlackVoid"));
             Game.Tick(4060);
             Assert.Equal(9, Find.History.messages.Count);
             Assert.Equal("Dark", Find.WeatherManager.curWeather.defName);
-            Game.Tick(800 + 300);
-            Assert.Null(Find.ListerPawns.AllPawns.FirstOrDefault(p => p.Label == "Bo"));
+            Game.Tick(800);
+            // The colonist picked is the one taken, with no other picked in between.
+            FieldInfo taken = typeof(Ticker_BVcounter).GetField("taken", BindingFlags.NonPublic | BindingFlags.Instance);
+            Thing counter = Game.Things("BVcounter").Single();
+            Pawn picked = (Pawn)taken.GetValue(counter);
+            for (int i = 0; i < 300 && !picked.Destroyed; i++)
+            {
+                Assert.Same(picked, taken.GetValue(counter));
+                Game.Tick(1);
+            }
+            Assert.True(picked.Destroyed);
+            Assert.Single(Find.ListerPawns.FreeColonists);
             Pawn[] voids = Find.ListerPawns.AllPawns.Where(p => p.def.label == "Void").ToArray();
             Assert.InRange(voids.Length, 29, 31);
             Assert.All(voids, v => Assert.Equal(SanityState.Mauling, v.MindState.Sanity));
@@ -36,7 +48,8 @@ namespace DalbeVo.Tests
             }
             Assert.Equal("Clear", Find.WeatherManager.curWeather.defName);
             Assert.DoesNotContain(Find.ListerPawns.AllPawns, p => p.def.label == "Void");
-            Assert.Equal(3, Find.History.events.Count);
+            Assert.Empty(Find.ListerPawns.FreeColonists);
+            Assert.Equal(4, Find.History.events.Count);
         }
 
         [Fact]
@@ -70,6 +83,14 @@ namespace DalbeVo.Tests
             Assert.DoesNotContain(Find.ListerPawns.AllPawns, p => p.def.defName == "Abomination");
             Assert.Empty(Game.Things("MTcounter"));
             Assert.Equal(3, Find.History.events.Count);
+            // Killed before its time, the abomination leaves no blast and the counter goes.
+            Game.Map(Game.Colonists, seed: 2);
+            Game.Fire("MysteriousTransmission");
+            Game.Tick(16000);
+            Find.ListerPawns.AllPawns.Single(p => p.def.defName == "Abomination").TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 10000));
+            Game.Tick(1);
+            Assert.Empty(Game.Things("MTcounter"));
+            Assert.Equal(2, Find.History.events.Count);
         }
 
         [Fact]
@@ -99,6 +120,10 @@ namespace DalbeVo.Tests
             Assert.Equal(SanityState.Normal, dazed.MindState.Sanity);
             Assert.Contains(dazed.Name.nick + "混乱结束了", Find.History.events.Last().text);
             Assert.Empty(Game.Things("RPcounter"));
+            // Once every colonist is dazed, none is left to foresee anything.
+            Assert.True(Game.Fire("ResourcePrescience"));
+            Assert.True(Game.Fire("ResourcePrescience"));
+            Assert.False(Game.FireInTime("ResourcePrescience"));
         }
 
         [Fact]
@@ -138,7 +163,7 @@ namespace DalbeVo.Tests
                     openings.Add("valuables");
                     Thing[] items = Find.Map.things.Where(t => t.def.category == EntityCategory.Item).ToArray();
                     Assert.Equal(crates, items.Length);
-                    Assert.All(items, i => Assert.True(i.def.tradersCarry && i.def.BaseMarketValue >= 100 && i.stackCount >= 1 && i.stackCount <= 9));
+                    Assert.All(items, i => Assert.True(i.def.tradersCarry && i.def.BaseMarketValue >= 100 && i.stackCount >= 1 && i.stackCount <= 9 && i.stackCount <= i.def.stackLimit));
                 }
                 else
                 {

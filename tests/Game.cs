@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using RimWorld;
 using Verse;
@@ -27,6 +28,17 @@ namespace DalbeVo.Tests
         public static bool Fire(string incident, IncidentParms parms = null)
         {
             return IncidentDef.Named(incident).Worker.TryExecute(parms ?? new IncidentParms());
+        }
+
+        /// <summary>
+        /// Fires on another thread, and fails when the incident has not returned within ten
+        /// seconds.
+        /// </summary>
+        public static bool FireInTime(string incident)
+        {
+            Task<bool> run = Task.Run(() => Fire(incident));
+            Assert.True(run.Wait(10000), incident + " did not return");
+            return run.Result;
         }
 
         public static void Tick(int n)

@@ -34,6 +34,7 @@ namespace DalbeVo.Tests
             Game.Map("<mod>Tech Tree Zalrevia A7</mod><thing def=\"Wall\" x=\"0\" z=\"0\" w=\"40\" h=\"40\" />");
             Assert.Contains(Find.History.events, e => e.text.Contains("ERROR!!!"));
             Assert.Empty(Find.ListerThings.ThingsOfDef(ThingDef.Named("ELMEVIK_GameStartSpawns")));
+            Assert.DoesNotContain(Log.lines, l => l.StartsWith("ERROR"));
         }
     }
 }

@@ -44,6 +44,11 @@ namespace DalbeVo.Tests
             int after = Count("Buzzant");
             Game.Tick(360);
             Assert.Equal(after, Count("Buzzant"));
+            // A roll of 7 brings the great swarm.
+            Game.Map("<thing def=\"BuzzantHill\" x=\"20\" z=\"20\" />", seed: 117);
+            Game.Tick(360);
+            Assert.True(Game.Letter("繁衍"));
+            Assert.InRange(Count("Buzzant"), 12 + 100, 12 + 199);
         }
 
         [Fact]

@@ -97,7 +97,7 @@ namespace DalbeVo.Tests
             HashSet<string> sets = new HashSet<string>();
             for (int seed = 1; seed < 60; seed++)
             {
-                Game.Map("<thing def=\"Bed\" x=\"20\" z=\"20\" />" + Game.Colonists + Prisoners(1), seed: seed);
+                Game.Map("<thing def=\"Bed\" x=\"20\" z=\"20\" />" + Game.Colonists.Replace("age=\"25\"", "age=\"19\"") + Prisoners(1), seed: seed);
                 bool told = Game.Fire("TextOnlyEvents");
                 Assert.Equal(told, Find.History.events.Count == 1);
                 if (!told)
@@ -113,6 +113,8 @@ namespace DalbeVo.Tests
             Assert.Equal(4, sets.Count);
             Game.Map("<thing def=\"Human\" x=\"20\" z=\"20\" faction=\"Colony\" name=\"Ann\" />");
             Assert.False(Game.Fire("TextOnlyEvents"));
+            Game.Map(Game.Colonists.Replace("\"Bo\"", "\"Ann\""), seed: 2);
+            Assert.False(Game.FireInTime("TextOnlyEvents"));
         }
 
         [Fact]

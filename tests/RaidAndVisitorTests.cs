@@ -22,7 +22,7 @@ namespace DalbeVo.Tests
             HashSet<string> endings = new HashSet<string>();
             for (int seed = 1; seed < 30 && endings.Count < 2; seed++)
             {
-                Game.Map(Game.Colonists + Wealth, seed: seed);
+                Game.Map(Game.Colonists + Wealth + "<thing def=\"Muffalo\" x=\"30\" z=\"30\" />", seed: seed);
                 Assert.True(Game.Fire("FactionWar"));
                 Game.Tick(60);
                 Assert.Single(Find.History.events);
@@ -41,8 +41,10 @@ namespace DalbeVo.Tests
                 {
                     endings.Add("retreat");
                     Assert.True(Game.Letters("袭击者终于放弃") == 1);
-                    // Pawns of the last round still in their pods when the war ends get no duty.
-                    Assert.All(Find.ListerPawns.FreeColonists, p => Assert.Equal(DutyType.SlaveAssault, p.MindState.duty.type));
+                    // The war ends after the last round has landed, so all its allies get the duty;
+                    // the wild animal, of no faction, does not.
+                    Assert.All(Find.ListerPawns.AllPawns.Where(p => p.Faction != null && !p.Faction.def.hostile), p => Assert.Equal(DutyType.SlaveAssault, p.MindState.duty.type));
+                    Assert.Null(Game.Things("Muffalo").Cast<Pawn>().Single().MindState.duty);
                 }
             }
             Assert.Equal(2, endings.Count);
@@ -115,6 +117,9 @@ namespace DalbeVo.Tests
             Pawn[] terminators = Find.ListerPawns.AllPawns.Where(p => p.Faction.def.defName == "Terminators").ToArray();
             Assert.True(terminators.Sum(p => p.kindDef.combatPower) >= 1000);
             Assert.Equal(terminators.Length, Find.Map.brains.Single().ownedPawns.Count);
+            // A world without the faction, as a game saved before the mod, gets no raid.
+            Find.FactionManager.AllFactions.RemoveAll(f => f.def.defName == "Terminators");
+            Assert.False(Game.Fire("Terminator"));
         }
 
         [Fact]
@@ -132,6 +137,12 @@ namespace DalbeVo.Tests
                 Assert.Equal(brain.ownedPawns.Count == 1, Game.Letter("A lone"));
             }
             Assert.Equal(2, sizes.Count);
+            // A lone traveller too young for an adulthood is told by its childhood.
+            Game.Map(Game.Colonists, seed: 6);
+            Assert.True(Game.Fire("TribeMigration"));
+            Pawn young = Find.Map.brains.Single().ownedPawns.Single();
+            Assert.Null(young.story.adulthood);
+            Assert.True(Game.Letter("A lone " + young.story.childhood.title));
             Game.Map("<thing def=\"Wall\" x=\"0\" z=\"0\" w=\"40\" h=\"40\" />");
             Assert.False(Game.Fire("TribeMigration"));
             Assert.Contains(Log.lines, l => l.StartsWith("WARNING: Failed to do traveler incident"));
