@@ -6,8 +6,7 @@ using Xunit;
 namespace DalbeVo.Tests
 {
     /// <summary>
-    /// Events on colonists, animals and buildings
-    /// (jobs 3, 5, 7, 9, 10, 16, 17, 19, 24, 28, 31, 33).
+    /// Events on colonists, animals and buildings.
     /// </summary>
     public class ColonyEventTests
     {

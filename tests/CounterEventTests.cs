@@ -9,7 +9,7 @@ using Xunit;
 namespace DalbeVo.Tests
 {
     /// <summary>
-    /// The events that leave a counter building behind (jobs 4, 8, 18, 29, 32, 34).
+    /// The events that leave a counter building behind.
     /// </summary>
     public class CounterEventTests
     {

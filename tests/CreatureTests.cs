@@ -7,7 +7,7 @@ using Xunit;
 namespace DalbeVo.Tests
 {
     /// <summary>
-    /// The flash flood, the hyper tornado and the tusk bears (jobs 13, 14, 39).
+    /// The flash flood, the hyper tornado and the tusk bears.
     /// </summary>
     public class CreatureTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace DalbeVo.Tests
 {
     /// <summary>
-    /// The buzzant hill, the mechanoid cocoon and the raider command center (jobs 6, 15, 25).
+    /// The buzzant hill, the mechanoid cocoon and the raider command center.
     /// </summary>
     public class NestTests
     {

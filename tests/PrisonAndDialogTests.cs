@@ -8,7 +8,7 @@ using Xunit;
 namespace DalbeVo.Tests
 {
     /// <summary>
-    /// Prisoner events, text events and the two dialogs (jobs 11, 20, 21, 22, 23, 30, 36).
+    /// Prisoner events, text events and the two dialogs.
     /// </summary>
     public class PrisonAndDialogTests
     {

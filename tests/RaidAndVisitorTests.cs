@@ -8,7 +8,7 @@ using Xunit;
 namespace DalbeVo.Tests
 {
     /// <summary>
-    /// Raids, the faction war and visitors (jobs 12, 26, 27, 35, 37, 38).
+    /// Raids, the faction war and visitors.
     /// </summary>
     public class RaidAndVisitorTests
     {

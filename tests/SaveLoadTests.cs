@@ -8,7 +8,7 @@ using Xunit;
 namespace DalbeVo.Tests
 {
     /// <summary>
-    /// Saving and loading a game through the mod's ExposeData (job 40).
+    /// Saving and loading a game through the mod's ExposeData.
     /// </summary>
     public class SaveLoadTests
     {
