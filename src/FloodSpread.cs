@@ -18,23 +18,20 @@ namespace DalbeVo
         /// </summary>
         public static void TryStartFloodWaterIn(IntVec3 sq, float floodwaterSize)
         {
-            bool flag = false;
+            bool hasFlammable = false;
             List<Thing> list = Find.ThingGrid.ThingsListAt(sq);
             for (int i = 0; i < list.Count; i++)
             {
-                bool flag2 = list[i].def.defName == "FloodWater";
-                if (flag2)
+                if (list[i].def.defName == "FloodWater")
                 {
                     return;
                 }
-                bool flag3 = list[i].Flammable;
-                if (flag3)
+                if (list[i].Flammable)
                 {
-                    flag = true;
+                    hasFlammable = true;
                 }
             }
-            bool flag4 = !flag;
-            if (!flag4)
+            if (hasFlammable)
             {
                 FloodWater floodWater = (FloodWater)ThingMaker.MakeThing(ThingDef.Named("FloodWater"), null);
                 floodWater.floodwaterSize = floodwaterSize;

@@ -88,7 +88,7 @@ namespace DalbeVo
             {
                 // Below size 1 no spread happens, because the interval is effectively never
                 // reached.
-                if (this.floodwaterSize < 1f)
+                if (this.floodwaterSize < FloodWater.MinSizeForSpark)
                 {
                     return 999999f;
                 }
@@ -109,7 +109,7 @@ namespace DalbeVo
             {
                 // The interval drops by one tick per size unit, so at the 1.75 cap it is 78.25
                 // ticks and the 20-tick floor is never reached.
-                float num = FloodWater.BaseTicksBetweenDamage - this.floodwaterSize * 1f;
+                float num = FloodWater.BaseTicksBetweenDamage - this.floodwaterSize;
                 if (num < FloodWater.MinTicksBetweenDamage)
                 {
                     num = FloodWater.MinTicksBetweenDamage;
@@ -161,12 +161,11 @@ namespace DalbeVo
             IntVec3[] adjacentSquaresAndInside = GenAdj.AdjacentSquaresAndInside;
             for (int i = 0; i < adjacentSquaresAndInside.Length; i++)
             {
-                IntVec3 b = adjacentSquaresAndInside[i];
-                IntVec3 intVec = base.Position + b;
+                IntVec3 cell = base.Position + adjacentSquaresAndInside[i];
                 // Edge tiles have neighbours outside the map, and those cells are skipped.
-                if (intVec.InBounds())
+                if (cell.InBounds())
                 {
-                    Find.PathGrid.RecalculatePerceivedPathCostAt(intVec);
+                    Find.PathGrid.RecalculatePerceivedPathCostAt(cell);
                 }
             }
         }
@@ -194,7 +193,7 @@ namespace DalbeVo
                     t = 1f;
                 }
                 t = 1f - t;
-                this.ticksUntilSmoke = FloodWater.SmokeIntervalRange.Lerped(t) + (int)((float)FloodWater.SmokeIntervalRandomAddon * Rand.Value);
+                this.ticksUntilSmoke = FloodWater.SmokeIntervalRange.Lerped(t) + (int)(FloodWater.SmokeIntervalRandomAddon * Rand.Value);
             }
             if (this.parent == null && this.floodwaterSize > FloodWater.MinSizeForCellIgnite)
             {
@@ -210,7 +209,7 @@ namespace DalbeVo
                 }
             }
             this.ticksSinceDamage++;
-            if ((float)this.ticksSinceDamage >= this.TicksBeforeDamage)
+            if (this.ticksSinceDamage >= this.TicksBeforeDamage)
             {
                 Thing thing = null;
                 if (this.parent != null)
@@ -219,12 +218,12 @@ namespace DalbeVo
                 }
                 else
                 {
-                    List<Thing> list2 = (from t in Find.ThingGrid.ThingsAt(base.Position)
-                                         where t.Flammable
-                                         select t).ToList<Thing>();
-                    if (list2.Count > 0)
+                    List<Thing> flammables = (from t in Find.ThingGrid.ThingsAt(base.Position)
+                                              where t.Flammable
+                                              select t).ToList<Thing>();
+                    if (flammables.Count > 0)
                     {
-                        thing = list2.RandomListElement<Thing>();
+                        thing = flammables.RandomListElement<Thing>();
                     }
                     // If nothing flammable stands on the cell, the unattached tile removes itself.
                     if (thing == null)
@@ -237,13 +236,13 @@ namespace DalbeVo
                 // larger than 0.6.
                 if (!FireUtility.CanEverAttachFire(thing) || this.floodwaterSize > FloodWater.MinSizeForCellIgnite)
                 {
-                    BodyPartDamageInfo armorPenetration = new BodyPartDamageInfo(null, new BodyPartDepth?(BodyPartDepth.Outside));
-                    thing.TakeDamage(new DamageInfo(DamageTypeDefOf.Crush, 20, this, armorPenetration, null));
+                    BodyPartDamageInfo partInfo = new BodyPartDamageInfo(null, new BodyPartDepth?(BodyPartDepth.Outside));
+                    thing.TakeDamage(new DamageInfo(DamageTypeDefOf.Crush, 20, this, partInfo, null));
                 }
                 this.ticksSinceDamage = 0;
             }
             this.ticksSinceSpark++;
-            if ((float)this.ticksSinceSpark >= this.TicksBeforeSpark)
+            if (this.ticksSinceSpark >= this.TicksBeforeSpark)
             {
                 this.ThrowSpark();
                 this.ticksSinceSpark = 0;
@@ -280,7 +279,7 @@ namespace DalbeVo
             {
                 // Each 100 points of Extinguish damage removes one unit of size. At or below 0.1
                 // the tile is destroyed.
-                this.floodwaterSize -= (float)dinfo.Amount / 100f;
+                this.floodwaterSize -= dinfo.Amount / 100f;
                 if (this.floodwaterSize <= FloodWater.MinFireSize)
                 {
                     this.Destroy(DestroyMode.Vanish);
@@ -290,28 +289,28 @@ namespace DalbeVo
 
         protected void ThrowSpark()
         {
-            IntVec3 a = base.Position;
+            IntVec3 target = base.Position;
             if (Rand.Value < 0.8f)
             {
                 // 80% of spreads target one of the pattern entries 1–8 and the rest target entries
                 // 10–20. The projectile is always launched from this tile's own position.
-                a = base.Position + GenRadial.ManualRadialPattern[Rand.RangeInclusive(1, 8)];
+                target = base.Position + GenRadial.ManualRadialPattern[Rand.RangeInclusive(1, 8)];
             }
             else
             {
-                a = base.Position + GenRadial.ManualRadialPattern[Rand.RangeInclusive(10, 20)];
+                target = base.Position + GenRadial.ManualRadialPattern[Rand.RangeInclusive(10, 20)];
             }
             FloodSpread floodSpread = (FloodSpread)GenSpawn.Spawn(ThingDef.Named("FloodSpread"), base.Position);
-            floodSpread.Launch(this, new TargetPack(a), null);
+            floodSpread.Launch(this, new TargetPack(target), null);
         }
 
         private void endFlood()
         {
             ThingDef floodWaterDef = ThingDef.Named("FloodWater");
-            List<Thing> floodizers = Find.ListerThings.ThingsOfDef(floodWaterDef).Cast<Thing>().Where(d => d.def.defName == "FloodWater").ToList();
+            List<Thing> floodTiles = Find.ListerThings.ThingsOfDef(floodWaterDef).Where(d => d.def.defName == "FloodWater").ToList();
             // Only when there are at least 555 flood tiles is the weather forced to Clear, which
             // then lets the clear-weather drain take effect.
-            if (floodizers.Count() >= 555)
+            if (floodTiles.Count() >= 555)
             {
                 Find.WeatherManager.TransitionTo(WeatherDef.Named("Clear"));
             }

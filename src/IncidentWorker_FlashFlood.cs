@@ -13,19 +13,18 @@ namespace DalbeVo
         public override bool TryExecute(IncidentParms parms)
         {
 
-            string defName = (Find.Map.Biome.defName).ToString();
+            string defName = Find.Map.Biome.defName;
             if (defName != "Desert")
             {
 
                 if ((Find.WeatherManager.curWeather.defName == "Rain" || Find.WeatherManager.curWeather.defName == "FoggyRain" || Find.WeatherManager.curWeather.defName == "RainyThunderstorm"))
                 {
-                    string text2 = "附近区域连续不断的大雨引发了洪水!!                                                             ";
-                    IntVec3 c;
+                    string text = "附近区域连续不断的大雨引发了洪水!!                                                             ";
                     // The origin is a random standable cell that has been revealed.
-                    c = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable() && !sq.Fogged());
-                    Find.History.AddGameEvent(text2, GameEventType.BadNonUrgent, true, c, string.Empty);
-                    FloodWater fireLurking = (FloodWater)ThingMaker.MakeThing(ThingDef.Named("FloodWater"), null);
-                    GenSpawn.Spawn(fireLurking, c, IntRot.north);
+                    IntVec3 c = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable() && !sq.Fogged());
+                    Find.History.AddGameEvent(text, GameEventType.BadNonUrgent, true, c, string.Empty);
+                    Thing floodWater = ThingMaker.MakeThing(ThingDef.Named("FloodWater"), null);
+                    GenSpawn.Spawn(floodWater, c, IntRot.north);
                     return true;
                 }
                 return false;
