@@ -33,14 +33,14 @@ namespace DalbeVo
 		{
 			// Walks every humanoid race def, then matches live pawns by defName, so each humanoid
 			// pawn is checked once per race it belongs to.
-			foreach (ThingDef pawn in from t in DefDatabase<ThingDef>.AllDefs
+			foreach (ThingDef raceDef in from t in DefDatabase<ThingDef>.AllDefs
 					where t.eType == EntityType.Pawn && t.race.humanoid
 					select t)
 			{
-				var pawnsinproximity = (from p in Find.ListerPawns.AllPawns where p.def.defName == pawn.ToString()
+				var pawnsOfRace = (from p in Find.ListerPawns.AllPawns where p.def.defName == raceDef.ToString()
 					select p).ToList();
 
-				foreach (Pawn p in pawnsinproximity.InRandomOrder())
+				foreach (Pawn p in pawnsOfRace.InRandomOrder())
 				{
 					foreach (IntVec3 loc in this.AdjacentSquares8Way())
 					{
@@ -119,8 +119,8 @@ namespace DalbeVo
 			// drawer, stance, job and squad notifications below.
 			if (dinfo.Def == DamageTypeDefOf.Blunt)
 			{
-				var di = new DamageInfo(dinfo.Def, (int) (dinfo.Amount*0.5f), dinfo.Instigator, dinfo.Direction);
-				base.PostApplyDamage(di);
+				var halved = new DamageInfo(dinfo.Def, (int) (dinfo.Amount*0.5f), dinfo.Instigator, dinfo.Direction);
+				base.PostApplyDamage(halved);
 				return;
 			}
 
@@ -243,8 +243,8 @@ namespace DalbeVo
 
 				if (GenGrid.InNoBuildEdgeArea(this.Position))
 				{
-					string textu = "超级龙卷风突然结束了,请幸灾乐祸殖民地的情况吧.                                                 ";
-					Find.History.AddGameEvent(textu, GameEventType.AreaFired, true, this.Position);
+					string text = "超级龙卷风突然结束了,请幸灾乐祸殖民地的情况吧.                                                 ";
+					Find.History.AddGameEvent(text, GameEventType.AreaFired, true, this.Position);
 					this.Destroy(DestroyMode.Vanish);
 				}
 				// Spins 15 degrees per tick; Draw uses this angle for the mesh rotation.

@@ -15,8 +15,7 @@ namespace DalbeVo
         /// </summary>
         public override void Tick()
         {
-            bool flag = DebugSettings.noAnimals && !RaceProps.humanoid;
-            if (flag)
+            if (DebugSettings.noAnimals && !RaceProps.humanoid)
             {
                 this.Destroy(DestroyMode.Vanish);
             }
@@ -29,68 +28,55 @@ namespace DalbeVo
                 this.drawer.DrawTrackerTick();
                 this.healthTracker.HealthTick();
                 this.stances.StanceTrackerTick();
-                bool flag2 = this.equipment != null;
-                if (flag2)
+                if (this.equipment != null)
                 {
                     this.equipment.EquipmentTrackerTick();
                 }
-                bool flag3 = this.jobs != null;
-                if (flag3)
+                if (this.jobs != null)
                 {
                     this.jobs.JobTrackerTick();
                 }
-                bool flag4 = this.carryHands != null;
-                if (flag4)
+                if (this.carryHands != null)
                 {
                     this.carryHands.CarryHandsTick();
                 }
-                bool flag5 = this.talker != null;
-                if (flag5)
+                if (this.talker != null)
                 {
                     this.talker.TalkTrackerTick();
                 }
-                bool flag6 = this.psychology != null;
-                if (flag6)
+                if (this.psychology != null)
                 {
                     this.psychology.PsychologyTick();
                 }
-                bool flag7 = this.food != null;
-                if (flag7)
+                if (this.food != null)
                 {
                     this.food.FoodTick();
                 }
-                bool flag8 = this.rest != null;
-                if (flag8)
+                if (this.rest != null)
                 {
                     this.rest.RestTick();
                 }
-                bool flag9 = this.prisoner != null;
-                if (flag9)
+                if (this.prisoner != null)
                 {
                     this.prisoner.PrisonerTrackerTick();
                 }
-                bool flag10 = this.skills != null;
-                if (flag10)
+                if (this.skills != null)
                 {
                     this.skills.SkillsTick();
                 }
-                bool flag11 = this.thinker != null;
-                if (flag11)
+                if (this.thinker != null)
                 {
                     this.thinker.MindTick();
                 }
-                bool flag12 = this.playerController != null;
-                if (flag12)
+                if (this.playerController != null)
                 {
                     this.playerController.PlayerControllerTick();
                 }
                 // A panicking bear neither counts down nor hunts. The countdown resumes from where
                 // it stopped once panic ends.
-                bool flag13 = MindState.Sanity != SanityState.Panic;
-                if (flag13)
+                if (MindState.Sanity != SanityState.Panic)
                 {
-                    bool flag14 = Time > 0;
-                    if (flag14)
+                    if (Time > 0)
                     {
                         Time--;
                     }
@@ -98,16 +84,15 @@ namespace DalbeVo
                     // burning drops its current jobs, starts a hunt and checks again 300 ticks
                     // later. Otherwise the next check waits 2000 to 2999 ticks, since Unity's int
                     // Range excludes the max.
-                    bool flag15 = Time == 0;
-                    if (flag15)
+                    if (Time == 0)
                     {
-                        bool flag16 = FireUtility.IsBurning(this);
-                        if (flag16)
+                        bool burning = FireUtility.IsBurning(this);
+                        if (burning)
                         {
                             Time = UnityEngine.Random.Range(2000, 3000);
                         }
                         bool hungry = food.Food.Hungry || food.Food.CurLevel < 60f;
-                        if (flag16 || hungry)
+                        if (burning || hungry)
                         {                           
                             Time = UnityEngine.Random.Range(2000, 3000);
                         }
@@ -126,8 +111,7 @@ namespace DalbeVo
         /// </summary>
         public override void PostApplyDamage(DamageInfo dinfo)
         {
-            bool flag = dinfo.Def == DamageTypeDefOf.Blunt;
-            if (flag)
+            if (dinfo.Def == DamageTypeDefOf.Blunt)
             {
                 DamageInfo newDamage = new DamageInfo(dinfo.Def, (int)(dinfo.Amount * 0.5f), dinfo.Instigator, dinfo.Direction, null);
                 base.PostApplyDamage(newDamage);
@@ -153,8 +137,7 @@ namespace DalbeVo
                 this.stances.Notify_DamageTaken(dinfo);
                 this.jobs.Notify_DamageTaken(dinfo);
                 Brain squadBrain = this.GetSquadBrain();
-                bool flag2 = squadBrain != null;
-                if (flag2)
+                if (squadBrain != null)
                 {
                     squadBrain.Notify_PawnTookDamage(this, dinfo);
                 }
@@ -169,16 +152,14 @@ namespace DalbeVo
         private void KillSomething()
         {
             RegionTraverseParameters traverseParams = RegionTraverseParameters.For(this, true);
-            IEnumerable<Pawn> allPawns = from prey in Find.ListerPawns.AllPawns
+            IEnumerable<Pawn> possiblePrey = from prey in Find.ListerPawns.AllPawns
                         where isPossiblePrey(prey, this)
                         select prey;
-            Thing predator = GenClosest.ClosestThingReachableGlobal(base.Position, allPawns, PathMode.Touch, traverseParams, 9999f);
-            Pawn prey1 = predator as Pawn;
-            bool flag = prey1 != null;
-            if (flag)
+            Pawn target = GenClosest.ClosestThingReachableGlobal(base.Position, possiblePrey, PathMode.Touch, traverseParams, 9999f) as Pawn;
+            if (target != null)
             {
                 // Needs a JobDef named "Kill" in the defs.
-                Job job = new Job(DefDatabase<JobDef>.GetNamed("Kill", true), prey1);
+                Job job = new Job(DefDatabase<JobDef>.GetNamed("Kill", true), target);
                 this.jobs.StartJob(job);
             }
         }
@@ -196,15 +177,7 @@ namespace DalbeVo
 
         private bool isFriendly(Pawn hunter,Pawn prey)
         {
-            bool flag = prey.def == hunter.def;
-            if (flag)
-            {
-                return true;
-            }
-            else
-            {
-                return false;
-            }
+            return prey.def == hunter.def;
         }
         private bool canReserve(Pawn pawn, Thing target, ReservationType reserveType)
         {
