@@ -15,16 +15,15 @@ namespace DalbeVo
         /// </summary>
         private bool justspawned = true;
         //下次增兵的时间计时
-        private int sec = 360;
-        private bool less15 = false;
-        private bool less10 = false;
-        private bool less2 = false;
+        private int countdown = 360;
+        private bool firstWaveSent = false;
+        private bool secondWaveSent = false;
+        private bool lastWaveSent = false;
         public override void SpawnSetup()
         {
             base.SpawnSetup();
 
-            bool flag = justspawned;
-            if (flag)
+            if (justspawned)
             {
                 for (int i = 0; i < 12; i++)
                 {
@@ -39,8 +38,7 @@ namespace DalbeVo
         {
             //移除标记
             Designation designation = getDesignationOnSelf();
-            bool flag = designation != null;
-            if (flag) Find.DesignationManager.RemoveDesignation(designation);
+            if (designation != null) Find.DesignationManager.RemoveDesignation(designation);
 
         }
 
@@ -59,27 +57,25 @@ namespace DalbeVo
 
 
             //供刷新敌人增量的计时
-            if (sec > 0)
+            if (countdown > 0)
             {
-                // sec counts ticks, so one cycle is 360 ticks.
-                sec--;
+                // The countdown is in ticks, so one cycle is 360 ticks.
+                countdown--;
             }
             //每过设置秒数，刷新敌人增量，>
-            if (sec == 0)
+            if (countdown == 0)
             {
                 // Only rolls of 1, 26, 111 or 256 send an extra wave and a roll of 7 the great
                 // swarm, about 5 in 333 cycles.
                 int random = UnityEngine.Random.Range(0, 333);
-                bool flag = random == 26 || random == 256 || random == 333 || random == 1 || random == 111 || random == 7;
-                if (flag)
+                if (random == 26 || random == 256 || random == 333 || random == 1 || random == 111 || random == 7)
                 {
 
-                    bool flag5 = random == 7;
-                    if (flag5)
+                    if (random == 7)
                     {
                         
-                        String log = "本地的变异蚂蚁巢穴开始在这个区域繁衍下去,大量的变异蚂蚁从巢穴涌出.                                                                                  ";
-                        Find.History.AddGameEvent(log, GameEventType.Birthday, true);
+                        String text = "本地的变异蚂蚁巢穴开始在这个区域繁衍下去,大量的变异蚂蚁从巢穴涌出.                                                                                  ";
+                        Find.History.AddGameEvent(text, GameEventType.Birthday, true);
                         for (int i = 0, count = UnityEngine.Random.Range(100, 200); i < count; i++)
                         {
                             Pawn pawn1 = PawnGenerator.GeneratePawn(PawnKindDef.Named("Buzzant"), null);
@@ -90,12 +86,12 @@ namespace DalbeVo
                     else
                     {
                         // First() throws unless some ThingDef is labelled "Buzzant".
-                        List<ThingDef> tmdef = DefDatabase<ThingDef>.AllDefs.Where(def => def.label == "Buzzant").ToList();
-                        ThingDef buzzant = tmdef.First<ThingDef>();
+                        List<ThingDef> buzzantDefs = DefDatabase<ThingDef>.AllDefs.Where(def => def.label == "Buzzant").ToList();
+                        ThingDef buzzant = buzzantDefs.First<ThingDef>();
                         //增兵
-                        List<Pawn> hunterlist = Find.ListerPawns.AllPawns.Where(p => p.def == buzzant).ToList();
+                        List<Pawn> buzzants = Find.ListerPawns.AllPawns.Where(p => p.def == buzzant).ToList();
                         // Extra waves stop once 200 or more buzzants exist.
-                        if (hunterlist.Count() < 200)
+                        if (buzzants.Count() < 200)
                         {
                             for (int i = 0, count = UnityEngine.Random.Range(6, 22); i < count; i++)
                             {
@@ -110,26 +106,26 @@ namespace DalbeVo
                 // Damage waves fire once each, in order, and at most one per cycle. A nest
                 // dropping straight below 1000 health releases them on three cycles, 360 ticks
                 // apart.
-                if (less15 == false)
+                if (firstWaveSent == false)
                 {
-                    lessthan15();
+                    lessthan9000();
                 }
-                else if (less10 == false)
+                else if (secondWaveSent == false)
                 {
-                    lessthan10();
+                    lessthan5000();
                 }
-                else if (less2 == false)
+                else if (lastWaveSent == false)
                 {
-                    lessthan2();
+                    lessthan1000();
                 }
                 // The cycle restarts whether or not anything spawned.
-                sec = 360;
+                countdown = 360;
             }
         }
         /// <summary>
         /// Thresholds are absolute health points, not percentages.
         /// </summary>
-        public void lessthan15()
+        public void lessthan9000()
         {
             if (this.health < 9000)
             {
@@ -139,10 +135,10 @@ namespace DalbeVo
                     IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
                     GenSpawn.Spawn(pawn1, near);
                 }
-                less15 = true;
+                firstWaveSent = true;
             }
         }
-        public void lessthan10()
+        public void lessthan5000()
         {
             if (this.health < 5000 )
             {
@@ -152,10 +148,10 @@ namespace DalbeVo
                     IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
                     GenSpawn.Spawn(pawn1, near);
                 }
-                less10 = true;
+                secondWaveSent = true;
             }
         }
-        public void lessthan2()
+        public void lessthan1000()
         {
             if (this.health < 1000)
             {
@@ -165,7 +161,7 @@ namespace DalbeVo
                     IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
                     GenSpawn.Spawn(pawn1, near);
                 }
-                less2 = true;
+                lastWaveSent = true;
             }
         }
     }

@@ -16,16 +16,15 @@ namespace DalbeVo
     {
         private bool justspawned = true;
         //下次增兵的时间计时
-        private int sec = 360;
-        private bool less15 = false;
-        private bool less10 = false;
-        private bool less2 = false;
+        private int countdown = 360;
+        private bool firstWaveSent = false;
+        private bool secondWaveSent = false;
+        private bool lastWaveSent = false;
         public override void SpawnSetup()
         {
             base.SpawnSetup();
 
-            bool flag = justspawned;
-            if (flag)
+            if (justspawned)
             {
                 // The opening Centipede appears on the cocoon's own cell and gets its Steal duty
                 // only after spawning.
@@ -42,8 +41,7 @@ namespace DalbeVo
         {
             //移除标记
             Designation designation = getDesignationOnSelf();
-            bool flag = designation != null;
-            if (flag) Find.DesignationManager.RemoveDesignation(designation);
+            if (designation != null) Find.DesignationManager.RemoveDesignation(designation);
 
         }
 
@@ -62,64 +60,62 @@ namespace DalbeVo
 
             
             //供刷新敌人增量的计时
-            if (sec > 0)
+            if (countdown > 0)
             {
-                sec--;
+                countdown--;
             }
             //每过设置秒数，刷新敌人增量，>
-            if (sec == 0)
+            if (countdown == 0)
             {
                 // Uses the same roll as the hill, so about 5 in 333 cycles call a raid, a roll of 7
                 // the great one.
                 int random = UnityEngine.Random.Range(0, 333);
-                bool flag = random == 26 || random == 256 || random == 333 || random == 1 || random == 111 || random == 7;
-                if (flag)
+                if (random == 26 || random == 256 || random == 333 || random == 1 || random == 111 || random == 7)
                 {
 
-                    bool flag5 = random == 7;
-                    if (flag5)
+                    if (random == 7)
                     {
-                        String log = "机甲们执意要摧毁殖民地,一只机甲部队直奔殖民地而来.                                                                                      ";
-                        Find.History.AddGameEvent(log, GameEventType.Birthday, true);
-                        IncidentParms Mechs = new IncidentParms();
-                        Mechs.points = 9999;
-                        Mechs.faction = Verse.GenLinq.RandomElement(from fac in Find.FactionManager.AllFactions
+                        String text = "机甲们执意要摧毁殖民地,一只机甲部队直奔殖民地而来.                                                                                      ";
+                        Find.History.AddGameEvent(text, GameEventType.Birthday, true);
+                        IncidentParms parms = new IncidentParms();
+                        parms.points = 9999;
+                        parms.faction = Verse.GenLinq.RandomElement(from fac in Find.FactionManager.AllFactions
                                                                     where fac.IsHostileToward(Faction.OfColony) && fac.def.defName == "Mechanoid" select fac);
-                        Mechs.raidStyle = RaidStyle.Siege;
-                        Mechs.raidArrivalMode = PawnsArriveMode.EdgeWalkIn;
-                        IncidentDef.Named("RaidEnemy").Worker.TryExecute(Mechs);
+                        parms.raidStyle = RaidStyle.Siege;
+                        parms.raidArrivalMode = PawnsArriveMode.EdgeWalkIn;
+                        IncidentDef.Named("RaidEnemy").Worker.TryExecute(parms);
                     }
                     else
                     {
                         // Siege raid walking in from the map edge, with 100 to 999 points, by a
                         // randomly chosen hostile faction whose defName is Mechanoid.
-                        IncidentParms Mechs = new IncidentParms();
-                        Mechs.points = UnityEngine.Random.Range(100, 1000);
-                        Mechs.faction = Verse.GenLinq.RandomElement(from fac in Find.FactionManager.AllFactions
+                        IncidentParms parms = new IncidentParms();
+                        parms.points = UnityEngine.Random.Range(100, 1000);
+                        parms.faction = Verse.GenLinq.RandomElement(from fac in Find.FactionManager.AllFactions
                                                                     where fac.IsHostileToward(Faction.OfColony) && fac.def.defName == "Mechanoid"
                                                                     select fac);
-                        Mechs.raidStyle = RaidStyle.Siege;
-                        Mechs.raidArrivalMode = PawnsArriveMode.EdgeWalkIn;
-                        IncidentDef.Named("RaidEnemy").Worker.TryExecute(Mechs);
+                        parms.raidStyle = RaidStyle.Siege;
+                        parms.raidArrivalMode = PawnsArriveMode.EdgeWalkIn;
+                        IncidentDef.Named("RaidEnemy").Worker.TryExecute(parms);
                     }
                 }
 
                 // Thresholds of 2600, 1800 and 700 health add 1, 2 and 3 Centipedes. They are
                 // checked in order, each fires once, and only one fires per cycle.
-                if (less15 == false)
+                if (firstWaveSent == false)
                 {
                     lessthan2600();
                 }
-                else if (less10 == false)
+                else if (secondWaveSent == false)
                 {
                     lessthan1800();
                 }
-                else if (less2 == false)
+                else if (lastWaveSent == false)
                 {
                     lessthan700();
                 }
                 // The cycle restarts whether or not a raid or wave came.
-                sec = 360;
+                countdown = 360;
             }
         }
         public void lessthan2600()
@@ -133,7 +129,7 @@ namespace DalbeVo
                 pawn1.GetSquadBrain();
                 IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
                 GenSpawn.Spawn(pawn1, near);
-                less15 = true;
+                firstWaveSent = true;
             }
         }
         public void lessthan1800()
@@ -148,7 +144,7 @@ namespace DalbeVo
                     IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
                     GenSpawn.Spawn(pawn1, near);
                 }
-                less10 = true;
+                secondWaveSent = true;
             }
         }
         public void lessthan700()
@@ -163,7 +159,7 @@ namespace DalbeVo
                     IntVec3 near = GenAdj.RandomAdjSquare8Way(base.Position);
                     GenSpawn.Spawn(pawn1, near);
                 }
-                less2 = true;
+                lastWaveSent = true;
             }
         }
     }

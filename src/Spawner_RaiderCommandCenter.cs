@@ -22,14 +22,14 @@ namespace DalbeVo
         /// <summary>
         /// Countdown in ticks between raid rolls and health-tier checks.
         /// </summary>
-        private int sec = 360;
+        private int countdown = 360;
         /// <summary>
         /// Tier latches. Each becomes true once its wave has spawned, so every wave fires at most
         /// once.
         /// </summary>
-        private bool less15 = false;
-        private bool less10 = false;
-        private bool less2 = false;
+        private bool firstWaveSent = false;
+        private bool secondWaveSent = false;
+        private bool lastWaveSent = false;
         private String[] summon = new String[6];
 
         public override void SpawnSetup()
@@ -82,12 +82,11 @@ namespace DalbeVo
             // Any deconstruct order on this building is removed on the next tick, so it can't be
             // torn down that way.
             removeDesignation();
-            IntVec3 c = Position;
-            if (sec > 0)
+            if (countdown > 0)
             {
-                sec--;
+                countdown--;
             }
-            if (sec == 0)
+            if (countdown == 0)
             {
                 // Upper bound is exclusive, so values run from 0 to 332. Only the listed values in
                 // that range start a raid, about 6 in 333 per check; 7 the great one.
@@ -122,21 +121,21 @@ namespace DalbeVo
                 // before it has fired. Example: if health drops from 2500 to 400 within one
                 // window, the 6-pawn wave comes at this check, the 9-pawn wave 360 ticks later,
                 // and the 12-pawn wave 360 ticks after that.
-                if (less15 == false)
+                if (firstWaveSent == false)
                 {
                     lessthan2000();
                 }
-                else if (less10 == false)
+                else if (secondWaveSent == false)
                 {
                     lessthan1300();
                 }
-                else if (less2 == false)
+                else if (lastWaveSent == false)
                 {
                     lessthan500();
                 }
 
                 // Reset here, so the next roll and tier check come 360 ticks later.
-                sec = 360;
+                countdown = 360;
 
             }
         }
@@ -163,7 +162,7 @@ namespace DalbeVo
                     IntVec3 c = GenAdj.RandomAdjSquare8Way(base.Position);
                     GenSpawn.Spawn(p, c);
                 }
-                less15 = true;
+                firstWaveSent = true;
             }
         }
 
@@ -189,7 +188,7 @@ namespace DalbeVo
                     IntVec3 c = GenAdj.RandomAdjSquare8Way(base.Position);
                     GenSpawn.Spawn(p, c);
                 }
-                less10 = true;
+                secondWaveSent = true;
             }
         }
 
@@ -216,7 +215,7 @@ namespace DalbeVo
                     IntVec3 c = GenAdj.RandomAdjSquare8Way(base.Position);
                     GenSpawn.Spawn(p, c);
                 }
-                less2 = true;
+                lastWaveSent = true;
             }
         }
 
