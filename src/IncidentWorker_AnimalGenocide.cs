@@ -18,14 +18,14 @@ namespace DalbeVo
             foreach (var current in DefDatabase<ThingDef>.AllDefs.Where(t => t.eType == EntityType.Pawn))
             {
                 // Pawns are matched by comparing the def name to the def's string form.
-                var list = Find.ListerPawns.AllPawns.Where(paw => paw.def.defName == (current).ToString()).ToList();
+                var list = Find.ListerPawns.AllPawns.Where(paw => paw.def.defName == current.ToString()).ToList();
                 if (current.ToString() != "Mechanoid_Scyther" && current.ToString() != "Mechanoid_Centipede" && current.ToString() != "Human")
                 {
-                    foreach (var current2 in list.InRandomOrder())
+                    foreach (var pawn in list.InRandomOrder())
                     {
-                        if (current2.def.defName != "Human")
+                        if (pawn.def.defName != "Human")
                         {
-                            current2.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 5000, null));
+                            pawn.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 5000, null));
                         }
                     }
                 }

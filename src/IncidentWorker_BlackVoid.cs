@@ -18,11 +18,10 @@ namespace DalbeVo
                 string text = "黑色的虚空敲击着Rimworld... 你准备好黑暗的来临." +
                               "                                                          \n\n去亮光附近,那里会救你一命.                                ";
                 Find.History.AddGameEvent(text, GameEventType.BadNonUrgent, true, string.Empty);
-                IntVec3 c;
-                c = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable()&& !sq.Fogged());
+                IntVec3 c = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable()&& !sq.Fogged());
 
-                Thing bCount = ThingMaker.MakeThing(ThingDef.Named("BVcounter"), null);
-                GenSpawn.Spawn(bCount, c);
+                Thing counter = ThingMaker.MakeThing(ThingDef.Named("BVcounter"), null);
+                GenSpawn.Spawn(counter, c);
                 return true;
             }
             return false;

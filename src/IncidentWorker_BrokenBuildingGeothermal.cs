@@ -20,9 +20,9 @@ namespace DalbeVo
                 // The explosion goes first and the 1000 Bomb damage comes after it, so the
                 // building is still there when the blast is centred on its position.
                 GenExplosion.DoExplosion(building.Position, 5f, DamageTypeDefOf.Flame, null, null, null);
-                string text2 = "地热发电机的引擎已经严重损坏,来自星球核心的强大蒸汽摧毁了它,应该是星球核心发生了未知的状况." +
+                string text = "地热发电机的引擎已经严重损坏,来自星球核心的强大蒸汽摧毁了它,应该是星球核心发生了未知的状况." +
                                "                                                                                                                                               ";
-                Find.History.AddGameEvent(text2, GameEventType.Good, true, building.Position, string.Empty);
+                Find.History.AddGameEvent(text, GameEventType.Good, true, building.Position, string.Empty);
                 building.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 1000, null));
                 return true;
             }

@@ -21,10 +21,10 @@ namespace DalbeVo
                 {
                     // Only primary weapons that traders carry and that are worth at least 100 are
                     // eligible. Every weight is equal, so the pick is uniform.
-                    ThingDef def2 = (from def in DefDatabase<ThingDef>.AllDefs
+                    ThingDef weaponDef = (from def in DefDatabase<ThingDef>.AllDefs
                                      where def.category == EntityCategory.Item && def.tradersCarry && def.equipmentType == EquipmentType.Primary && def.BaseMarketValue >= 100f
                                      select def).RandomElementByWeight((ThingDef def) => 100f);
-                    Thing thing = ThingMaker.MakeThing(def2, null);
+                    Thing thing = ThingMaker.MakeThing(weaponDef, null);
                     // The donated item is forbidden, so colonists won't haul it until the player
                     // allows it.
                     thing.SetForbidden(true, true);
@@ -32,12 +32,12 @@ namespace DalbeVo
                     if (pawn.gender == Gender.Male)
                     {
                         string text = pawn.Name.nick + "很慷慨把他的宝贵枪支捐给殖民地,然后隐姓埋名继续为殖民地服务.                                                              " +
-                                      "\n\n他捐出一只       " + (thing.def).label + ".    ";
+                                      "\n\n他捐出一只       " + thing.def.label + ".    ";
                         Find.History.AddGameEvent(text, GameEventType.Neutral, true, pawn, string.Empty);
                         return true;
                     }
                     string text2 = pawn.Name.nick + "很慷慨把她的宝贵枪支捐给殖民地,然后隐姓埋名为殖民地服务" +
-                                   "                                                                 \n\n她捐出一只        " + (thing.def).label + ".    ";
+                                   "                                                                 \n\n她捐出一只        " + thing.def.label + ".    ";
 
                     Find.History.AddGameEvent(text2, GameEventType.Neutral, true, pawn, string.Empty);
                     return true;

@@ -11,10 +11,9 @@ namespace DalbeVo
         {
             string text = "警告!地震!当心掉落的碎片!                                    ";
             Find.History.AddGameEvent(text, GameEventType.Good, true, string.Empty);
-            IntVec3 c;
             // Spawns an EQcounter marker at a random standable, revealed cell. The incident always
             // reports success.
-            c = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable() && !sq.Fogged());
+            IntVec3 c = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable() && !sq.Fogged());
 
             Thing earthquake = ThingMaker.MakeThing(ThingDef.Named("EQcounter"), null);
             GenSpawn.Spawn(earthquake, c);

@@ -13,27 +13,27 @@ namespace DalbeVo
             // This works only while an Eclipse map condition is active.
             if (Find.MapConditionManager.ConditionIsActive(MapConditionDef.Named("Eclipse")))
             {
-                var allColonistsWokeAtLeastOnce = from col in Find.ListerPawns.FreeColonists where col.IsColonist select col;
-                var colonists = allColonistsWokeAtLeastOnce.ToList();
+                var freeColonists = from col in Find.ListerPawns.FreeColonists where col.IsColonist select col;
+                var colonists = freeColonists.ToList();
                 // One non-humanoid pawn def is picked at random, and only pawns of that exact def
                 // are affected.
-                var pool2 = (DefDatabase<ThingDef>.AllDefs.Where(def => def.category == EntityCategory.Pawn && !def.race.humanoid));
-                var animalPool = pool2.ToList();
+                var animalDefs = DefDatabase<ThingDef>.AllDefs.Where(def => def.category == EntityCategory.Pawn && !def.race.humanoid);
+                var animalPool = animalDefs.ToList();
                 var animalDef = animalPool.RandomListElement();
-                var pool = from p in Find.ListerPawns.AllPawns
-                           where p.def == animalDef
-                           select p;
-                var allAnimalsThatCanBeAngered = pool.ToList();
+                var animals = from p in Find.ListerPawns.AllPawns
+                              where p.def == animalDef
+                              select p;
+                var allAnimalsThatCanBeAngered = animals.ToList();
                 // If the pick is labelled Centipede, the incident fails and has no effects.
                 if (animalDef.label != "Centipede")
                 {
-                    string text2 = "日食已经形成               " + animalDef.label + "区域里的野生动物汇合起来攻击殖民地,请立刻做好防御准备!                                                            ";
-                    Find.History.AddGameEvent(text2, GameEventType.BadNonUrgent, true, string.Empty);
-                    foreach (var current2 in allAnimalsThatCanBeAngered.InRandomOrder())
+                    string text = "日食已经形成               " + animalDef.label + "区域里的野生动物汇合起来攻击殖民地,请立刻做好防御准备!                                                            ";
+                    Find.History.AddGameEvent(text, GameEventType.BadNonUrgent, true, string.Empty);
+                    foreach (var animal in allAnimalsThatCanBeAngered.InRandomOrder())
                     {
                         // Each matching animal gets a minor mental break, and every colonist then
                         // gains the feral-eclipse thought.
-                        current2.TryDoMentalBreak(Verse.AI.SanityState.Minor);
+                        animal.TryDoMentalBreak(Verse.AI.SanityState.Minor);
                     }
                     foreach (var col in colonists.InRandomOrder())
                     {

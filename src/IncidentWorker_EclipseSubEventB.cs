@@ -43,8 +43,7 @@ namespace DalbeVo
 
                 Thing item = ThingMaker.MakeThing(ThingDef.Named("Metal"));
                 // Integer Random.Range excludes the upper bound, so the stack is 225 to 674 metal.
-                int randAmount = Random.Range(225, 675);
-                item.stackCount = randAmount;
+                item.stackCount = Random.Range(225, 675);
                 // The metal is spawned forbidden, so colonists will not haul it until the player
                 // allows it.
                 item.SetForbidden(true);

@@ -12,9 +12,9 @@ namespace DalbeVo
             Find.StoryWatcher.watcherWealth.ForceRecount();
             
             Faction faction;
-                float storypoints = Find.StoryWatcher.watcherWealth.WealthTotal;
+                float wealth = Find.StoryWatcher.watcherWealth.WealthTotal;
                 // Only colonies worth more than 10000 can get this event.
-                if (storypoints > 10000f)
+                if (wealth > 10000f)
                 {
                     // Candidates exclude hostile, Tribal, hidden and the Colony faction itself;
                     // the chosen faction is not used beyond the null check.

@@ -11,9 +11,8 @@ namespace DalbeVo
             // The weather change comes first. The DryThunderstorm def must exist or Named fails.
             Find.WeatherManager.TransitionTo(WeatherDef.Named("DryThunderstorm"));
 
-            IntVec3 intVec;
             // The tornado spawns on a standable, unroofed cell outside the no-build edge strip.
-            intVec = GenCellFinder.RandomCellWith((IntVec3 sq) =>
+            IntVec3 intVec = GenCellFinder.RandomCellWith((IntVec3 sq) =>
                 sq.Standable() && !sq.InNoBuildEdgeArea() && !sq.Roofed());
 
             // The tornado pawn belongs to the faction whose def is named Tornado, which must be
@@ -24,9 +23,7 @@ namespace DalbeVo
 
             GenSpawn.Spawn(pawn, intVec);
 
-            string letterText;
-
-            letterText =    "警告!     \n\n一个破坏性超级旋风在殖民地附近形成了!它能摧毁一切道路,甚至墙壁和矿石." + 
+            string letterText = "警告!     \n\n一个破坏性超级旋风在殖民地附近形成了!它能摧毁一切道路,甚至墙壁和矿石." + 
                             "                                                                                                 \n\n一定要去一个龙卷风不会经过的安全地带." +
                             "                                                ";
 

@@ -11,9 +11,9 @@ namespace DalbeVo
         public override bool TryExecute(IncidentParms parms)
         {
             Find.StoryWatcher.watcherWealth.ForceRecount();
-            float storypoints = Find.StoryWatcher.watcherWealth.WealthTotal;
+            float wealth = Find.StoryWatcher.watcherWealth.WealthTotal;
             // Needs colony wealth above 100000, recounted just before the check.
-            if (storypoints > 100000f)
+            if (wealth > 100000f)
             {
                 var loc = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable() && !sq.Fogged() && !sq.OnEdge());
                 // As in the eclipse event, strikeLoc is set only on the first run per worker
@@ -22,7 +22,6 @@ namespace DalbeVo
                 {
                     this.strikeLoc = loc;
                 }
-                Vector3 drawPos = strikeLoc.ToVector3Shifted();
 
                 Verse.Sound.SoundStarter.PlayOneShotOnCamera(SoundDef.Named("Thunder_OffMap"));
                 // Small 8-cell bomb and flame blasts clear the spot before the cocoon is spawned

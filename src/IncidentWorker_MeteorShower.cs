@@ -30,8 +30,7 @@ namespace DalbeVo
 
                 Thing droppedMetal = ThingMaker.MakeThing(ThingDef.Named("Metal"));
                 // Each impact drops 35 to 224 metal, spawned forbidden.
-                int randAmount = Random.Range(35, 225);
-                droppedMetal.stackCount = randAmount;
+                droppedMetal.stackCount = Random.Range(35, 225);
                 droppedMetal.SetForbidden(true);
                 GenSpawn.Spawn(droppedMetal, loc);
             }

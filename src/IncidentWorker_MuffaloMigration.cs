@@ -8,10 +8,10 @@ namespace DalbeVo
     {
         public override bool TryExecute(IncidentParms parms)
         {
-            string Biome = Find.Map.Biome.defName.ToString();
+            string biome = Find.Map.Biome.defName;
             Pawn muffalo = null;
             // Any biome except AridShrubland gets the herd.
-            if (Biome != "AridShrubland")
+            if (biome != "AridShrubland")
             {
                 // Spawns 3 to 19 muffalo, all at one entry cell.
                 int animalNum = Random.Range(3, 20);

@@ -28,13 +28,12 @@ namespace DalbeVo
                 {
                     strikeLoc = randomCommandCenter;
                 }
-                Vector3 impactDus = strikeLoc.ToVector3Shifted();
                 SoundDef.Named("Thunder_OffMap").PlayOneShotOnCamera();
                 // A bomb explosion of radius 8 clears the cell before the command center is
                 // spawned on it.
                 GenExplosion.DoExplosion(randomCommandCenter, 8f, DamageTypeDefOf.Bomb, null);
-                string fuckyourcustomletter = "-----------有信号传入-----------                 \n\n警告! 警告!           \n袭击者已经在附近建立了一个指挥中心,指挥中心将不停召唤袭击者,直到你摧毁它.                                                                                                            \n\n准备你最好的队伍去摧毁指挥中心!                                       ";
-                Find.History.AddGameEvent(fuckyourcustomletter, GameEventType.General, true, randomCommandCenter);
+                string letterText = "-----------有信号传入-----------                 \n\n警告! 警告!           \n袭击者已经在附近建立了一个指挥中心,指挥中心将不停召唤袭击者,直到你摧毁它.                                                                                                            \n\n准备你最好的队伍去摧毁指挥中心!                                       ";
+                Find.History.AddGameEvent(letterText, GameEventType.General, true, randomCommandCenter);
                 Thing newThing = ThingMaker.MakeThing(ThingDef.Named("RaiderCommandCenter"));
                 GenSpawn.Spawn(newThing, randomCommandCenter);
                 return true;
