@@ -20,9 +20,9 @@ namespace DalbeVo
             int curTargets = 0;
             // Half the colonists, rounded down: five colonists cap at 2, one colonist at 0.
             int maxTargets = colonistList.Count() / 2;
-            var ningenPawts = DefDatabase<ThingDef>.AllDefs.Where(def => def.category == EntityCategory.Pawn && def.race.humanoid).ToList<ThingDef>();
-            var ningenDef = ningenPawts.RandomListElement<ThingDef>();
-            var victimList = Find.ListerPawns.AllPawns.Where(p => p.def == ningenDef).ToList<Pawn>();
+            var humanoidDefs = DefDatabase<ThingDef>.AllDefs.Where(def => def.category == EntityCategory.Pawn && def.race.humanoid).ToList<ThingDef>();
+            var humanoidDef = humanoidDefs.RandomListElement<ThingDef>();
+            var victimList = Find.ListerPawns.AllPawns.Where(p => p.def == humanoidDef).ToList<Pawn>();
             foreach (Pawn item in victimList.InRandomOrder())
             {
                 if (item.IsColonist)
@@ -48,7 +48,7 @@ namespace DalbeVo
             // The general letter is sent even when no pawn matched the chosen race.
             string letter2 = "遭受未知的灾难袭击,地区多数人已发狂并互相攻击,殖民者也受到影响.赶快行动做些什么!                                                                                                                                          ";
             Find.History.AddGameEvent(letter2, GameEventType.General, true);
-            return true; ;
+            return true;
         }
     }
 }

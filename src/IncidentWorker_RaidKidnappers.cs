@@ -13,8 +13,8 @@ namespace DalbeVo
         public override bool TryExecute(IncidentParms parms)
         {
             IntVec3 loc = GenCellFinder.RandomCellWith(sq => sq.Standable() && !sq.Fogged());
-            Thing devia = ThingMaker.MakeThing(ThingDef.Named("Kidnapcounter"));
-            GenSpawn.Spawn(devia, loc);
+            Thing counter = ThingMaker.MakeThing(ThingDef.Named("Kidnapcounter"));
+            GenSpawn.Spawn(counter, loc);
             return true;
         }
     }

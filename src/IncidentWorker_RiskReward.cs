@@ -14,15 +14,15 @@ namespace DalbeVo
 	{
 		
 		/// <summary>
-		/// Arrays hold five slots, but only indices 0 to 3 are filled and used, because i is drawn
-		/// from Range(0, 4).
+		/// Arrays hold five slots, but only indices 0 to 3 are filled and used, because scenario is
+		/// drawn from Range(0, 4).
 		/// </summary>
 		private string[] choice1 = new string[5];
 		private string[] choice2 = new string[5];		
 		private string[] story = new string[5];
 		private Pawn pawn;
 		private IntVec3 place;
-		private int i;
+		private int scenario;
 		/// <summary>
 		/// Odds in percent, drawn from 40 to 99: of survival in scenario 0, of the bad outcome in
 		/// the others. A roll below it counts as that outcome.
@@ -31,21 +31,21 @@ namespace DalbeVo
 		
 		
 		/// <summary>
-		/// Builds and shows the dialog for scenario i. The option delegates read i, chance, pawn
+		/// Builds and shows the dialog of the scenario. The option delegates read scenario, chance, pawn
 		/// and place from fields when clicked, not when built, so a later TryExecute before the
 		/// click would change their outcome.
 		/// </summary>
-		public virtual void EndGameWithMessage(string Msg)
+		public virtual void ShowScenarioDialog(string Msg)
 		{
 			DiaNode diaNode = new DiaNode(Msg);
-			DiaOption diaOption = new DiaOption(this.choice1[i]);
+			DiaOption diaOption = new DiaOption(this.choice1[scenario]);
 			diaOption.action = delegate
 			{
 				
 				int num;
 				Thing thing;
 				int stackCount;
-				if (i == 0)
+				if (scenario == 0)
 				{
 					// Integer Range excludes its max, so num is 0 to 99 and the colonist survives
 					// with exactly chance percent odds, as the dialog states.
@@ -72,7 +72,7 @@ namespace DalbeVo
 				}
 				
 			
-				else if (i == 1)
+				else if (scenario == 1)
 				{
 					num = UnityEngine.Random.Range(0, 100);
 					if (num < chance)
@@ -100,7 +100,7 @@ namespace DalbeVo
 					}
 				}
 			
-				else if (i == 2)
+				else if (scenario == 2)
 				{
 					num = UnityEngine.Random.Range(0, 100);
 					if (num < chance)
@@ -126,8 +126,6 @@ namespace DalbeVo
 							"RawBerries",
 							"RawAgave"
 						};
-						// This loop variable shadows the field i only inside the loop, and it
-						// indexes the three crop names.
 						for (int i = 0; i < 3; i++)
 						{
 							// Each crop stack gets its own random standable cell within 3 of the
@@ -141,7 +139,7 @@ namespace DalbeVo
 						}
 					}
 				}
-				else if (i == 3)
+				else if (scenario == 3)
 				{
 					num = UnityEngine.Random.Range(0, 100);
 					if (num < chance)
@@ -158,14 +156,13 @@ namespace DalbeVo
 						for (int i = 0, count = UnityEngine.Random.Range(3, 22); i < count; i++)
 						{
 							IntVec3 loc = GenCellFinder.RandomStandableClosewalkCellNear(pawn.Position, 3);
-							ThingDef debug;
 							// Candidates are tradeable primary weapons worth at least 100. Every
 							// weight is 100, so the pick is uniform.
-							debug = (from
+							ThingDef weaponDef = (from
 								def in DefDatabase<ThingDef>.AllDefs
 								where def.category == EntityCategory.Item && def.tradersCarry && def.equipmentType == EquipmentType.Primary && def.BaseMarketValue >= 100f
 								select def).RandomElementByWeight((ThingDef def) => 100f);
-							Thing thing3 = ThingMaker.MakeThing(debug, null);
+							Thing thing3 = ThingMaker.MakeThing(weaponDef, null);
 							thing3.SetForbidden(true, true);
 							// Direct placement at the chosen cell, unlike the GenSpawn.Spawn used
 							// for the other loot.
@@ -177,24 +174,24 @@ namespace DalbeVo
 			// Both options close the whole dialog tree once their action runs.
 			diaOption.resolveTree = true;
 			diaNode.options.Add(diaOption);
-			DiaOption diaOption2 = new DiaOption(this.choice2[i]);
+			DiaOption diaOption2 = new DiaOption(this.choice2[scenario]);
 			diaOption2.action = delegate
 			{
 				
 				string text;
-				if (i == 0)
+				if (scenario == 0)
 				{
 					text = "虽然很想要银,还是放弃吧.                                                           ";
 					Find.History.AddGameEvent(text, GameEventType.Good, true, string.Empty);
 				}
 
-				else if (i == 1)
+				else if (scenario == 1)
 				{
 					text = pawn.Name.nick+"的命比金属更重要.                                  ";
 					Find.History.AddGameEvent(text, GameEventType.Good, true, string.Empty);
 				}
 				
-				else if (i == 2)
+				else if (scenario == 2)
 
 				{
 					// Declining scenario 2 still triggers blight, so refusing costs the crops
@@ -205,7 +202,7 @@ namespace DalbeVo
 					Find.History.AddGameEvent(text, GameEventType.Good, true, string.Empty);
 				}
 				
-				else if (i == 3)
+				else if (scenario == 3)
 				{
 					text = "总算躲开了袭击者.                                                     ";
 					Find.History.AddGameEvent(text, GameEventType.Good, true, string.Empty);
@@ -229,7 +226,7 @@ namespace DalbeVo
 				select col).TryRandomElement(out this.pawn))
 			{
 				this.place = pawn.Position;
-				this.i = UnityEngine.Random.Range(0, 4);
+				this.scenario = UnityEngine.Random.Range(0, 4);
 				// 40 to 99. The same value appears in the story text, so the displayed odds match
 				// the roll.
 				this.chance = UnityEngine.Random.Range(40, 100);
@@ -266,9 +263,9 @@ namespace DalbeVo
 				this.choice2[2] = "虽然面临饥饿的威胁,仍然让             " + pawn.Name.nick + "呆着屋里.        ";
 				this.choice1[3] = "偷取所有的枪只,但               " + pawn.Name.nick + "可能会被抓住.           ";
 				this.choice2[3] = "不让        " + pawn.Name.nick + "去吧. ";
-				// Must come after all choice texts are set, because the dialog reads choice1[i]
-				// and choice2[i] straight away.
-				this.EndGameWithMessage(this.story[this.i]);
+				// Must come after all choice texts are set, because the dialog reads choice1[scenario]
+				// and choice2[scenario] straight away.
+				this.ShowScenarioDialog(this.story[this.scenario]);
 			}
 			return true;
 		}

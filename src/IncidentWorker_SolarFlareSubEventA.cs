@@ -56,24 +56,23 @@ namespace DalbeVo
 				// downed free colonist receive the global-injury damage and the event message.
 				if (num == r)
 				{
-					Pawn rndP;
+					Pawn pawn;
 					if ((from
 						col in Find.ListerPawns.FreeColonists
 						where col.Downed
-						select col).ToList().TryRandomElement(out rndP))
+						select col).ToList().TryRandomElement(out pawn))
 					{
-						Pawn pawn = rndP;
 						int damAmount2 = pawn.healthTracker.MaxHealth - UnityEngine.Random.Range(10, 100);
 						pawn.TakeDamage(new DamageInfo(DamageTypeDefOf.HealGlobalInjury, damAmount2, null, null, null));
-						string text2 = pawn.Name.nick+"通过辐射和帮助其他的殖民者                                                           ";
-						Find.History.AddGameEvent(text2, GameEventType.BadNonUrgent, true, pawn, string.Empty);
+						string letter = pawn.Name.nick+"通过辐射和帮助其他的殖民者                                                           ";
+						Find.History.AddGameEvent(letter, GameEventType.BadNonUrgent, true, pawn, string.Empty);
 					}
 				}
 				string text = "太阳耀斑引发了这片区域大面积的对人类的辐射.                                                                                  \n\n每个人都感觉恶心,年轻人可能好点,但老人必须休息.                                                                                      ";
 				Find.History.AddGameEvent(text, GameEventType.BadUrgent, true, string.Empty);
-				foreach (Pawn current2 in list.InRandomOrder<Pawn>())
+				foreach (Pawn colonist in list.InRandomOrder<Pawn>())
 				{
-					current2.psychology.thoughts.TryGainThought(new Thought(ThoughtDef.Named("SolarFlareSubEventACosmicRadiation")));
+					colonist.psychology.thoughts.TryGainThought(new Thought(ThoughtDef.Named("SolarFlareSubEventACosmicRadiation")));
 				}
 				return true;
 			}

@@ -14,10 +14,9 @@ namespace DalbeVo
         {
             string text = "强烈的静电信号引起在殖民地附近大规模的大气扰动!!                                                                         ";
             Find.History.AddGameEvent(text, GameEventType.Good, true, string.Empty);
-            Thing aurora = ThingMaker.MakeThing(ThingDef.Named("SScounter"), null);
-            IntVec3 c;
-            c = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable() && !sq.Fogged());
-            GenSpawn.Spawn(aurora, c);
+            Thing counter = ThingMaker.MakeThing(ThingDef.Named("SScounter"), null);
+            IntVec3 c = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable() && !sq.Fogged());
+            GenSpawn.Spawn(counter, c);
             return true;
         }
     }

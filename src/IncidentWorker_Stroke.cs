@@ -19,13 +19,12 @@ namespace DalbeVo
 			                   col in Find.ListerPawns.FreeColonists
 					                   where col.IsColonist
 			                   select col).ToList<Pawn>();
-			Pawn rndP;
+			Pawn pawn;
 			if ((from
 			     col in Find.ListerPawns.FreeColonists
 					     where col.IsColonist
-			     select col).ToList<Pawn>().TryRandomElement(out rndP))
+			     select col).ToList<Pawn>().TryRandomElement(out pawn))
 			{
-				Pawn pawn = rndP;
 				if (pawn.ageTracker.age < 40)
 				{
 					return false;

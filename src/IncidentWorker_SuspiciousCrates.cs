@@ -33,8 +33,8 @@ namespace DalbeVo
 			string text = "一些可疑的板条箱出现在殖民地附近.                                                       \n\n你是检查一下还是不去管它们.                                     \n\n这些板条箱里面有什么?                          ";
 			Find.History.AddGameEvent(text, GameEventType.BadNonUrgent, true, place, string.Empty);
 			IntVec3 loc = GenCellFinder.RandomCellWith((IntVec3 sq) => sq.Standable() && !sq.Fogged());
-			Thing thing2 = ThingMaker.MakeThing(ThingDef.Named("SCcounter"), null);
-			GenSpawn.Spawn(thing2, loc);
+			Thing counter = ThingMaker.MakeThing(ThingDef.Named("SCcounter"), null);
+			GenSpawn.Spawn(counter, loc);
 			return true;
 		}
 		

@@ -20,8 +20,7 @@ namespace DalbeVo
 		
 		protected override string GetGameEventText(IncidentParms parms)
 		{
-			string text = "来自未来的终结者将要摧毁你的殖民地.                                           ";
-			return text;
+			return "来自未来的终结者将要摧毁你的殖民地.                                           ";
 		}
 
 		protected override SquadAI.StateGraph GetSquadBrainStateGraph(ref IncidentParms parms)
@@ -42,7 +41,7 @@ namespace DalbeVo
 		
 		protected override void ResolveRaidPoints(IncidentParms parms)
 		{
-			parms.points = (float)1000;
+			parms.points = 1000f;
 		}
 		
 		public override bool TryExecute(IncidentParms parms)
@@ -55,8 +54,7 @@ namespace DalbeVo
 				this.ResolveRaidPoints(parms);
 				if (!this.TryResolveRaidFaction(parms))
 				{
-					bool result = false;
-					return result;
+					return false;
 				}
 				// Set directly, so ResolveRaidStyle is never called on this path. Arrival mode is
 				// fixed to CenterDrop, which means the else branch below never runs.

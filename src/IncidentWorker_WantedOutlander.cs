@@ -46,8 +46,8 @@ namespace DalbeVo
             Find.History.AddGameEvent(letterText, GameEventType.Raid, true, list[0], string.Empty);
 
             // The whole group visits a chill spot chosen near the first pawn.
-            IntVec3 squad = RCellFinder.RandomChillNearColonySpot(list[0].Position);
-            StateGraph graph = GraphMaker.VisitColonyGraph(parms.faction, squad);
+            IntVec3 chillSpot = RCellFinder.RandomChillNearColonySpot(list[0].Position);
+            StateGraph graph = GraphMaker.VisitColonyGraph(parms.faction, chillSpot);
             BrainMaker.MakeNewBrain(parms.faction, graph, list);
 
             // The WOcounter thing goes on any standable, unfogged cell of the map, unrelated to

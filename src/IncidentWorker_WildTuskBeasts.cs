@@ -23,9 +23,7 @@ namespace DalbeVo
                 GenSpawn.Spawn(pawn, intVec);
             }
 
-            string letterText;
-
-            letterText =    "罕见的图斯卡熊来的殖民地附近." +
+            string letterText = "罕见的图斯卡熊来的殖民地附近." +
                             "                                     \n\n" +
                             "它们让人印象深刻,很幸运才能见到它们,一群非常强壮行动迅速的怪物." +
                             "                                                              \n\n" +
