@@ -70,8 +70,7 @@ using UnityEngine;
 			// slavers, so about 7% of attempts overall.
 			if(rand >= 55)
 			{
-				bool exists=Find.ListerBuildings.ColonistsHaveBuilding(ThingDefOf.CommsConsole);
-				if(exists == true)
+				if(Find.ListerBuildings.ColonistsHaveBuilding(ThingDefOf.CommsConsole))
 				{
 					int rand2=UnityEngine.Random.Range(0,100);
 					if(rand2 >=85)

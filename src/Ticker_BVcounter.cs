@@ -134,10 +134,10 @@ namespace DalbeVo
                     start--;
                 }
 
-                List<ThingDef> voidpawn = DefDatabase<ThingDef>.AllDefs.Where(def => def.label == "Void").ToList();
+                List<ThingDef> voidDefs = DefDatabase<ThingDef>.AllDefs.Where(def => def.label == "Void").ToList();
                 // First() throws if no ThingDef has the label "Void".
-                ThingDef thingDef = voidpawn.First();
-                List<Pawn> voids = Find.ListerPawns.AllPawns.Where(p => p.def == thingDef).ToList();
+                ThingDef voidDef = voidDefs.First();
+                List<Pawn> voids = Find.ListerPawns.AllPawns.Where(p => p.def == voidDef).ToList();
 
                 if (start == 0)
                 {
@@ -180,8 +180,8 @@ namespace DalbeVo
                     {
                         // Once the dark weather ends, every Void is removed and the ticker
                         // destroys itself, so each instance runs the event once.
-                        List<Pawn> endvoid = Find.ListerPawns.AllPawns.Where(p => p.def == thingDef).ToList();
-                        foreach (Pawn t in endvoid.InRandomOrder())
+                        List<Pawn> remainingVoids = Find.ListerPawns.AllPawns.Where(p => p.def == voidDef).ToList();
+                        foreach (Pawn t in remainingVoids.InRandomOrder())
                         {
                             t.Destroy();
                         }

@@ -66,11 +66,11 @@ namespace DalbeVo
                         List<Building> list = (from b in Find.ListerBuildings.allBuildingsColonist
                                                where b.def.defName == current.ToString()
                                                select b).ToList<Building>();
-                        foreach (Building current2 in list.InRandomOrder<Building>())
+                        foreach (Building building in list.InRandomOrder<Building>())
                         {
                             // A strong quake deals 25 to 49 damage per hit.
-                            int num = UnityEngine.Random.Range(25, 50);
-                            current2.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, num, null, null, null));
+                            int damage = UnityEngine.Random.Range(25, 50);
+                            building.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, damage, null, null, null));
                         }
                     }
                     string eventText = "地震已经停下来了,有人受伤吗?                                   \n\n看起来一些建筑损坏严重.                                          ";
@@ -86,11 +86,11 @@ namespace DalbeVo
                         List<Building> list = (from b in Find.ListerBuildings.allBuildingsColonist
                                                where b.def.defName == current.ToString()
                                                select b).ToList<Building>();
-                        foreach (Building current2 in list.InRandomOrder<Building>())
+                        foreach (Building building in list.InRandomOrder<Building>())
                         {
                             // A weak quake deals 1 to 9 damage per hit.
-                            int num = UnityEngine.Random.Range(1, 10);
-                            current2.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, num, null, null, null));
+                            int damage = UnityEngine.Random.Range(1, 10);
+                            building.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, damage, null, null, null));
                         }
                     }
                     string eventText = "地震已经停下来了,有人受伤吗?                                   \n\n看起来一些建筑损坏了.                                  ";

@@ -101,8 +101,8 @@ namespace DalbeVo
 							Find.History.AddGameEvent(er, GameEventType.Good);
 							// Every pawn of a faction not hostile to the colony, colonists
 							// included, is given an assault duty.
-							List<Pawn> tamed =  Find.ListerPawns.AllPawns.Where(col=>col.Faction != null && !col.Faction.IsHostileToward(Faction.OfColony)).ToList();
-								foreach(Pawn pwn in tamed.InRandomOrder()){
+							List<Pawn> friendlies =  Find.ListerPawns.AllPawns.Where(col=>col.Faction != null && !col.Faction.IsHostileToward(Faction.OfColony)).ToList();
+								foreach(Pawn pwn in friendlies.InRandomOrder()){
 										pwn.jobs.StopAll();
 										pwn.MindState.duty = new PawnDuty(DutyType.SlaveAssault);
 								}

@@ -29,14 +29,8 @@ namespace DalbeVo
 						parms.raidArrivalMode = PawnsArriveMode.EdgeDrop;
 			IncidentDef.Named("RaidEnemy").Worker.TryExecute(parms);
 
-			Pawn victim;
 			// pawn stays null when there is no colonist, and Tick then dereferences it.
-			if (Find.ListerPawns.ColonistsAndPrisoners.Where(pwn=>pwn.IsColonist).TryRandomElement(out victim))
-			{
-				
-				
-				pawn = victim;
-			}			 
+			Find.ListerPawns.ColonistsAndPrisoners.Where(pwn=>pwn.IsColonist).TryRandomElement(out pawn);
 		}
 
 		public override void Tick()
@@ -48,8 +42,8 @@ namespace DalbeVo
 			if (time == 0&&doonce==true)
 			{
 				pawn.healthTracker.ForceDowned();
-				List<Pawn> tamed =  Find.ListerPawns.PawnsHostileToColony.Where(p=>p.Faction.IsHostileToward(Faction.OfColony)).ToList();
-				foreach(Pawn pwn in tamed.InRandomOrder()){
+				List<Pawn> raiders =  Find.ListerPawns.PawnsHostileToColony.Where(p=>p.Faction.IsHostileToward(Faction.OfColony)).ToList();
+				foreach(Pawn pwn in raiders.InRandomOrder()){
 								if(!pwn.healthTracker.Downed)
 							{
 									pwn.jobs.StopAll();

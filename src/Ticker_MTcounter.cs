@@ -17,7 +17,7 @@ namespace DalbeVo
 		/// <summary>
 		/// A delay of 8000 to 15999 ticks before the mutation roll.
 		/// </summary>
-		private int hours = UnityEngine.Random.Range(8000, 16000);
+		private int mutationDelay = UnityEngine.Random.Range(8000, 16000);
 		/// <summary>
 		/// The abomination lives 4000 to 9999 ticks before it explodes.
 		/// </summary>
@@ -45,7 +45,7 @@ namespace DalbeVo
 			if(justspawned){
 										// Counts downed pawns and Spacer prisoners; with more than
 										// two already present, no new pods are dropped.
-										List<Pawn> onship = Find.ListerPawns.AllPawns.Cast<Pawn>().Where((Func<Pawn, bool>)(g => g.Downed || g.IsPrisonerOfColony && g.Faction.def.defName == "Spacer")).ToList<Pawn>();
+										List<Pawn> onship = Find.ListerPawns.AllPawns.Where(g => g.Downed || g.IsPrisonerOfColony && g.Faction.def.defName == "Spacer").ToList<Pawn>();
 				int count = onship.Count();
 				if(count>2){
 										face = onship.RandomElement();
@@ -88,7 +88,7 @@ namespace DalbeVo
 				}
 			}
 
-			hours--;
+			mutationDelay--;
 			
 			
 			// Posts its message once, the first time face is in a bed.
@@ -97,14 +97,14 @@ namespace DalbeVo
 				Find.History.AddGameEvent(ev, GameEventType.Combat, true,face.Position);
 				doonce=true;
 			}
-			if(hours==0){
+			if(mutationDelay==0){
 				// Range 50 to 99; values above 50 give a mutation on 49 of 50 rolls.
-				int trig = UnityEngine.Random.Range(50,100);
-				if(trig>50){
+				int roll = UnityEngine.Random.Range(50,100);
+				if(roll>50){
 										Pawn newHuman;
                                 // When no Spacer human is left, nothing spawns and the building
                                 // destroys itself.
-                                if (Find.ListerPawns.AllPawns.Where((Func<Pawn, bool>)(pwn => pwn.def.defName == "Human" && pwn.Faction.def.defName == "Spacer")).TryRandomElement<Pawn>(out newHuman)) 
+                                if (Find.ListerPawns.AllPawns.Where(pwn => pwn.def.defName == "Human" && pwn.Faction.def.defName == "Spacer").TryRandomElement<Pawn>(out newHuman)) 
 					{
 										Mutator = newHuman;
 										string ev = Mutator.Name.nick + "变成巨大的憎恶! 那个神秘的传送装置送了一个突变的生命体给我们!                                                                       " + "\n\n在它屠杀所以的殖民者之前先消灭它!                                    ";
@@ -114,9 +114,9 @@ namespace DalbeVo
 					// position for the spawn.
 					for(int i = 0; i<90; i++){
 
-																		IntVec3 loc21 = GenCellFinder.RandomStandableClosewalkCellNear(place, 4);
+																		IntVec3 bloodLoc = GenCellFinder.RandomStandableClosewalkCellNear(place, 4);
 						 bloodType = DefDatabase<ThingDef>.GetNamed("FilthBlood");
-										FilthMaker.MakeFilth(loc21, bloodType, Mutator.Name.nick);
+										FilthMaker.MakeFilth(bloodLoc, bloodType, Mutator.Name.nick);
 
 					}
 					Mutator.Destroy(DestroyMode.Vanish);
@@ -159,9 +159,9 @@ namespace DalbeVo
 						// 250 blood filth within 7 cells of the blast.
 						for(int i = 0; i<250; i++){
 
-																		IntVec3 loc21 = GenCellFinder.RandomStandableClosewalkCellNear(place, 7);
+																		IntVec3 bloodLoc = GenCellFinder.RandomStandableClosewalkCellNear(place, 7);
 						 bloodType = DefDatabase<ThingDef>.GetNamed("FilthBlood");
-										FilthMaker.MakeFilth(loc21, bloodType, 1);
+										FilthMaker.MakeFilth(bloodLoc, bloodType, 1);
 
 					}
 

@@ -20,13 +20,9 @@ namespace DalbeVo
 		public override void SpawnSetup()
 		{
 			base.SpawnSetup();
-			Pawn victim;
 
 			// Picks only a free colonist currently in DazedWander; if none, pawn stays null.
-			if (Find.ListerPawns.FreeColonists.Where(col=>col.IsColonist&&col.MindState.Sanity.Equals(SanityState.DazedWander)).TryRandomElement(out victim))
-			{
-				pawn = victim;
-			}			 
+			Find.ListerPawns.FreeColonists.Where(col=>col.IsColonist&&col.MindState.Sanity.Equals(SanityState.DazedWander)).TryRandomElement(out pawn);
 		}
 
 		public override void Tick()
@@ -38,8 +34,7 @@ namespace DalbeVo
 			// Strict less-than, so this fires on the 4001st tick, when interval reaches -1.
 			if ( interval < 0)
 			{
- 				string ev; 
-				ev = pawn.Name.nick + "混乱结束了.                         ";
+ 				string ev = pawn.Name.nick + "混乱结束了.                         ";
 				Find.History.AddGameEvent(ev, GameEventType.Good, true,pawn);        
 				PsychologyUtility.TryDoMentalBreak(pawn, SanityState.Normal);          
 				this.Destroy();

@@ -66,9 +66,8 @@ namespace DalbeVo
 						int num=UnityEngine.Random.Range(0,4);
 						if(num == 1)
 						{
-							foreach(Thing thin in things.InRandomOrder())
+							foreach(Thing t in things.InRandomOrder())
 							{
-								Thing t=thin;
 								var valuables = (from def in DefDatabase<ThingDef>.AllDefs
 								where def.category == EntityCategory.Item && def.tradersCarry && def.BaseMarketValue >=100f
 								select def);
@@ -97,9 +96,8 @@ namespace DalbeVo
 							where anim.wildSpawn_spawnWild == true
 							select anim).ToList();
 							var animal = animals.RandomElement();
-							foreach(Thing thin in things.InRandomOrder())
+							foreach(Thing t in things.InRandomOrder())
 							{
-								Thing t=thin;
 								Pawn pawn = PawnGenerator.GeneratePawn(animal, null);
 						
 								GenSpawn.Spawn(pawn, t.Position);
@@ -114,16 +112,15 @@ namespace DalbeVo
 						
 						else if(num == 3)
 						{
-							foreach(Thing thin in things.InRandomOrder())
+							foreach(Thing t in things.InRandomOrder())
 							{
-								Thing t=thin;
 								this.pos=t.Position;
 								t.Destroy(DestroyMode.Vanish);
 							}
 							var faction = Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Pirate"));
-							var raiders = (from anim in DefDatabase<PawnKindDef>.AllDefs
-							where anim.backstoryCategory == "Raider" && anim.isFighter == true
-							select anim).ToList();
+							var raiders = (from kind in DefDatabase<PawnKindDef>.AllDefs
+							where kind.backstoryCategory == "Raider" && kind.isFighter == true
+							select kind).ToList();
 							var raider = raiders.RandomElement();
 							IncidentParms parms = new IncidentParms();
 							// Eight or more crates give 350 to 799 raid points, fewer give 100 to

@@ -13,7 +13,7 @@ namespace DalbeVo
     public class Ticker_WOcounter:Building
     {
 		private Pawn pawn;
-		private Pawn raiderp;
+		private Pawn raider;
 		private IntVec3 pawnStart;
 		private int time=660;
 		private int raiderCount=0;
@@ -70,7 +70,7 @@ namespace DalbeVo
 				if(!this.hasStarted)
 				{
 					var faction=Find.FactionManager.FirstFactionOfDef(FactionDef.Named("Pirate"));
-					var p=PawnGenerator.GeneratePawn(((PawnKindDef)PawnKindDef.Named("Mercenary")),faction);
+					var p=PawnGenerator.GeneratePawn(PawnKindDef.Named("Mercenary"),faction);
 						
 					GenSpawn.Spawn(p, this.pawnStart);
 					p.jobs.StopAll();
@@ -91,9 +91,9 @@ namespace DalbeVo
 							int silver=UnityEngine.Random.Range(500,3000);
 							string textu="外乡人看装扮像个富有的商人,感谢你的帮助.                                                                                                             \n\n外乡人送给你                                "+silver+"银石表达对你的感激之情.              \n\n查看外乡人最后的位置寻找这些银石.                                        ";
 							Find.History.AddGameEvent(textu, GameEventType.Misc, true);
-							var silv=ThingMaker.MakeThing(ThingDef.Named("Silver"));
-							silv.stackCount=silver;
-							GenSpawn.Spawn(silv, this.pawn.Position);
+							var reward=ThingMaker.MakeThing(ThingDef.Named("Silver"));
+							reward.stackCount=silver;
+							GenSpawn.Spawn(reward, this.pawn.Position);
 							this.pawn.jobs.StopAll();
 							this.pawn.MindState.duty = new PawnDuty(DutyType.Build);
 							this.Destroy(DestroyMode.Vanish);
@@ -108,10 +108,10 @@ namespace DalbeVo
 					{
 						// The stranger is gone; a random hostile humanoid drops its work and
 						// breaks, and the event ends without a reward.
-						if(Find.ListerPawns.PawnsHostileToColony.Where(pwn => pwn.RaceProps.humanoid).TryRandomElement(out raiderp))
+						if(Find.ListerPawns.PawnsHostileToColony.Where(pwn => pwn.RaceProps.humanoid).TryRandomElement(out raider))
 						{
-							raiderp.jobs.StopAll();
-							PsychologyUtility.TryDoMentalBreak(raiderp, SanityState.JobRunning);
+							raider.jobs.StopAll();
+							PsychologyUtility.TryDoMentalBreak(raider, SanityState.JobRunning);
 						}
 						this.Destroy(DestroyMode.Vanish);
 					}
