@@ -40,17 +40,15 @@ namespace DalbeVo
                     for (int i = 0; i <= dDoor; i++)
                     {
                         // Each inner pass blasts every door of the list once.
-                        foreach (var d in Door.InRandomOrder())
+                        foreach (var dr in Door.InRandomOrder())
                         {
-                            Building_Door dr = d;
                             GenExplosion.DoExplosion(dr.Position, 1f, DamageTypeDefOf.Flame, null);
                             // Each hit is a 1-cell flame blast plus 300 bomb damage to the door.
                             dr.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 300, null));
                         }
 
-                        foreach (var d in Autodoor.InRandomOrder())
+                        foreach (var da in Autodoor.InRandomOrder())
                         {
-                            Building_Door da = d;
                             GenExplosion.DoExplosion(da.Position, 1f, DamageTypeDefOf.Flame, null);
                             da.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 300, null));
                         }
@@ -66,16 +64,14 @@ namespace DalbeVo
                 {
                     for (int i = 0; i <= dAutodoor; i++)
                     {
-                        foreach (var d in Door.InRandomOrder())
+                        foreach (var dr in Door.InRandomOrder())
                         {
-                            Building_Door dr = d;
                             GenExplosion.DoExplosion(dr.Position, 1f, DamageTypeDefOf.Flame, null);
                             dr.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 300, null));
                         }
 
-                        foreach (var d in Autodoor.InRandomOrder())
+                        foreach (var da in Autodoor.InRandomOrder())
                         {
-                            Building_Door da = d;
                             GenExplosion.DoExplosion(da.Position, 1f, DamageTypeDefOf.Flame, null);
                             da.TakeDamage(new DamageInfo(DamageTypeDefOf.Bomb, 300, null));
                         }

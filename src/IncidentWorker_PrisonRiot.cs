@@ -22,25 +22,25 @@ namespace DalbeVo
             // differ.
             if (prisonersOfColonyCount >= 3)
             {
-                int num = 0;
+                int tally = 0;
                 foreach (Pawn item in prisonerList.InRandomOrder())
                 {
                     if (!item.healthTracker.Downed)
                     {
                         PsychologyUtility.TryDoMentalBreak(item, SanityState.Insane);
-                        num++;
+                        tally++;
                         continue;
                     }
                     if (item.healthTracker.Downed)
                     {
                         // Downed prisoners subtract, so two standing and one downed gives a tally
                         // of 1 and only the smaller letter.
-                        num--;
+                        tally--;
                     }
                 }
                 // Only two or more net rioters count as a full riot and give every colonist the
                 // PrisonRiot thought.
-                if (num > 1)
+                if (tally > 1)
                 {
                     string letter = "这是个监狱暴动!小心制服囚犯,你可能会受伤!!                                                            ";
                     Find.History.AddGameEvent(letter, GameEventType.General, true);
@@ -52,7 +52,7 @@ namespace DalbeVo
                 }
                 // Covers every tally below 2, including zero or negative when most prisoners are
                 // downed.
-                if (num < 2)
+                if (tally < 2)
                 {
                     string letter = "囚犯想出去!立刻制服囚犯避免不必要的暴力.                                                                   ";
                     Find.History.AddGameEvent(letter, GameEventType.General, true);

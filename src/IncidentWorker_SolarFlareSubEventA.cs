@@ -27,8 +27,8 @@ namespace DalbeVo
 				                       col in Find.ListerPawns.AllPawns
 						                       where col.IsColonist || col.IsPrisonerOfColony || GenHostility.HostileTo(col, Faction.OfColony)
 				                       select col).ToList<Pawn>();
-				int num = 0;
-				int r = allPawns.Count<Pawn>();
+				int weakened = 0;
+				int affected = allPawns.Count<Pawn>();
 				foreach (Pawn current in allPawns.InRandomOrder<Pawn>())
 				{
 					// Age exactly 30 matches neither branch, so such pawns take no damage.
@@ -43,7 +43,7 @@ namespace DalbeVo
 							// The rest level is set and the count increases only for older pawns
 							// who end below 80 health.
 							current.rest.Rest.CurLevel = 10f;
-							num++;
+							weakened++;
 						}
 					}
 					else if (current.ageTracker.age < 30)
@@ -54,7 +54,7 @@ namespace DalbeVo
 				}
 				// Only when every affected pawn was both older than 30 and left below 80 does a
 				// downed free colonist receive the global-injury damage and the event message.
-				if (num == r)
+				if (weakened == affected)
 				{
 					Pawn pawn;
 					if ((from
