@@ -12,7 +12,7 @@ namespace DalbeVo
     {
         public override void Generate()
         {
-            if (ModsConfig.IsActive("Tech Tree Zalrevia A7") == true)
+            if (ModsConfig.IsActive("Tech Tree Zalrevia A7"))
             {
                 Log.Warning("Tech Tree Zalrevia & ELMEVIK[Custom Events] Initialized.");
 
@@ -48,13 +48,13 @@ namespace DalbeVo
                 IntVec3 result = IntVec3.Invalid;
                 bool validLoc = false;
 
-                int num;
-                // Tries divisors 7 down to 3. The search band is Size.x / num wide and centred. On
-                // a 250-wide map, num 7 gives num2 35 and minX 107; num 3 gives 83 and 83.
-                for (num = 7; num > 2; num--)
+                int divisor;
+                // Tries divisors 7 down to 3. The search band is Size.x / divisor wide and centred.
+                // On a 250-wide map, divisor 7 gives a band of 35 and minX 107; 3 gives 83 and 83.
+                for (divisor = 7; divisor > 2; divisor--)
                 {
-                    int num2 = Find.Map.Size.x / num;
-                    int minX = (Find.Map.Size.x - num2) / 2;
+                    int bandWidth = Find.Map.Size.x / divisor;
+                    int minX = (Find.Map.Size.x - bandWidth) / 2;
                     if (GenCellFinder.TryFindRandomNotEdgeCellWith(minX, predicate, ref result))
                     {
                         validLoc = true;
@@ -62,10 +62,10 @@ namespace DalbeVo
                     }
                 }
 
-                // After a break, num holds the divisor that worked. If every try failed, the loop
-                // leaves num at 2. So num of 4 or less means success only with a wide band, or no
-                // success at all.
-                if (num <= 4 && Prefs.DevMode)
+                // After a break, divisor holds the one that worked. If every try failed, the loop
+                // leaves it at 2. So a divisor of 4 or less means success only with a wide band, or
+                // no success at all.
+                if (divisor <= 4 && Prefs.DevMode)
                 {
                     string msg = "TechTree Zalrevia: \n\nERROR!!! \n\nPlease check if the DropPods and Compact Research Terminal have spawned near the colonists. \n\nIf you are seeing this, the starting ELMEVIK spawns may or may not have spawned. \n\nIf there are no DropPods and a Compact Research Terminal in the map, Please start another game!. \n\nSorry for the inconvenience!";
                     Find.History.AddGameEvent(msg, GameEventType.Raid, true, string.Empty);
@@ -74,8 +74,8 @@ namespace DalbeVo
                 // With no cell found, result is still IntVec3.Invalid.
                 if (!validLoc)
                 {
-                    string errMassage = "TechTree Zalrevia: \n\nERROR!!! \n\nPlease check if the DropPods and Compact Research Terminal have spawned near the colonists. \n\nIf you are seeing this, the starting ELMEVIK spawns may or may not have spawned. \n\nIf there are no DropPods and a Compact Research Terminal in the map, Please start another game!. \n\nSorry for the inconvenience!";
-                    Find.History.AddGameEvent(errMassage, GameEventType.Raid, true, string.Empty);
+                    string errMessage = "TechTree Zalrevia: \n\nERROR!!! \n\nPlease check if the DropPods and Compact Research Terminal have spawned near the colonists. \n\nIf you are seeing this, the starting ELMEVIK spawns may or may not have spawned. \n\nIf there are no DropPods and a Compact Research Terminal in the map, Please start another game!. \n\nSorry for the inconvenience!";
+                    Find.History.AddGameEvent(errMessage, GameEventType.Raid, true, string.Empty);
                     return;
                 }
 
@@ -88,11 +88,11 @@ namespace DalbeVo
             {
                 Log.Warning("ELMEVIK[Custom Events] Initialized.");
 
-                Thing itemInfo = ThingMaker.MakeThing(ThingDef.Named("TTMCE_Initializer"), null);
+                Thing initializer = ThingMaker.MakeThing(ThingDef.Named("TTMCE_Initializer"), null);
                 // Without that mod, the marker goes on a random edge cell with no standability
                 // check.
-                IntVec3 Location = GenCellFinder.RandomEdgeCell();
-                GenSpawn.Spawn(itemInfo, Location);
+                IntVec3 location = GenCellFinder.RandomEdgeCell();
+                GenSpawn.Spawn(initializer, location);
             }
         }
     }
